@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Mibevex.SunWin.View
+{
+	public partial class SpeechBarOfflineMode : UserControl
+	{
+		public SpeechBarOfflineMode()
+		{
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Handler the XAML expects; nothing to do here.
+		/// </summary>
+		private void FocusIsHandled_Click(object sender, RoutedEventArgs e)
+		{
+		}
+	}
+}

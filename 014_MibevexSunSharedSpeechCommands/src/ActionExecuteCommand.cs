@@ -1,0 +1,55 @@
+namespace Mibevex.Sun.Shared.SpeechCommands;
+
+/// <summary>
+/// Execute holds a delegate that cannot be serialized; the file container clears it before saving.
+/// </summary>
+public class ActionExecuteCommand : BaseAction
+{
+    public Action? Execute { get; set; } = null;
+    public string? Name { get; set; }
+
+    public ActionExecuteCommand() : base()
+    {
+        Type = ActionType.ExecuteCommand;
+        Execute = Execute;
+    }
+
+    /// <summary>
+    /// Execute is left out of equality, so two commands with the same Name are equal whatever
+    /// delegate they hold.
+    /// </summary>
+    public override bool Equals(object? obj)
+    {
+        if (obj is not ActionExecuteCommand other)
+        {
+            return false;
+        }
+
+        return other.Type == this.Type &&
+               other.Name == this.Name;
+    }
+
+    /// <summary>
+    /// Uses the base reference hash, so two instances that are Equal can still hash differently in
+    /// hash-based collections.
+    /// </summary>
+    public override int GetHashCode()
+    {
+        return base.GetHashCode();
+    }
+
+    public override string ToString()
+    {
+        return "ActionExecuteCommand: " + Name;
+    }
+
+    public ActionExecuteCommand CreateCopy()
+    {
+        return new ActionExecuteCommand()
+        {
+            Type = Type,
+            Name = Name,
+            Execute = Execute
+        };
+    }
+}

@@ -1,0 +1,60 @@
+namespace Mibevex.Sun.Shared.SpeechCommands;
+
+/// <summary>
+/// XButton is only meaningful for the X* values of Mouse.
+/// </summary>
+public class ActionMousepress : BaseAction
+{
+    public MousepressTypes Mouse { get; set; }
+
+    /// <summary>
+    /// System.Windows.Input.MouseButtonState: 
+    /// 1 -> XButton1
+    /// 2 -> XButton2
+    /// </summary>
+    public int XButton { get; set; }
+
+    public ActionMousepress() : base()
+    {
+        Type = ActionType.Mousepress;
+    }
+
+    /// <summary>
+    /// XButton counts even for left, right or middle presses, so a stray XButton value makes
+    /// otherwise identical presses unequal.
+    /// </summary>
+    public override bool Equals(object? obj)
+    {
+        if (obj is not ActionMousepress other)
+        {
+            return false;
+        }
+
+        return other.Type == this.Type &&
+               other.Mouse == this.Mouse &&
+               other.XButton == this.XButton;
+    }
+
+    /// <summary>
+    /// Reference-based hash; Equal instances can hash differently.
+    /// </summary>
+    public override int GetHashCode()
+    {
+        return base.GetHashCode();
+    }
+
+    public override string ToString()
+    {
+        return $"{nameof(ActionMousepress)}: {Mouse} (XButton: {XButton})";
+    }
+
+    public ActionMousepress CreateCopy()
+    {
+        return new ActionMousepress()
+        {
+            Type = Type,
+            Mouse = Mouse,
+            XButton = XButton
+        };
+    }
+}
