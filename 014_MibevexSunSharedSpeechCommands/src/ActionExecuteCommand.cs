@@ -1,10 +1,11 @@
 namespace Mibevex.Sun.Shared.SpeechCommands;
 
 /// <summary>
-/// Execute holds a delegate that cannot be serialized; the file container clears it before saving.
+/// Execute holds a delegate that is never serialized; the file container also clears it before saving.
 /// </summary>
 public class ActionExecuteCommand : BaseAction
 {
+    [Newtonsoft.Json.JsonIgnore]
     public Action? Execute { get; set; } = null;
     public string? Name { get; set; }
 

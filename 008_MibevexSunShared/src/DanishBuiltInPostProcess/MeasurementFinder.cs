@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using Mibevex.Sun.Shared.Constants;
+using static Mibevex.Sun.Shared.Constants;
 using Mibevex.Sun.Shared.Utilities;
 
 namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess

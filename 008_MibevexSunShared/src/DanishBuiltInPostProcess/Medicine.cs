@@ -1,6 +1,6 @@
 using System.Text;
 using System.Text.RegularExpressions;
-using Mibevex.Sun.Shared.Constants;
+using static Mibevex.Sun.Shared.Constants;
 
 namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
-using Mibevex.Sun.Shared.Constants;
+using static Mibevex.Sun.Shared.Constants;
 
 namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess
 {

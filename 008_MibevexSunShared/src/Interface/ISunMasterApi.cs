@@ -12,8 +12,8 @@ namespace Mibevex.Sun.Shared.Interface
         /// <summary>
         /// The flag reports success; the second value holds the result only when it is true.
         /// </summary>
-        Task<(bool, string)> GetUserName(SunAuthenticationToken token, CancellationToken cancellationToken = default);
-        Task<(bool, List<RecognizerModel>)> GetRecognizers(SunAuthenticationToken token, CancellationToken cancellationToken = default);
+        Task<(bool success, string name)> GetUserName(SunAuthenticationToken token, CancellationToken cancellationToken = default);
+        Task<(bool success, List<RecognizerModel> recognizers)> GetRecognizers(SunAuthenticationToken token, CancellationToken cancellationToken = default);
         Task ValidateServerConnection(CancellationToken cancellationToken = default);
         /// <summary>
         /// Requests a slice of a session's audio given by start time and duration.

@@ -15,7 +15,7 @@ namespace Mibevex.Sun.Shared.Logic
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        protected bool SetField<T>(ref T field, T value, string propertyName)
+        protected bool SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             // Equal values raise no event, and the return value tells the caller whether anything
             // changed.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Mibevex.Sun.Shared.Constants;
+using static Mibevex.Sun.Shared.Constants;
 using Mibevex.Sun.Shared.Utilities;
 
 namespace Mibevex.Sun.Shared.Logic.GDPR

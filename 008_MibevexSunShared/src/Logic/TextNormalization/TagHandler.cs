@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Mibevex.Sun.Shared.Constants;
+using static Mibevex.Sun.Shared.Constants;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-using Mibevex.Sun.Shared.Constants;
+using static Mibevex.Sun.Shared.Constants;
 using Mibevex.Sun.Shared.Utilities;
 using Newtonsoft.Json.Converters;
 using System;
