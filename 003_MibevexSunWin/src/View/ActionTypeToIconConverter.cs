@@ -41,7 +41,7 @@ public class ActionTypeToIconConverter : IValueConverter
                 case ActionType.Wait:
                     return PackIconKind.Timer;
 
-                case ActionType.Execute:
+                case ActionType.Run:
                     return PackIconKind.CodeJson;
 
                 case ActionType.ExecuteCommand:

@@ -59,7 +59,7 @@ public class ActionTypeToTitleConverter : IMultiValueConverter
                 case ActionType.Wait:
                     return "SpeechCommandActionWaitView.Title";
 
-                case ActionType.Execute:
+                case ActionType.Run:
                     return "SpeechCommandActionRunView.Title";
 
                 case ActionType.ExecuteCommand:

@@ -181,7 +181,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
         {
             // Only the speech commands page is checked. Changes on other pages are not reported
             // here.
-            SpeechCommandsAdministrationViewModel.DeactivateTriggerAudio(deactivateTriggerAudio: true);
+            SpeechCommandsAdministrationViewModel.DeactivateTriggerAudio(saveRecording: true);
             return SpeechCommandsAdministrationViewModel.ContainsChanges;
         }
 

@@ -32,9 +32,9 @@ public class SpeechCommandActionExecuteCommandViewModel : ViewModelBase
         get => actionExecuteCommand.Name;
         set
         {
-            // Names not in ApplicationExecuteCommands are ignored silently, so the selection keeps
-            // its previous value.
-            if (activeSpeechCommands.ApplicationExecuteCommands.TryGetValue(value, out var _) == true)
+            // Names not in ApplicationExecuteCommands, and no name (a new action), are ignored
+            // silently, so the selection keeps its previous value.
+            if (value != null && activeSpeechCommands.ApplicationExecuteCommands.TryGetValue(value, out var _) == true)
             {
                 var command = activeSpeechCommands.ApplicationExecuteCommands[value];
                 actionExecuteCommand.Execute = () =>

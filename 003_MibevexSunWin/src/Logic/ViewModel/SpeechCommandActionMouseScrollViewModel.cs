@@ -51,29 +51,29 @@ namespace Mibevex.SunWin.Logic.ViewModel
             // non-negative count.
             Clicks = Math.Abs(actionMouseScroll.Clicks);
 
-            // Zero clicks on Y maps to Right, while zero clicks on X maps to Down. Either way
+            // Zero clicks on Horizontal maps to Right, while zero clicks on Vertical maps to Down. Either way
             // GetActions writes back 0.
-            if (actionMouseScroll.Direction == ScrollDirection.Y && actionMouseScroll.Clicks >= 0)
+            if (actionMouseScroll.Direction == ScrollDirection.Horizontal && actionMouseScroll.Clicks >= 0)
             {
                 Direction = UiScrollDirection.Right;
             }
-            else if (actionMouseScroll.Direction == ScrollDirection.Y && actionMouseScroll.Clicks < 0)
+            else if (actionMouseScroll.Direction == ScrollDirection.Horizontal && actionMouseScroll.Clicks < 0)
             {
                 Direction = UiScrollDirection.Left;
             }
-            else if (actionMouseScroll.Direction == ScrollDirection.X && actionMouseScroll.Clicks > 0)
+            else if (actionMouseScroll.Direction == ScrollDirection.Vertical && actionMouseScroll.Clicks > 0)
             {
                 Direction = UiScrollDirection.Up;
             }
-            else if (actionMouseScroll.Direction == ScrollDirection.X && actionMouseScroll.Clicks <= 0)
+            else if (actionMouseScroll.Direction == ScrollDirection.Vertical && actionMouseScroll.Clicks <= 0)
             {
                 Direction = UiScrollDirection.Down;
             }
         }
 
         /// <summary>
-        /// Inverts the constructor mapping. Left and Right go to Y, Up and Down go to X, and Left
-        /// and Down negate the count. For example, Left with 3 clicks becomes Y with -3.
+        /// Inverts the constructor mapping. Left and Right go to Horizontal, Up and Down go to Vertical, and Left
+        /// and Down negate the count. For example, Left with 3 clicks becomes Horizontal with -3.
         /// </summary>
         public IEnumerable<Mibevex.Sun.Shared.SpeechCommands.BaseAction> GetActions()
         {
@@ -81,7 +81,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
             {
                 new Mibevex.Sun.Shared.SpeechCommands.ActionMouseScroll()
                 {
-                    Direction = Direction == UiScrollDirection.Left || Direction == UiScrollDirection.Right ? ScrollDirection.Y : ScrollDirection.X,
+                    Direction = Direction == UiScrollDirection.Left || Direction == UiScrollDirection.Right ? ScrollDirection.Horizontal : ScrollDirection.Vertical,
                     Clicks = Direction == UiScrollDirection.Left || Direction == UiScrollDirection.Down ? -Clicks : Clicks,
                 }
             };

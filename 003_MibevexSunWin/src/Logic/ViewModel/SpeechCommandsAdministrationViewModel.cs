@@ -616,7 +616,7 @@ public class SpeechCommandsAdministrationViewModel : ViewModelBase
         // collection that started with Guid.Empty ends up with the id the service returned.
         return Task.Run(async () =>
         {
-            var postProcessId = await speechCommandsService.SaveUserSpeechCommands(speechCommandCollection.PostProcessId, speechCommands);
+            var postProcessId = await speechCommandsService.SaveUserSpeechCommands(speechCommandCollection.PostProcessId, speechCommands, CancellationToken.None);
             speechCommandCollection.PostProcessId = postProcessId;
         });
 #pragma warning restore UNMW001 // We want to run this task in this thread and not starting upp a bunch of threads

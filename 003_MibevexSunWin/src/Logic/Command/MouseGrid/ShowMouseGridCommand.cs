@@ -40,7 +40,7 @@ public class ShowMouseGridCommand : BaseCommand
         liveRecognition.ActiveSpeechCommands = LiveRecognitionSpeechCommands.MouseGrid;
         // The grid opens without waiting for the recognizer change, so early speech may still
         // reach the previous recognizer.
-        _ = TaskUtil.RunInBackground(() => liveRecognition.ChangeRecognizer(mouseGridRecognizer));
+        TaskUtil.RunInBackground(() => liveRecognition.ChangeRecognizer(mouseGridRecognizer));
 
         mouseGrid.Open();
     }

@@ -47,10 +47,10 @@ namespace Mibevex.SunWin.Logic.Service.SpeechCommands
                 case ActionType.Mousepress:
                     action = new ActionMousepress();
                     break;
-                case ActionType.Mousemove:
+                case ActionType.MouseMove:
                     action = new ActionMouseMove();
                     break;
-                case ActionType.ScrollMouse:
+                case ActionType.MouseScroll:
                     action = new ActionMouseScroll();
                     break;
                 case ActionType.Run:

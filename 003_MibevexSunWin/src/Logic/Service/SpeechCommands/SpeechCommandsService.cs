@@ -77,7 +77,7 @@ public class SpeechCommandsService
             await File.WriteAllTextAsync(tmpFile, speechCommandsString, System.Text.Encoding.UTF8, cancellationToken);
             logger.LogInformation("Moves the temp speech commands file: {tmpFile} to overwrite (if exists) the speech commands file {offlineSpeechCommandsFile} ",
                 tmpFile, applicationInformation.OfflineSpeechCommandsFile);
-            File.Move(tmpFile, applicationInformation.OfflineSpeechCommandsFile);
+            File.Move(tmpFile, applicationInformation.OfflineSpeechCommandsFile, overwrite: true);
             
             return postProcessId;
         }

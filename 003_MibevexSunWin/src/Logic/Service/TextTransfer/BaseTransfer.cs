@@ -230,67 +230,67 @@ namespace Mibevex.SunWin.Logic.Service.TextTransfer
 
             switch (actionMousepress.Mouse)
             {
-                case MousepressTypes.LEFT:
+                case MousepressTypes.LeftClick:
                     inputSimulator.Mouse.LeftButtonClick();
                     break;
 
-                case MousepressTypes.LEFT_DOWN:
+                case MousepressTypes.LeftDown:
                     inputSimulator.Mouse.LeftButtonDown();
                     break;
 
-                case MousepressTypes.LEFT_UP:
+                case MousepressTypes.LeftUp:
                     inputSimulator.Mouse.LeftButtonUp();
                     break;
 
-                case MousepressTypes.LEFT_DOUBLE:
+                case MousepressTypes.LeftDoubleClick:
                     inputSimulator.Mouse.LeftButtonDoubleClick();
                     break;
 
-                case MousepressTypes.RIGHT:
+                case MousepressTypes.RightClick:
                     inputSimulator.Mouse.RightButtonClick();
                     break;
 
-                case MousepressTypes.RIGHT_DOWN:
+                case MousepressTypes.RightDown:
                     inputSimulator.Mouse.RightButtonDown();
                     break;
 
-                case MousepressTypes.RIGHT_UP:
+                case MousepressTypes.RightUp:
                     inputSimulator.Mouse.RightButtonUp();
                     break;
 
-                case MousepressTypes.RIGHT_DOUBLE:
+                case MousepressTypes.RightDoubleClick:
                     inputSimulator.Mouse.RightButtonDoubleClick();
                     break;
 
-                case MousepressTypes.MIDDLE:
+                case MousepressTypes.MiddleClick:
                     inputSimulator.Mouse.MiddleButtonClick();
                     break;
 
-                case MousepressTypes.MIDDLE_DOWN:
+                case MousepressTypes.MiddleDown:
                     inputSimulator.Mouse.MiddleButtonDown();
                     break;
 
-                case MousepressTypes.MIDDLE_UP:
+                case MousepressTypes.MiddleUp:
                     inputSimulator.Mouse.MiddleButtonUp();
                     break;
 
-                case MousepressTypes.MIDDLE_DOUBLE:
+                case MousepressTypes.MiddleDoubleClick:
                     inputSimulator.Mouse.MiddleButtonDoubleClick();
                     break;
 
-                case MousepressTypes.X_BUTTON:
+                case MousepressTypes.XClick:
                     inputSimulator.Mouse.XButtonClick(actionMousepress.XButton);
                     break;
 
-                case MousepressTypes.X_BUTTON_DOWN:
+                case MousepressTypes.XDown:
                     inputSimulator.Mouse.XButtonDown(actionMousepress.XButton);
                     break;
 
-                case MousepressTypes.X_BUTTON_UP:
+                case MousepressTypes.XUp:
                     inputSimulator.Mouse.XButtonUp(actionMousepress.XButton);
                     break;
 
-                case MousepressTypes.X_BUTTON_DOUBLE:
+                case MousepressTypes.XDoubleClick:
                     inputSimulator.Mouse.XButtonDoubleClick(actionMousepress.XButton);
                     break;
             }
@@ -301,7 +301,7 @@ namespace Mibevex.SunWin.Logic.Service.TextTransfer
             logger.LogInformation("Moves the mouse. Move type: '{@moveType}', X: {@X}, Y: {@Y}", actionMouseMove.Move, actionMouseMove.X, actionMouseMove.Y);
 
             // To end coordinates
-            if (actionMouseMove.Move == MoveType.ABSOLUTE)
+            if (actionMouseMove.Move == MoveType.Absolute)
             {
                 // The coordinates are truncated to int, so any fraction is dropped.
                 WindowUtility.SetCursorPosition((int)actionMouseMove.X, (int)actionMouseMove.Y);
@@ -324,7 +324,7 @@ namespace Mibevex.SunWin.Logic.Service.TextTransfer
         {
             logger.LogInformation("Scrolls the mouse. Clicks: {@clicks}, Direction: {@direction}", actionMouseScroll.Clicks, actionMouseScroll.Direction);
 
-            if (actionMouseScroll.Direction == ScrollDirection.HORIZONTAL)
+            if (actionMouseScroll.Direction == ScrollDirection.Horizontal)
             {
                 inputSimulator.Mouse.HorizontalScroll(actionMouseScroll.Clicks);
             } 
