@@ -1,5 +1,4 @@
 using Mibevex.Sun.Shared.Logic;
-using Mibevex.SunWin.Logic.Service.MouseGrid;
 using System;
 
 namespace Mibevex.SunWin.Logic.ViewModel

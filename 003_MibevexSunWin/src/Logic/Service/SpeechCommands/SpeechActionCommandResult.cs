@@ -3,14 +3,11 @@ using WindowsInput.Native;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Resources;
-using Mibevex.SunWin.Service.AudioService.Speech;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.DependencyInjection;
 using System.Windows.Controls;
-using Mibevex.SunWin.Interface;
 using Mibevex.Sun.Shared;
 using System.Windows;
-using Mibevex.SunWin.Service.Misc;
 using Mibevex.SunWin.Model;
 
 namespace Mibevex.SunWin.Logic.Service.SpeechCommands

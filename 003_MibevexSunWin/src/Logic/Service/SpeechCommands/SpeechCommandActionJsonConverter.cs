@@ -6,7 +6,6 @@ using WindowsInput.Native;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Input;
-using Mibevex.SunWin.Service.Misc;
 using Mibevex.SunWin.Model;
 
 namespace Mibevex.SunWin.Logic.Service.SpeechCommands
