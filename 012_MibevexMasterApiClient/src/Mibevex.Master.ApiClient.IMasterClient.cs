@@ -206,10 +206,10 @@ namespace Mibevex.Master.ApiClient
         System.Threading.Tasks.Task<System.Collections.Generic.ICollection<SpacyPostProcessConnection>> GetPostProcessesAsync(System.Threading.CancellationToken cancellationToken);
 
         [System.Obsolete]
-        System.Threading.Tasks.Task<PostProcessResult> PostProcessAsync(string name, System.Collections.Generic.IEnumerable<RecognitionResult> body);
+        System.Threading.Tasks.Task<PostProcessResult> PostProcessAsync(string name, System.Collections.Generic.IEnumerable<Mibevex.Sun.Shared.Model.RecognitionResult> body);
 
         [System.Obsolete]
-        System.Threading.Tasks.Task<PostProcessResult> PostProcessAsync(string name, System.Collections.Generic.IEnumerable<RecognitionResult> body, System.Threading.CancellationToken cancellationToken);
+        System.Threading.Tasks.Task<PostProcessResult> PostProcessAsync(string name, System.Collections.Generic.IEnumerable<Mibevex.Sun.Shared.Model.RecognitionResult> body, System.Threading.CancellationToken cancellationToken);
 
         /// <returns>OK</returns>
         /// <exception cref="ApiException">A server side error occurred.</exception>
@@ -317,11 +317,11 @@ namespace Mibevex.Master.ApiClient
 
         /// <returns>OK</returns>
         /// <exception cref="ApiException">A server side error occurred.</exception>
-        System.Threading.Tasks.Task<System.Collections.Generic.ICollection<RecognizerModel>> RecognizersAsync();
+        System.Threading.Tasks.Task<System.Collections.Generic.ICollection<Mibevex.Sun.Shared.Model.RecognizerModel>> RecognizersAsync();
 
         /// <returns>OK</returns>
         /// <exception cref="ApiException">A server side error occurred.</exception>
-        System.Threading.Tasks.Task<System.Collections.Generic.ICollection<RecognizerModel>> RecognizersAsync(System.Threading.CancellationToken cancellationToken);
+        System.Threading.Tasks.Task<System.Collections.Generic.ICollection<Mibevex.Sun.Shared.Model.RecognizerModel>> RecognizersAsync(System.Threading.CancellationToken cancellationToken);
 
         /// <returns>OK</returns>
         /// <exception cref="ApiException">A server side error occurred.</exception>
@@ -430,10 +430,10 @@ namespace Mibevex.Master.ApiClient
         System.Threading.Tasks.Task GetAbbreviationsAsync(System.Threading.CancellationToken cancellationToken);
 
         [System.Obsolete]
-        System.Threading.Tasks.Task<System.Guid?> PredictSessionAsync(WordReportDTO body);
+        System.Threading.Tasks.Task<System.Guid?> PredictSessionAsync(Mibevex.Sun.Shared.Model.WordReportDTO body);
 
         [System.Obsolete]
-        System.Threading.Tasks.Task<System.Guid?> PredictSessionAsync(WordReportDTO body, System.Threading.CancellationToken cancellationToken);
+        System.Threading.Tasks.Task<System.Guid?> PredictSessionAsync(Mibevex.Sun.Shared.Model.WordReportDTO body, System.Threading.CancellationToken cancellationToken);
     }
 }
 

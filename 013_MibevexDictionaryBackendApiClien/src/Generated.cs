@@ -179,7 +179,7 @@ namespace Mibevex.DictionaryBackend.ApiClient
         public string? ModelPath { get; set; }
 
         [Newtonsoft.Json.JsonProperty("model", Required = Newtonsoft.Json.Required.AllowNull)]
-        public RecognizerModel? Model { get; set; }
+        public Mibevex.Sun.Shared.Model.RecognizerModel? Model { get; set; }
     }
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.7.1.0 (NJsonSchema v11.6.1.0 (Newtonsoft.Json v13.0.0.0))")]

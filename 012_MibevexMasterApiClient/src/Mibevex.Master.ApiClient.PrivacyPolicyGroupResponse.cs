@@ -1,0 +1,14 @@
+namespace Mibevex.Master.ApiClient
+{
+    using System = global::System;
+
+    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.7.1.0 (NJsonSchema v11.6.1.0 (Newtonsoft.Json v13.0.0.0))")]
+    public partial class PrivacyPolicyGroupResponse
+    {
+        [Newtonsoft.Json.JsonProperty("privacyPolicyResponse", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public bool PrivacyPolicyResponse { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("groupName", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string? GroupName { get; set; }
+    }
+}
