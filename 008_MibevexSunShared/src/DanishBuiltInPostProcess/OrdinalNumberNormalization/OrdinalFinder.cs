@@ -63,9 +63,8 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.OrdinalNumberNormalization
             var regex = new Regex($@"({Constants.Ordinal.Pattern}) ({Constants.MONTH_PATTERN})", RegexOptions.IgnoreCase);
             text = regex.Replace(text, match =>
             {
-                // Single throws if the matched text, compared case-sensitively, is not exactly one
-                // key in the ones table, even though the regex ignores case.
-                return enere.Single(x => x.Key == match.Groups[1].Value).Value + " " + match.Groups[2].Value;
+                // The regex ignores case, so the match is lower-cased to find its key.
+                return enere.Single(x => x.Key == match.Groups[1].Value.ToLower()).Value + " " + match.Groups[2].Value;
             });
             return text;
         }
@@ -135,7 +134,7 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.OrdinalNumberNormalization
             text = regex.Replace(text, match =>
             {
                 return match.Groups[1].Value + " " +
-                    enere.Single(x => x.Key == match.Groups[3].Value).Value;
+                    enere.Single(x => x.Key == match.Groups[3].Value.ToLower()).Value;
             });
             return text;
         }
