@@ -150,7 +150,7 @@ namespace Mibevex.SunWin
             crashHandler.InformationClient = serviceProvider.GetRequiredService<OnlineClient>();
 
             // Falls back to Danish when the user has no display language stored.
-            ConfigLanguage.SetupLocalization(serviceProvider.GetRequiredService<UserInformation>().DisplayLanguage ?? "da-DK");
+            Mibevex.Sun.CrashReport.Startup.SetupLocalization(serviceProvider.GetRequiredService<UserInformation>().DisplayLanguage ?? "da-DK");
             // Reads one localized value right after the culture is set; its result is discarded.
             Logic.Service.Localize.Value<string>("AccountSettings.UserName");
             logger.LogInformation($"Using language: {LocalizeDictionary.Instance.Culture}");

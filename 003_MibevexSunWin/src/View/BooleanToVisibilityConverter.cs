@@ -1,3 +1,4 @@
+using Mibevex.Sun.CrashReport.View;
 using System.Windows;
 
 namespace Mibevex.SunWin.View

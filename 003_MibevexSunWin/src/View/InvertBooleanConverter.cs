@@ -1,3 +1,4 @@
+using Mibevex.Sun.CrashReport.View;
 namespace Mibevex.SunWin.View
 {
     /// <summary>

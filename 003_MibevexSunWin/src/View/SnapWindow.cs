@@ -101,7 +101,7 @@ namespace Mibevex.SunWin.View
 			// matches PointToScreen.
 			var windowPos = new Point(window.Left * DpiScale.DpiScaleX, window.Top * DpiScale.DpiScaleY);
 
-			offset = mousePos - windowPos;
+			offset = (Point)(mousePos - windowPos);
 			// Capture keeps MouseMove arriving while the cursor outruns the window during a fast
 			// drag.
 			Mouse.Capture(window);
@@ -147,7 +147,7 @@ namespace Mibevex.SunWin.View
 			newTop = VerticalSnapping(screen, newTop);
 
 			window.Left = newLeft / DpiScale.DpiScaleX;
-			window.Top = newTop / DpiScale.DpiScaleX;
+			window.Top = newTop / DpiScale.DpiScaleY;
 		}
 
 		private double VerticalSnapping(Screen screen, double newTop)

@@ -1,3 +1,4 @@
+using System.IO;
 using System.ComponentModel;
 using Mibevex.SunWin.Logic.Interface;
 using Mibevex.SunWin.Logic.OnlineService;

@@ -9,7 +9,7 @@ namespace Mibevex.SunWin.Logic.Service
     {
         public static string[] GetDefaultLanguagePriority()
         {
-            string currentLanguage = View.Localization.LocalizationProvider.GetCurrentLanguage();
+            string currentLanguage = Mibevex.Sun.CrashReport.View.Localization.LocalizationProvider.GetCurrentLanguage();
             // The user's current language comes first, then Danish, then US English; a language
             // listed twice is only looked up again.
             return [

@@ -65,7 +65,7 @@ public class UpdateAvailableUserInterface(UserInformation userInformation) : IUp
     {
         if (this.Window != null)
         {
-            this.Window.Closing -= Window_Closed;
+            this.Window.Closed -= Window_Closed;
         }
         cancellationTokenSource?.Cancel();
     }
@@ -74,7 +74,7 @@ public class UpdateAvailableUserInterface(UserInformation userInformation) : IUp
     {
         if (this.Window != null)
         {
-            this.Window.Closing -= Window_Closed;
+            this.Window.Closed -= Window_Closed;
         }
         Application.Current.Dispatcher.Invoke(() =>
         {

@@ -154,7 +154,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
                     PrivacyPolicies?.DataToImproveTheSystem?.Released
                 }.Where(d => d.HasValue).Max();
 
-                CultureInfo cultureInfo = new CultureInfo(LocalizationProvider.GetCurrentLanguage());
+                CultureInfo cultureInfo = new CultureInfo(Mibevex.Sun.CrashReport.View.Localization.LocalizationProvider.GetCurrentLanguage());
 
                 return maxDate?.ToString("G", cultureInfo);
             }

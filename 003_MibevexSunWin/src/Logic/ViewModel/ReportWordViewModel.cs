@@ -249,7 +249,7 @@ public class ReportWordViewModel : ViewModelBase
             return;
         }
 
-        var culture = new System.Globalization.CultureInfo(Mibevex.SunWin.View.Localization.LocalizationProvider.GetCurrentLanguage());
+        var culture = new System.Globalization.CultureInfo(Mibevex.Sun.CrashReport.View.Localization.LocalizationProvider.GetCurrentLanguage());
         PrivacyPolicyDate = latestPrivacyPolicies.ReportWord.Released.ToString("G", culture);
         PrivacyPolicyLanguages = [.. texts];
 

@@ -163,7 +163,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
                     {
                         // Localization is switched first; the culture name is then saved as the
                         // display language.
-                        ConfigLanguage.SetupLocalization(value.CultureInfo.Name);
+                        Mibevex.Sun.CrashReport.Startup.SetupLocalization(value.CultureInfo.Name);
                         userInformation.DisplayLanguage = value.CultureInfo.Name;
                     }
                 }
