@@ -152,7 +152,7 @@ namespace Mibevex.SunWin
             // Falls back to Danish when the user has no display language stored.
             Mibevex.Sun.CrashReport.Startup.SetupLocalization(serviceProvider.GetRequiredService<UserInformation>().DisplayLanguage ?? "da-DK");
             // Reads one localized value right after the culture is set; its result is discarded.
-            Logic.Service.Localize.Value<string>("AccountSettings.UserName");
+            Logic.Service.Localize.Value<string>("UserView.UserName");
             logger.LogInformation($"Using language: {LocalizeDictionary.Instance.Culture}");
 
             DictationBoxWindowController dictationBoxWindowController = serviceProvider.GetRequiredService<DictationBoxWindowController>();
