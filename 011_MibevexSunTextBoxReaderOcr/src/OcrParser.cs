@@ -1,4 +1,3 @@
-using BmpCleaner;
 using System.Drawing;
 using System.Text;
 using System.Windows;
@@ -15,7 +14,7 @@ public static class OcrParser
 {
     static readonly string[] ConfusingSymbols = ["I", "i", "]", "}", "!", "f", "å"];
     static readonly string[] IgnoreSymbols = ["|"];
-    public static OcrParsedSymbols CreateSymbolsList(Page ocrPage, Bitmap bmp, Rect caretRect, BmpCleanerResult bmpCleanerResult, StringBuilder log, OcrConfiguration ocrConfiguration)
+    public static OcrParsedSymbols CreateSymbolsList(Page ocrPage, Bitmap bmp, Rect caretRect, BmpCleaner.BmpCleanerResult bmpCleanerResult, StringBuilder log, OcrConfiguration ocrConfiguration)
     {
        
         var iterator = ocrPage.GetIterator();
@@ -103,7 +102,7 @@ public static class OcrParser
                     // The gap uses the unclamped left edge of this symbol against the possibly
                     // clamped right edge of the previous kept symbol.
                     var gapSize = symbolBounds.X1 - previousSymbolRight;
-                    var symbolOnNewLine = iterator.IsAtBeginningOf(PageIteratorLevel.Line); 
+                    var symbolOnNewLine = iterator.IsAtBeginningOf(PageIteratorLevel.TextLine); 
 
                     // && binds tighter than ||. Any positive gap at the start of a new line adds a
                     // space, and otherwise only a gap above the threshold does.
@@ -127,7 +126,7 @@ public static class OcrParser
     /// background color exactly. A rect that falls entirely outside the bitmap therefore returns
     /// true.
     /// </summary>
-    private static bool IsSameColorAsBackground(Bitmap bmp, Rect rect, BmpCleanerResult bmpCleanerResult)
+    private static bool IsSameColorAsBackground(Bitmap bmp, Rect rect, BmpCleaner.BmpCleanerResult bmpCleanerResult)
     {
         // With no background color detected, no symbol is ever treated as background.
         if (!bmpCleanerResult.BackgroundColor.HasValue)

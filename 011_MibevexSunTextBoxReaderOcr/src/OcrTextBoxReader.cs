@@ -1,4 +1,3 @@
-using BmpCleaner;
 using Mibevex.Sun.TextBoxReader.Core;
 using Mibevex.Sun.TextBoxReader.Ocr.Models;
 using Newtonsoft.Json;
@@ -140,7 +139,7 @@ public class OcrTextBoxReader : ITextBoxReader, IDisposable
             // capture.
             bmp = originalBmp.Clone(new Rectangle(0, 0, originalBmp.Width, originalBmp.Height), originalBmp.PixelFormat);
 
-            var cleanerResult = BmpCleaner.BmpCleaner.CleanBmp(bmp, caretRelativeToScreenshot, ocrConfiguration, logBuilder);
+            var cleanerResult = BmpCleaner.CleanBmp(bmp, caretRelativeToScreenshot, ocrConfiguration, logBuilder);
 
             logBuilder.AppendLine($"[{stopWatch}] Process screen shot...");
 
@@ -170,8 +169,8 @@ public class OcrTextBoxReader : ITextBoxReader, IDisposable
             BmpDebugPainter.DrawSymbolsAndCaret(
                 bmp,
                 foo,
-                screenShotRect: caretRelativeToScreenshot,
-                config: ocrConfiguration);
+                caretRect: caretRelativeToScreenshot,
+                ocrConfiguration: ocrConfiguration);
 
             return new OcrTextBoxResult
             {
