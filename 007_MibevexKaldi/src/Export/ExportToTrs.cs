@@ -31,7 +31,7 @@ namespace Mibevex.Kaldi.Export
         /// Every utterance is held until EndOfFile. Section and Turn times need the first and last
         /// results, so nothing can be written earlier.
         /// </summary>
-        private readonly List<Native.Model.UtteranceRecognition> recognitionResults = new List<Native.Model.UtteranceRecognition>();
+        private readonly List<UtteranceRecognition> recognitionResults = new List<UtteranceRecognition>();
         private readonly int? maximumWordsPerLine;
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Mibevex.Kaldi.Export
         }
 
         /// <inheritdoc />
-        public void Write(Native.Model.UtteranceRecognition e)
+        public void Write(UtteranceRecognition e)
         {
             // Only buffers the result; all body output happens in EndOfFile.
             recognitionResults.Add(e);

@@ -30,14 +30,14 @@ namespace Mibevex.Kaldi.Export
         }
 
         /// <inheritdoc />
-        public void Write(Native.Model.UtteranceRecognition e)
+        public void Write(UtteranceRecognition e)
         {
             // The trailing space keeps one utterance apart from the next, because no line breaks
             // are written.
             WriteTextToFile(CreateOutput(e) + " ");
         }
 
-        private string CreateOutput(Native.Model.UtteranceRecognition e)
+        private string CreateOutput(UtteranceRecognition e)
         {
             // Only the best hypothesis is used. Its word orthographies are joined by single
             // spaces, and silence symbols are kept.

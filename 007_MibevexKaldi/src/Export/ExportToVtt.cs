@@ -34,12 +34,12 @@ namespace Mibevex.Kaldi.Export
         }
 
         /// <inheritdoc />
-        public void Write(Native.Model.UtteranceRecognition e)
+        public void Write(UtteranceRecognition e)
         {
             WriteTextToFile(CreateOutput(e));
         }
 
-        private string CreateOutput(Native.Model.UtteranceRecognition e)
+        private string CreateOutput(UtteranceRecognition e)
         {
             string text = string.Join(" ", e.NBestResults[0].Words.Select(w => w.Orthography));
 

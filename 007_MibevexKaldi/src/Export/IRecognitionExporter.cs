@@ -16,6 +16,6 @@ namespace Mibevex.Kaldi.Export
         /// Writes the specified results of speech recognition.
         /// </summary>
         /// <param name="e">The results of speech recognition.</param>
-        void Write(Native.Model.UtteranceRecognition e);
+        void Write(UtteranceRecognition e);
     }
 }
