@@ -138,9 +138,9 @@ namespace Mibevex.Kaldi.Export
                     foreach (var word in r.NBestResults[0].Words)
                     {
                         // A new line begins only at a word with a non-zero start. With a cap of 3,
-                        // a line of 4 words makes the next timed word start a new line.
+                        // a line of 3 words makes the next timed word start a new line.
                         if (word.StartTime > System.TimeSpan.Zero
-                            && (!maximumWordsPerLine.HasValue || wordsOnLine - 1 > maximumWordsPerLine))
+                            && (!maximumWordsPerLine.HasValue || wordsOnLine >= maximumWordsPerLine))
                         {
                             lines.Add(new TrsResult
                             {
