@@ -3,6 +3,7 @@ namespace Mibevex.SunWin.View
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Threading;
+    using Mibevex.SunWin.Logic.ViewModel;
 
     /// <summary>
     /// Interactionslogik für SpeechCommandsAdministrationView.xaml
@@ -27,6 +28,28 @@ namespace Mibevex.SunWin.View
             // The binding is set in code so that selection changes on the data context reach
             // OnSelectedItemChanged.
             this.SetBinding(SelectedItemProperty, new System.Windows.Data.Binding("SelectedSpeechCommandCollection.SelectedSpeechCommand"));
+        }
+
+        /// <summary>
+        /// Mirrors the list's multi-selection into the collection's SelectedSpeechCommands, which
+        /// delete and export act on.
+        /// </summary>
+        private void SpeechCommandsListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (((FrameworkElement)sender).DataContext is not SpeechCommandCollectionViewModel collection)
+            {
+                return;
+            }
+
+            foreach (SpeechCommandItemViewModel item in e.RemovedItems)
+            {
+                collection.SelectedSpeechCommands.Remove(item);
+            }
+
+            foreach (SpeechCommandItemViewModel item in e.AddedItems)
+            {
+                collection.SelectedSpeechCommands.Add(item);
+            }
         }
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
