@@ -4,6 +4,8 @@
 // </auto-generated>
 //----------------------
 
+#nullable enable
+
 #pragma warning disable 1591
 
 namespace Mibevex.Wav2vecWorker.ApiClient

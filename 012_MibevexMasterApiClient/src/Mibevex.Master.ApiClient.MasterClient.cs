@@ -5,6 +5,8 @@
 // </auto-generated>
 //----------------------
 
+#nullable enable
+
 #pragma warning disable 108
 #pragma warning disable 114
 #pragma warning disable 472
