@@ -25,6 +25,8 @@ public static class StandInServer
         options ??= new StandInOptions();
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(StandInServer).Assembly.GetName().Name });
         builder.Logging.SetMinimumLevel(options.MinimumLogLevel);
+        // Request-by-request lines of the host itself would drown the stand-in's own.
+        builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         builder.WebHost.ConfigureKestrel(kestrel =>
         {
             kestrel.Listen(IPAddress.Loopback, port);
