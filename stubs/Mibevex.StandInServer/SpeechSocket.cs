@@ -42,7 +42,9 @@ public static partial class SpeechSocket
             return;
         }
         var sessionId = Guid.TryParse(query["session-id"], out var requested) ? requested : Guid.NewGuid();
-        if (state.FindSession(sessionId) != null)
+        // A session id may come back after its socket closed (the new audio replaces the old);
+        // two sockets at once on one session are refused.
+        if (state.FindSession(sessionId) is { IsOpen: true })
         {
             context.Response.StatusCode = StatusCodes.Status409Conflict;
             return;

@@ -25,7 +25,7 @@ public static class StandInServer
         options ??= new StandInOptions();
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(StandInServer).Assembly.GetName().Name });
         builder.Logging.SetMinimumLevel(options.MinimumLogLevel);
-        // Request-by-request lines of the host itself would drown the stand-in's own.
+        // The host's request-by-request lines stay out of the console.
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         builder.WebHost.ConfigureKestrel(kestrel =>
         {
