@@ -80,7 +80,7 @@ namespace Mibevex.DictionaryBackend.ApiClient
             var urlBuilder_ = new System.Text.StringBuilder();
             urlBuilder_.Append("api/Recognizers/");
             urlBuilder_.Append(System.Uri.EscapeDataString(ConvertToString(recognizer_id, System.Globalization.CultureInfo.InvariantCulture)));
-            urlBuilder_.Append("/Builds/All");
+            urlBuilder_.Append("/Builds");
             AppendQuery(urlBuilder_, "page", page);
             AppendQuery(urlBuilder_, "pageSize", pageSize);
             return await SendAsync<BuildGetAllPagination>(new System.Net.Http.HttpMethod("GET"), urlBuilder_, null, null, cancellationToken).ConfigureAwait(false);
@@ -888,7 +888,7 @@ namespace Mibevex.DictionaryBackend.ApiClient
             var urlBuilder_ = new System.Text.StringBuilder();
             urlBuilder_.Append("api/Recognizers/");
             urlBuilder_.Append(System.Uri.EscapeDataString(ConvertToString(recognizer_id, System.Globalization.CultureInfo.InvariantCulture)));
-            urlBuilder_.Append("/Sentences/All");
+            urlBuilder_.Append("/Sentences");
             AppendQuery(urlBuilder_, "page", page);
             AppendQuery(urlBuilder_, "pageSize", pageSize);
             AppendQuery(urlBuilder_, "createdBeforeDate", createdBeforeDate);
