@@ -171,8 +171,8 @@ public class Startup
         // appsettings.json. appsettings.json is required, and the Release file is optional.
         var configurationBuilder = new ConfigurationBuilder().AddJsonFile("appsettings.json");
         var releaseMarker = "appsettings.Release.json";
-        // File.Exists resolves this relative name against the current working directory.
-        if (File.Exists(releaseMarker))
+        // Checked in the exe folder, where AddJsonFile loads it from.
+        if (File.Exists(Path.Combine(AppContext.BaseDirectory, releaseMarker)))
             configurationBuilder.AddJsonFile(releaseMarker);
 
         var configuration = configurationBuilder.AddCommandLine(args).Build();

@@ -12,7 +12,7 @@ public class ConfigConfigurations
         var builder = new ConfigurationBuilder().AddJsonFile("appsettings.json");
         var releaseConfigurationFile = "appsettings.Release.json";
         // Only if the file actually exists
-        if (File.Exists(releaseConfigurationFile))
+        if (File.Exists(Path.Combine(AppContext.BaseDirectory, releaseConfigurationFile)))
         {
             builder.AddJsonFile(releaseConfigurationFile);
         }

@@ -1,6 +1,7 @@
 using Mibevex.Sun.Shared.Model;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
+using System.IO;
 
 namespace Mibevex.Sun.CrashReport.Logic;
 

@@ -13,5 +13,5 @@ public sealed class InvertBooleanConverter() : BooleanConverter<bool>(false, tru
 /// Visible only when the value is false.
 /// </summary>
 public sealed class InvertBooleanToVisibilityConverter()
-	: BooleanConverter<Visibility>(onTrue: Visibility.Collapsed,
-									  onFalse: Visibility.Visible);
+	: BooleanConverter<Visibility>(trueValue: Visibility.Collapsed,
+									  falseValue: Visibility.Visible);
