@@ -1,0 +1,73 @@
+using Mibevex.Sun.CrashReport.Logic;
+using Mibevex.Sun.CrashReport.Model;
+using Mibevex.Sun.Shared.Model;
+using Microsoft.Extensions.Logging.Abstractions;
+
+namespace Mibevex.Tests.CrashReport;
+
+public sealed class CrashReportFileTests : IDisposable
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("crash-report-").FullName;
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    internal static Sun.Shared.Model.CrashReport NewReport() => new()
+    {
+        Id = Guid.NewGuid(),
+        ApplicationName = "SunWin",
+        Username = "tester",
+        Version = new CrashVersion { Major = 1, Minor = 2, Build = 3, Revision = 4 },
+        CrashTimeUtc = new DateTime(2026, 12, 13, 10, 0, 0, DateTimeKind.Utc),
+        ErrorMessage = "System.InvalidOperationException: boom",
+        OptionalInformation = new Dictionary<string, string>
+        {
+            { "FILE:Log", "log.txt" },
+            { "SystemInformation", "Machine Name: test" },
+        },
+    };
+
+    [Fact]
+    public async Task PreparedReportIsQueuedAndReadBackTheSame()
+    {
+        string reportFolder = Directory.CreateDirectory(Path.Combine(folder, "History", "20261213100000")).FullName;
+        File.WriteAllText(Path.Combine(reportFolder, "log.txt"), "line one\nline two");
+        var report = NewReport();
+
+        await PrepareCrashReport.ForSending(report, reportFolder, sendLogFile: true, sendSystemInformations: false);
+        var queue = new CrashReportQueueController(new CrashReportPaths { SendQueueFolder = Path.Combine(folder, "Queue") }, null!, NullLogger<CrashReportQueueController>.Instance);
+        queue.Enqueue(report);
+        var read = await CrashReportFileReader.ReadCrashReportFile(Path.Combine(folder, "Queue", "20261213100000", "CrashReport.json"), NullLogger.Instance);
+
+        Assert.NotNull(read);
+        Assert.Equal(report.Id, read.Id);
+        Assert.Equal(report.CrashTimeUtc, read.CrashTimeUtc);
+        Assert.Equal(4, read.Version.Revision);
+        Assert.Equal(report.ErrorMessage, read.ErrorMessage);
+        Assert.Equal(new Dictionary<string, string> { { "Log", "line one\nline two" } }, read.OptionalInformation);
+    }
+
+    [Fact]
+    public async Task FileOutsideTheReportFolderIsNotInlined()
+    {
+        string reportFolder = Directory.CreateDirectory(Path.Combine(folder, "report")).FullName;
+        File.WriteAllText(Path.Combine(folder, "secret.txt"), "secret");
+        var report = NewReport();
+        report.OptionalInformation["FILE:Log"] = Path.Combine("..", "secret.txt");
+
+        await PrepareCrashReport.ForSending(report, reportFolder, sendLogFile: true, sendSystemInformations: true);
+
+        Assert.False(report.OptionalInformation.ContainsKey("Log"));
+        Assert.Equal(Path.Combine("..", "secret.txt"), report.OptionalInformation["FILE:Log"]);
+    }
+
+    [Fact]
+    public async Task ReportWithoutVersionIsRejected()
+    {
+        string file = Path.Combine(folder, "CrashReport.json");
+        var report = NewReport();
+        report.Version = new CrashVersion();
+        File.WriteAllText(file, Newtonsoft.Json.JsonConvert.SerializeObject(report));
+
+        Assert.Null(await CrashReportFileReader.ReadCrashReportFile(file, NullLogger.Instance));
+    }
+}
