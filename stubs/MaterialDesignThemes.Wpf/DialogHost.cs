@@ -51,13 +51,13 @@ public class DialogHost : ContentControl
 	public bool IsOpen
 	{
 		get => (bool)GetValue(IsOpenProperty);
-		private set => SetValue(IsOpenProperty, value);
+		set => SetValue(IsOpenProperty, value);
 	}
 
 	public object? DialogContent
 	{
 		get => GetValue(DialogContentProperty);
-		private set => SetValue(DialogContentProperty, value);
+		set => SetValue(DialogContentProperty, value);
 	}
 
 	/// <summary>
