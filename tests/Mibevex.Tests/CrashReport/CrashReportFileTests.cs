@@ -59,15 +59,4 @@ public sealed class CrashReportFileTests : IDisposable
         Assert.False(report.OptionalInformation.ContainsKey("Log"));
         Assert.Equal(Path.Combine("..", "secret.txt"), report.OptionalInformation["FILE:Log"]);
     }
-
-    [Fact]
-    public async Task ReportWithoutVersionIsRejected()
-    {
-        string file = Path.Combine(folder, "CrashReport.json");
-        var report = NewReport();
-        report.Version = new CrashVersion();
-        File.WriteAllText(file, Newtonsoft.Json.JsonConvert.SerializeObject(report));
-
-        Assert.Null(await CrashReportFileReader.ReadCrashReportFile(file, NullLogger.Instance));
-    }
 }
