@@ -118,7 +118,7 @@ internal sealed class KaldiWorkerProbe : ILocalWorkerProbe
     /// The comparison ignores case, so "healthy" and "HEALTHY" both match. Any other text,
     /// including an empty body, gives Unknown.
     /// </summary>
-    private static LocalWorkerHealth ParseHealth(string text)
+    internal static LocalWorkerHealth ParseHealth(string text)
     {
         if (text.Equals(nameof(LocalWorkerHealth.Healthy), StringComparison.OrdinalIgnoreCase))
         {
@@ -139,9 +139,9 @@ internal sealed class KaldiWorkerProbe : ILocalWorkerProbe
     /// Caps the text at 100 characters plus an ellipsis, so a large error page cannot flood the
     /// message.
     /// </summary>
-    private static string Shorten(string text) => text.Length <= 100 ? text : text[..100] + "…";
+    internal static string Shorten(string text) => text.Length <= 100 ? text : text[..100] + "…";
 
-    private static string Describe(string healthText, WorkerInformationResponse? info)
+    internal static string Describe(string healthText, WorkerInformationResponse? info)
     {
         if (info is null)
         {
