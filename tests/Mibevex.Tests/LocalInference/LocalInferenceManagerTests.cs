@@ -1,0 +1,149 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using Mibevex.SunWin.Logic.LocalInference;
+using Mibevex.SunWin.Logic.LocalInference.Kaldi;
+using Mibevex.SunWin.Model;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+
+namespace Mibevex.Tests.LocalInference;
+
+/// <summary>
+/// The local inference manager with the stand-in worker (stubs/Mibevex.LocalWorker.StandIn),
+/// packed here as a Kaldi worker zip.
+/// </summary>
+public sealed class LocalInferenceManagerTests : IDisposable
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("local-inference-").FullName;
+    private readonly KaldiWorkerDefinition kaldi = new(new ServiceCollection().AddHttpClient()
+        .BuildServiceProvider().GetRequiredService<IHttpClientFactory>());
+    private readonly LocalInferenceManager manager;
+
+    public LocalInferenceManagerTests()
+    {
+        // A port the machine does not use right now is the whole range
+        var port = FreePort();
+        manager = new LocalInferenceManager(
+            new ApplicationInformation { LocalInferenceFolder = Path.Combine(folder, "LocalInference") },
+            new LocalInferenceSettings { FirstPort = port, LastPort = port, StartupTimeout = TimeSpan.FromSeconds(30) },
+            [kaldi], NullLoggerFactory.Instance);
+    }
+
+    public void Dispose()
+    {
+        // Stops what a failed test left running
+        foreach (var worker in manager.Workers)
+            worker.Kill();
+        manager.Dispose();
+        Directory.Delete(folder, recursive: true);
+    }
+
+    [Fact]
+    public async Task InstalledWorkerStartsOnAFreePortAnswersItsInformationAndStops()
+    {
+        var installation = await InstallAsync();
+        Assert.Equal([installation], manager.ScanInstallations());
+        var model = ModelFolder();
+
+        var worker = await manager.StartWorkerAsync(installation, new LocalWorkerStartOptions { Arguments = ModelArguments(model) });
+
+        Assert.Equal(LocalWorkerState.Ready, worker.State);
+        Assert.Equal([worker.Port], manager.ReservedPorts);
+        Assert.Equal($"kaldi-{worker.Port}", worker.Name);
+        var information = worker.LastProbe!.Information!;
+        Assert.Equal(worker.Name, information.Name);
+        Assert.Equal(model, information.Model_path);
+        Assert.Equal(("m1", "Model One", "da"), (information.Model.Id, information.Model.Name, information.Model.Language));
+        Assert.StartsWith(Path.Combine(manager.LogsFolder, worker.Name), worker.LogFile);
+
+        await manager.StopWorkerAsync(worker);
+
+        Assert.Equal((LocalWorkerState.Stopped, 0), (worker.State, worker.ExitCode));
+        Assert.Empty(manager.Workers);
+        Assert.Empty(manager.ReservedPorts);
+    }
+
+    [Fact]
+    public async Task SecondInstallOfTheSameVersionIsRefused()
+    {
+        await InstallAsync();
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => InstallAsync());
+    }
+
+    [Fact]
+    public async Task StartOnAPortInUseFailsWithItsMessage()
+    {
+        var installation = await InstallAsync();
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+
+        var error = await Assert.ThrowsAsync<LocalWorkerStartException>(() => manager.StartWorkerAsync(installation,
+            new LocalWorkerStartOptions { Arguments = ModelArguments(ModelFolder()), Port = port }));
+
+        Assert.Equal($"Port {port} is already used by another program", error.Message);
+        Assert.Empty(manager.Workers);
+    }
+
+    [Fact]
+    public async Task WorkerThatExitsBeforeItIsReadyFailsWithItsExitCode()
+    {
+        var installation = await InstallAsync();
+        var arguments = new WorkerArguments();
+        arguments.Set(KaldiWorkerOptions.ModelPath, Path.Combine(folder, "no-model"));
+
+        var error = await Assert.ThrowsAsync<LocalWorkerStartException>(() =>
+            manager.StartWorkerAsync(installation, new LocalWorkerStartOptions { Arguments = arguments }));
+
+        Assert.Equal(2, error.ExitCode);
+        Assert.Empty(manager.ReservedPorts);
+    }
+
+    /// <summary>Installs the stand-in's build output, zipped with its program named as the Kaldi worker</summary>
+    private async Task<LocalWorkerInstallation> InstallAsync()
+    {
+        var standIn = typeof(LocalInferenceManagerTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>()
+            .Single(a => a.Key == "LocalWorkerStandInFolder").Value!;
+        var program = "Mibevex.LocalWorker.StandIn" + (OperatingSystem.IsWindows() ? ".exe" : "");
+        var zip = Path.Combine(folder, "kaldi-worker.zip");
+        File.Delete(zip);
+        using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+        {
+            foreach (var file in Directory.GetFiles(standIn))
+            {
+                var name = Path.GetFileName(file);
+                archive.CreateEntryFromFile(file, name == program ? kaldi.ExecutableFileName : name);
+            }
+        }
+        var installation = await manager.InstallWorkerAsync(zip, replaceExisting: false, null, CancellationToken.None);
+        // Windows has no execute bit; the install writes plain files
+        if (!OperatingSystem.IsWindows())
+            File.SetUnixFileMode(installation.ExecutablePath, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        return installation;
+    }
+
+    private string ModelFolder()
+    {
+        var model = Directory.CreateDirectory(Path.Combine(folder, "model")).FullName;
+        File.WriteAllText(Path.Combine(model, "worker_config.yaml"), "id: m1\nfriendly-name: Model One\nlanguage: da\ntag: test\n");
+        return model;
+    }
+
+    private static WorkerArguments ModelArguments(string model)
+    {
+        var arguments = new WorkerArguments();
+        arguments.Set(KaldiWorkerOptions.ModelPath, model);
+        return arguments;
+    }
+
+    private static int FreePort()
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        return ((IPEndPoint)listener.LocalEndpoint).Port;
+    }
+}
