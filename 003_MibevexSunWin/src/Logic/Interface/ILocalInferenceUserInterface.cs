@@ -12,7 +12,7 @@ public interface ILocalInferenceUserInterface
     string title,
     string message,
     string confirmText,
-    bool isDestructive);
+    bool destructive = false);
 
   Task ShowErrorAsync(string title, string message);
   /// <summary>
