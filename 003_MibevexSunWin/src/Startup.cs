@@ -354,6 +354,7 @@ namespace Mibevex.SunWin
             serviceProvider.GetRequiredService<MouseGridController>().Dispose();
             serviceProvider.GetRequiredService<IUpdateAvailableUserInterface>().Dispose();
             serviceProvider.GetRequiredService<Sun.TextBoxReader.UiAutomation.UIAutomationFocusChanged>().Dispose();
+            serviceProvider.GetRequiredService<LocalInferenceViewModel>().Dispose();
             serviceProvider.GetRequiredService<LocalInferenceManager>().Dispose();
 
             return true;

@@ -51,6 +51,16 @@ namespace Mibevex.SunWin.View
                 vm.AcousticPronunciationViewModel.Deactivate();
             }
 
+            // The local inference tab polls its workers only while it is shown.
+            if (MenuListBox.SelectedItem == localInferenceItem)
+            {
+                vm.LocalInferenceViewModel.Activate();
+            }
+            else
+            {
+                vm.LocalInferenceViewModel.Deactivate();
+            }
+
             // Staying in or returning to command administration never prompts, which also ends the
             // re-entry caused by reselecting it.
             if (MenuListBox.SelectedItem == speechCommandsAdministrationMenuItem)
