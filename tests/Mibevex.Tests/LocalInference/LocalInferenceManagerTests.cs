@@ -5,6 +5,8 @@ using System.Net.Sockets;
 using System.Reflection;
 using Mibevex.SunWin.Logic.LocalInference;
 using Mibevex.SunWin.Logic.LocalInference.Kaldi;
+using Mibevex.SunWin.Logic.LocalInference.Wav2vec;
+using Mibevex.SunWin.Logic.Service;
 using Mibevex.SunWin.Model;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -13,13 +15,15 @@ namespace Mibevex.Tests.LocalInference;
 
 /// <summary>
 /// The local inference manager with the stand-in worker (stubs/Mibevex.LocalWorker.StandIn),
-/// packed here as a Kaldi worker zip.
+/// packed here as a Kaldi or a wav2vec worker zip.
 /// </summary>
 public sealed class LocalInferenceManagerTests : IDisposable
 {
+    private static readonly IHttpClientFactory HttpClients = new ServiceCollection().AddHttpClient()
+        .BuildServiceProvider().GetRequiredService<IHttpClientFactory>();
     private readonly string folder = Directory.CreateTempSubdirectory("local-inference-").FullName;
-    private readonly KaldiWorkerDefinition kaldi = new(new ServiceCollection().AddHttpClient()
-        .BuildServiceProvider().GetRequiredService<IHttpClientFactory>());
+    private readonly KaldiWorkerDefinition kaldi = new(HttpClients);
+    private readonly Wav2vecWorkerDefinition wav2vec = new(new Wav2vecWorkerClientFactory(HttpClients));
     private readonly LocalInferenceManager manager;
 
     public LocalInferenceManagerTests()
@@ -29,7 +33,7 @@ public sealed class LocalInferenceManagerTests : IDisposable
         manager = new LocalInferenceManager(
             new ApplicationInformation { LocalInferenceFolder = Path.Combine(folder, "LocalInference") },
             new LocalInferenceSettings { FirstPort = port, LastPort = port, StartupTimeout = TimeSpan.FromSeconds(30) },
-            [kaldi], NullLoggerFactory.Instance);
+            [wav2vec, kaldi], NullLoggerFactory.Instance);
     }
 
     public void Dispose()
@@ -64,6 +68,23 @@ public sealed class LocalInferenceManagerTests : IDisposable
         Assert.Equal((LocalWorkerState.Stopped, 0), (worker.State, worker.ExitCode));
         Assert.Empty(manager.Workers);
         Assert.Empty(manager.ReservedPorts);
+    }
+
+    [Fact]
+    public async Task Wav2vecWorkerIsProbedThroughItsApiClient()
+    {
+        var installation = await InstallAsync(wav2vec);
+        var arguments = ModelArguments(ModelFolder());
+        arguments.Set(Wav2vecWorkerOptions.HardwareAcceleration, "cuda");
+
+        var worker = await manager.StartWorkerAsync(installation, new LocalWorkerStartOptions { Arguments = arguments, Name = "dictation" });
+
+        Assert.Equal(LocalWorkerState.Ready, worker.State);
+        var information = worker.LastProbe!.Information!;
+        Assert.Equal(("dictation", "wav2vec", "cuda", "Model One"),
+            (information.Name, information.Recognition_engine, information.Hardware_acceleration, information.Model.Name));
+        await manager.StopWorkerAsync(worker);
+        Assert.Equal(LocalWorkerState.Stopped, worker.State);
     }
 
     [Fact]
@@ -103,20 +124,21 @@ public sealed class LocalInferenceManagerTests : IDisposable
         Assert.Empty(manager.ReservedPorts);
     }
 
-    /// <summary>Installs the stand-in's build output, zipped with its program named as the Kaldi worker</summary>
-    private async Task<LocalWorkerInstallation> InstallAsync()
+    /// <summary>Installs the stand-in's build output, zipped with its program named as the worker (Kaldi by default)</summary>
+    private async Task<LocalWorkerInstallation> InstallAsync(ILocalWorkerDefinition? definition = null)
     {
+        definition ??= kaldi;
         var standIn = typeof(LocalInferenceManagerTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>()
             .Single(a => a.Key == "LocalWorkerStandInFolder").Value!;
         var program = "Mibevex.LocalWorker.StandIn" + (OperatingSystem.IsWindows() ? ".exe" : "");
-        var zip = Path.Combine(folder, "kaldi-worker.zip");
+        var zip = Path.Combine(folder, definition.WorkerType + "-worker.zip");
         File.Delete(zip);
         using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
         {
             foreach (var file in Directory.GetFiles(standIn))
             {
                 var name = Path.GetFileName(file);
-                archive.CreateEntryFromFile(file, name == program ? kaldi.ExecutableFileName : name);
+                archive.CreateEntryFromFile(file, name == program ? definition.ExecutableFileName : name);
             }
         }
         var installation = await manager.InstallWorkerAsync(zip, replaceExisting: false, null, CancellationToken.None);
