@@ -31,7 +31,7 @@ namespace Mibevex.Kaldi.Export
         /// Every utterance is held until EndOfFile. Section and Turn times need the first and last
         /// results, so nothing can be written earlier.
         /// </summary>
-        private readonly List<Native.Model.UtteranceRecognition> recognitionResults = new List<Native.Model.UtteranceRecognition>();
+        private readonly List<UtteranceRecognition> recognitionResults = new List<UtteranceRecognition>();
         private readonly int? maximumWordsPerLine;
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Mibevex.Kaldi.Export
         }
 
         /// <inheritdoc />
-        public void Write(Native.Model.UtteranceRecognition e)
+        public void Write(UtteranceRecognition e)
         {
             // Only buffers the result; all body output happens in EndOfFile.
             recognitionResults.Add(e);
@@ -138,9 +138,9 @@ namespace Mibevex.Kaldi.Export
                     foreach (var word in r.NBestResults[0].Words)
                     {
                         // A new line begins only at a word with a non-zero start. With a cap of 3,
-                        // a line of 4 words makes the next timed word start a new line.
+                        // a line of 3 words makes the next timed word start a new line.
                         if (word.StartTime > System.TimeSpan.Zero
-                            && (!maximumWordsPerLine.HasValue || wordsOnLine - 1 > maximumWordsPerLine))
+                            && (!maximumWordsPerLine.HasValue || wordsOnLine >= maximumWordsPerLine))
                         {
                             lines.Add(new TrsResult
                             {
