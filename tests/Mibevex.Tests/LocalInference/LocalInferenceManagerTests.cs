@@ -7,6 +7,7 @@ using Mibevex.SunWin.Logic.LocalInference;
 using Mibevex.SunWin.Logic.LocalInference.Kaldi;
 using Mibevex.SunWin.Logic.LocalInference.Wav2vec;
 using Mibevex.SunWin.Logic.Service;
+using Mibevex.SunWin.Logic.ViewModel;
 using Mibevex.SunWin.Model;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -24,16 +25,17 @@ public sealed class LocalInferenceManagerTests : IDisposable
     private readonly string folder = Directory.CreateTempSubdirectory("local-inference-").FullName;
     private readonly KaldiWorkerDefinition kaldi = new(HttpClients);
     private readonly Wav2vecWorkerDefinition wav2vec = new(new Wav2vecWorkerClientFactory(HttpClients));
+    private readonly LocalInferenceSettings settings;
     private readonly LocalInferenceManager manager;
 
     public LocalInferenceManagerTests()
     {
         // A port the machine does not use right now is the whole range
         var port = FreePort();
+        settings = new LocalInferenceSettings { FirstPort = port, LastPort = port, StartupTimeout = TimeSpan.FromSeconds(30) };
         manager = new LocalInferenceManager(
             new ApplicationInformation { LocalInferenceFolder = Path.Combine(folder, "LocalInference") },
-            new LocalInferenceSettings { FirstPort = port, LastPort = port, StartupTimeout = TimeSpan.FromSeconds(30) },
-            [wav2vec, kaldi], NullLoggerFactory.Instance);
+            settings, [wav2vec, kaldi], NullLoggerFactory.Instance);
     }
 
     public void Dispose()
@@ -51,8 +53,12 @@ public sealed class LocalInferenceManagerTests : IDisposable
         var installation = await InstallAsync();
         Assert.Equal([installation], manager.ScanInstallations());
         var model = ModelFolder();
+        // The start dialog's form, filled in with the model folder only
+        var form = new StartLocalWorkerViewModel([installation], installation, manager.Definitions, settings,
+            manager.LogsFolder, null, null) { ModelPath = model };
+        Assert.True(form.CanStart, form.ValidationMessage);
 
-        var worker = await manager.StartWorkerAsync(installation, new LocalWorkerStartOptions { Arguments = ModelArguments(model) });
+        var worker = await manager.StartWorkerAsync(installation, form.BuildOptions());
 
         Assert.Equal(LocalWorkerState.Ready, worker.State);
         Assert.Equal([worker.Port], manager.ReservedPorts);
