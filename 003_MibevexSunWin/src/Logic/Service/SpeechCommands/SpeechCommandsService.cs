@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows.Input;
 using Mibevex.Master.ApiClient;
 using Mibevex.Sun.Shared.SpeechCommands;
