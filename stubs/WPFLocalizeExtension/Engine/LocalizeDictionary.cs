@@ -8,7 +8,6 @@ using System.IO;
 using System.Reflection;
 using System.Resources;
 using System.Runtime.CompilerServices;
-using System.Windows;
 
 namespace WPFLocalizeExtension.Engine;
 
@@ -84,7 +83,7 @@ public class LocalizeDictionary : INotifyPropertyChanged
 	/// The value of key ("Assembly:Dictionary:Key", "Dictionary:Key" or "Key"; a missing
 	/// assembly is the entry assembly) for culture, or null when there is none.
 	/// </summary>
-	public object? GetLocalizedObject(string key, DependencyObject? target, CultureInfo? culture)
+	public object? GetLocalizedObject(string key, object? target, CultureInfo? culture)
 	{
 		ParseKey(key, out string? assemblyName, out string dictionaryName, out string resourceKey);
 		assemblyName ??= Assembly.GetEntryAssembly()?.GetName().Name;

@@ -1,7 +1,6 @@
 // Stand-in for WPFLocalizeExtension.Extensions.LocExtension (WPFLocalizeExtension package): only
 // its static lookup of a value by key in the current culture.
 using System.Globalization;
-using System.Windows.Data;
 using WPFLocalizeExtension.Engine;
 
 namespace WPFLocalizeExtension.Extensions;
@@ -9,15 +8,13 @@ namespace WPFLocalizeExtension.Extensions;
 public class LocExtension
 {
 	/// <summary>
-	/// The value of key ("Assembly:Dictionary:Key") in <see cref="LocalizeDictionary.Culture"/>,
-	/// passed through converter when one is given; default when there is none.
+	/// The value of key ("Assembly:Dictionary:Key") in culture, or in
+	/// <see cref="LocalizeDictionary.Culture"/> when none is given; default when there is none.
+	/// No WPF type is named here, so code that only looks values up runs without WPF.
 	/// </summary>
-	public static T GetLocalizedValue<T>(string key, IValueConverter? converter = null, object? converterParameter = null)
+	public static T GetLocalizedValue<T>(string key, object? target = null, CultureInfo? culture = null)
 	{
-		CultureInfo culture = LocalizeDictionary.Instance.Culture;
-		object? value = LocalizeDictionary.Instance.GetLocalizedObject(key, null, culture);
-		if (converter != null)
-			value = converter.Convert(value, typeof(T), converterParameter, culture);
+		object? value = LocalizeDictionary.Instance.GetLocalizedObject(key, target, culture ?? LocalizeDictionary.Instance.Culture);
 
 		if (value is T typed)
 			return typed;

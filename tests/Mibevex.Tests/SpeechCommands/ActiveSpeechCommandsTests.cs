@@ -15,7 +15,7 @@ public class ActiveSpeechCommandsTests
     // GetSpeechCommands names its collections through Localize, whose LocExtension.GetLocalizedValue
     // (WPFLocalizeExtension stand-in) takes a WPF IValueConverter: without WPF (Linux) the call
     // can't be compiled and throws FileNotFoundException for PresentationFramework.
-    [Fact(Skip = "Localize.Value needs PresentationFramework at run time (LocExtension's signature)")]
+    [Fact]
     public void SetsMergeInPriorityOrderAndATriggerStaysWithTheFirstSetThatHasIt()
     {
         var model = Guid.NewGuid();
