@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Input;
 
 using Mibevex.Sun.Shared.Logic;
