@@ -1,5 +1,4 @@
 using Mibevex.SunWin.Logic.Interface;
-using Mibevex.SunWin.Logic.Service.MouseGrid;
 using Mibevex.SunWin.Logic.Service.TextTransfer;
 using Mibevex.SunWin.Model;
 using System.Collections.Generic;
