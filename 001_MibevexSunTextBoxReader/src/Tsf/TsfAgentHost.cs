@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.IO;
 using System.IO.Pipes;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
 using Microsoft.Extensions.Logging;
@@ -16,8 +17,15 @@ public sealed class TsfAgentHost : IDisposable
 {
     private static readonly JsonSerializerOptions jsonOptions = new(JsonSerializerDefaults.Web);
 
+    [DllImport("user32.dll")]
+    private static extern IntPtr GetForegroundWindow();
+
+    [DllImport("user32.dll")]
+    private static extern uint GetWindowThreadProcessId(IntPtr hWnd, out int processId);
+
     private readonly ILogger<TsfAgentHost> logger;
     private readonly string pipeName;
+    private readonly Func<int> foregroundProcessId;
     private readonly CancellationTokenSource stop = new();
     private readonly object focusLock = new();
     private AgentConnection? focusedAgent;
@@ -28,10 +36,13 @@ public sealed class TsfAgentHost : IDisposable
     /// </summary>
     public TimeSpan AnswerTimeout { get; set; } = TimeSpan.FromMilliseconds(500);
 
-    public TsfAgentHost(TsfAgentFiles files, ILogger<TsfAgentHost> logger)
+    /// <param name="foregroundProcessId">Gives the process of the foreground window; by default
+    /// Windows is asked.</param>
+    public TsfAgentHost(TsfAgentFiles files, ILogger<TsfAgentHost> logger, Func<int>? foregroundProcessId = null)
     {
         this.logger = logger;
         pipeName = files.PipeName;
+        this.foregroundProcessId = foregroundProcessId ?? GetForegroundProcessId;
         Task.Run(AcceptAgents);
     }
 
@@ -72,6 +83,10 @@ public sealed class TsfAgentHost : IDisposable
         };
     }
 
+    /// <summary>
+    /// Only an agent in the foreground application is asked: an application that lost the focus
+    /// to one without an agent may not have said so.
+    /// </summary>
     private TsfAgentMessage? Ask(TsfAgentMessage request)
     {
         AgentConnection? agent;
@@ -79,7 +94,7 @@ public sealed class TsfAgentHost : IDisposable
         {
             agent = focusedAgent;
         }
-        if (agent == null)
+        if (agent == null || agent.ProcessId != foregroundProcessId())
         {
             return null;
         }
@@ -93,6 +108,12 @@ public sealed class TsfAgentHost : IDisposable
             logger.LogInformation(ex, "The Text Services Framework agent did not answer '{Type}'", request.Type);
             return null;
         }
+    }
+
+    private static int GetForegroundProcessId()
+    {
+        GetWindowThreadProcessId(GetForegroundWindow(), out var processId);
+        return processId;
     }
 
     private async Task AcceptAgents()

@@ -42,7 +42,8 @@ public class TextTransferServiceTests
         try
         {
             var files = new TsfAgentFiles(NullLogger<TsfAgentFiles>.Instance, folder.FullName, folder.FullName, "mibevex-test-" + Guid.NewGuid().ToString("N"));
-            using var host = new TsfAgentHost(files, NullLogger<TsfAgentHost>.Instance);
+            // The target application is the foreground one.
+            using var host = new TsfAgentHost(files, NullLogger<TsfAgentHost>.Instance, () => 4242);
             using var agent = new FakeTsfAgent(files.PipeName);
             agent.WaitUntilFocused(host);
 
