@@ -33,6 +33,9 @@ public sealed class UiaFocusTarget
     [DllImport("user32.dll")]
     private static extern uint GetWindowThreadProcessId(IntPtr hWnd, IntPtr processId);
 
+    [DllImport("user32.dll", EntryPoint = "GetWindowThreadProcessId")]
+    private static extern uint GetWindowProcessId(IntPtr hWnd, out uint processId);
+
     [DllImport("kernel32.dll")]
     private static extern uint GetCurrentThreadId();
 
@@ -41,19 +44,25 @@ public sealed class UiaFocusTarget
     private static extern bool AttachThreadInput(uint idAttach, uint idAttachTo, [MarshalAs(UnmanagedType.Bool)] bool fAttach);
 
     private readonly int[] runtimeId;
+    private readonly uint processId;
 
     public UiaFocusTarget(AutomationElement element, IntPtr topWindow)
     {
         Element = element;
         TopWindow = topWindow;
         runtimeId = element.GetRuntimeId();
+        GetWindowProcessId(topWindow, out processId);
     }
 
     public AutomationElement Element { get; }
 
     public IntPtr TopWindow { get; }
 
-    public bool IsWindowAlive => IsWindow(TopWindow);
+    /// <summary>
+    /// Window handles are reused, so a live handle that now belongs to another process counts as
+    /// gone.
+    /// </summary>
+    public bool IsWindowAlive => IsWindow(TopWindow) && GetWindowProcessId(TopWindow, out var currentProcessId) != 0 && currentProcessId == processId;
 
     /// <summary>
     /// True when the keyboard focus is on this element right now.
