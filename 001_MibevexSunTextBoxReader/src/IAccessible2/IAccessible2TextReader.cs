@@ -18,8 +18,14 @@ namespace Mibevex.Sun.TextBoxReader.IAccessible2
         private const int MaxFocusDepth = 32;
         private static readonly Guid IID_IAccessible = new("618736E0-3C3D-11CF-810C-00AA00389B71");
 
+        /// <summary>
+        /// Every reader writes the same per-user registration, so it is removed only when the last
+        /// running reader stops (the client's and the debug view's run side by side).
+        /// </summary>
+        private static readonly object runLock = new();
+        private static int runningReaders;
+
         private readonly IAccessible2ProxyRegistration? registration;
-        private readonly object runLock = new();
 
         public bool IsRunning { get; private set; }
 
@@ -41,6 +47,7 @@ namespace Mibevex.Sun.TextBoxReader.IAccessible2
                 }
                 registration?.Register();
                 IsRunning = true;
+                runningReaders++;
             }
         }
 
@@ -53,6 +60,11 @@ namespace Mibevex.Sun.TextBoxReader.IAccessible2
                     return;
                 }
                 IsRunning = false;
+                runningReaders--;
+                if (runningReaders > 0)
+                {
+                    return;
+                }
                 try
                 {
                     registration?.Unregister();
