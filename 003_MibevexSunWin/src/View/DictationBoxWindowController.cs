@@ -90,20 +90,23 @@ public class DictationBoxWindowController(ICaretXYPositionReader caretXYPosition
             // Only the third snapping flag is used; it tells whether the speechbar sits below the
             // main window.
             var (_, _, snappedBottomMainWindow, _) = speechbar.GetSnappings();
+            // The speechbar's position is in device-independent units; MoveToPosition takes
+            // physical pixels.
+            var dpi = System.Windows.Media.VisualTreeHelper.GetDpi(speechbar);
 
             // if the speechbar is snapped to the bottom side of the main window, we open the box above the speechbar.
             if (snappedBottomMainWindow)
             {
                 // Puts the box's bottom edge on the speechbar's top, e.g. with Top 500 and Height
                 // 200 the box starts at 300.
-                dictationBoxWindow.MoveToPosition(speechbar.Left, speechbar.Top - dictationBoxWindow.Height);
+                dictationBoxWindow.MoveToPosition(speechbar.Left * dpi.DpiScaleX, (speechbar.Top - dictationBoxWindow.Height) * dpi.DpiScaleY);
             }
             // If the speechbar is not snapped to the bottom side of the main window, then we assume it is snapped to the top size of the main window instead, which means we will open it below the speechbar.
             else
             {
                 // The 17 pixels overlap the box with the speechbar's lower edge, e.g. Top 100 and
                 // Height 60 place it at 143.
-                dictationBoxWindow.MoveToPosition(speechbar.Left, speechbar.Top + speechbar.Height - 17);
+                dictationBoxWindow.MoveToPosition(speechbar.Left * dpi.DpiScaleX, (speechbar.Top + speechbar.Height - 17) * dpi.DpiScaleY);
             }
         }
 
