@@ -6,7 +6,6 @@ using WindowsInput.Native;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Input;
-using Mibevex.SunWin.Service.Misc;
 using Mibevex.SunWin.Model;
 
 namespace Mibevex.SunWin.Logic.Service.SpeechCommands
@@ -47,10 +46,10 @@ namespace Mibevex.SunWin.Logic.Service.SpeechCommands
                 case ActionType.Mousepress:
                     action = new ActionMousepress();
                     break;
-                case ActionType.Mousemove:
+                case ActionType.MouseMove:
                     action = new ActionMouseMove();
                     break;
-                case ActionType.ScrollMouse:
+                case ActionType.MouseScroll:
                     action = new ActionMouseScroll();
                     break;
                 case ActionType.Run:
