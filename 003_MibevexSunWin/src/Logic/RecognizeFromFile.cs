@@ -18,7 +18,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using WindowsInput.Native;
 
-namespace Mibevex.SunWin.Logic
+namespace Mibevex.SunWin.Logic.Service
 {
     public class RecognizeFromFile : BaseNotifyPropertyChanged
     {
@@ -249,7 +249,7 @@ namespace Mibevex.SunWin.Logic
                 this.currentRecognizer = recognizer;
                 // Runs until the recognizer stops, either at the end of the file or after Stop or
                 // ForceStop.
-                await recognizer.RunAsync(this.currentAudioInput, this.File);
+                await recognizer.RunAsync(this.currentAudioInput, this.File, CancellationToken.None);
                 // Once the run ends, the latest recognition time is moved to the full file
                 // duration so progress shows as complete.
                 this.LatestRecognitionTime = this.AudioFileDuration;

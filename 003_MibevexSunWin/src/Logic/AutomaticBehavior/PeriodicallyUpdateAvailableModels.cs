@@ -52,10 +52,10 @@ public class PeriodicallyUpdateAvailableModels
             // are not changed under an active recognizer. A skipped cycle waits a full interval
             // again.
             if (liveRecognition.IsChangingModel || liveRecognition.IsRunning
-                || (liveRecognition.State != RecognizerState.NotStarted
+                || (liveRecognition.State != RecognizerState.Offline
                 && liveRecognition.State != RecognizerState.Ready)
                 || recognizeFromFile.IsRunning
-                || (recognizeFromFile.State != RecognizerState.NotStarted
+                || (recognizeFromFile.State != RecognizerState.Offline
                 && recognizeFromFile.State != RecognizerState.Ready))
             {
                 logger.LogInformation("The recognizer is in use, will not update the available models");

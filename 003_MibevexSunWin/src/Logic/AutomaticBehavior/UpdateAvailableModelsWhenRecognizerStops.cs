@@ -35,9 +35,9 @@ public class UpdateAvailableModelsWhenRecognizerStops
     {
         return liveRecognition.IsChangingModel == false &&
             liveRecognition.IsRunning == false &&
-            (liveRecognition.State == RecognizerState.None || liveRecognition.State == RecognizerState.Ready) &&
+            (liveRecognition.State == RecognizerState.Offline || liveRecognition.State == RecognizerState.Ready) &&
             recognizeFromFile.IsRunning == false &&
-            (recognizeFromFile.State == RecognizerState.None || recognizeFromFile.State == RecognizerState.Ready);
+            (recognizeFromFile.State == RecognizerState.Offline || recognizeFromFile.State == RecognizerState.Ready);
     }
 
     private void LiveRecognition_PropertyChanged(object? sender, PropertyChangedEventArgs e)

@@ -1,5 +1,6 @@
 using static System.Environment;
 using System.IO;
+using System.Windows;
 using Mibevex.SunWin.Logic.Service;
 
 namespace Mibevex.SunWin.Logic.Command;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
+using Mibevex.Sun.Shared.Logic.RecognitionExporter;
 using Mibevex.SunWin.Logic.Service;
 
 namespace Mibevex.SunWin.Logic.Command
@@ -43,7 +44,7 @@ namespace Mibevex.SunWin.Logic.Command
             ExportUtility.ExportRecognitions(Path.Combine(dir, Path.GetFileNameWithoutExtension(recognizeFromFile.File) + ".vtt"), "vtt",
                 "WebVTT file",
                 recognizeFromFile.Recognitions.ToList(),
-                (StringBuilder output, ExportUtility.RecognitionExportInfo info) =>
+                (StringBuilder output, VttExport.RecognitionExportInfo info) =>
                 {
                     output.Append(
                         $"{ToVttTime(info.StartTime)} --> {ToVttTime(info.EndTime)}");

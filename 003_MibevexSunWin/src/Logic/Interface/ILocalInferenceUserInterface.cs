@@ -12,7 +12,7 @@ public interface ILocalInferenceUserInterface
     string title,
     string message,
     string confirmText,
-    bool isDestructive);
+    bool isDestructive = false);
 
   Task ShowErrorAsync(string title, string message);
   /// <summary>

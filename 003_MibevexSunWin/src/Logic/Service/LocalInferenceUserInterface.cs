@@ -27,7 +27,7 @@ public sealed class LocalInferenceUserInterface : ILocalInferenceUserInterface
 	/// </summary>
 	public async Task<bool> ConfirmAsync(string title, string message, string confirmText, bool isDestructive)
 	{
-		LocalInferenceDialogViewModel localInferenceDialogViewModel = new LocalInferenceDialogViewModel(title, message, confirmText.ToUpperInvariant(), "CANCEL", isDestructive, isAlert: false);
+		LocalInferenceDialogViewModel localInferenceDialogViewModel = new LocalInferenceDialogViewModel(title, message, confirmText.ToUpperInvariant(), "CANCEL", isDestructive, IsError: false);
 		object result = await ShowAsync(new LocalInferenceDialogView
 		{
 			DataContext = localInferenceDialogViewModel
@@ -41,7 +41,7 @@ public sealed class LocalInferenceUserInterface : ILocalInferenceUserInterface
 
 	public async Task ShowErrorAsync(string title, string message)
 	{
-		LocalInferenceDialogViewModel localInferenceDialogViewModel = new LocalInferenceDialogViewModel(title, message, "OK", null, false, isAlert: true);
+		LocalInferenceDialogViewModel localInferenceDialogViewModel = new LocalInferenceDialogViewModel(title, message, "OK", null, false, IsError: true);
 		try
 		{
 			await ShowAsync(new LocalInferenceDialogView

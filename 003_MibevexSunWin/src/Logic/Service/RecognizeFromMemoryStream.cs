@@ -10,7 +10,6 @@ using Mibevex.SunWin.Model;
 using Microsoft.Extensions.Logging;
 using NAudio.Wave;
 using WindowsInput.Native;
-using static Mibevex.SunWin.Logic.Service.SpeechCommands.SpeechCommandsService;
 
 namespace Mibevex.SunWin.Logic.Service
 {

@@ -651,10 +651,10 @@ namespace Mibevex.SunWin.Logic.Service
         logger.LogError(ex, "Failed to delete folder: " + local.Folder);
         MessageBox.Show(
           String.Format(
-            Localize.Value<string>("RecognizerModelManager.DoYouWantToDeleteModel.Message"),
+            Localize.Value<string>("RecognizerModelManager.FailedToDeleteModel.Message"),
             model.Name, local.Folder, ex.ToString()
           ),
-          Localize.Value<string>("RecognizerModelManager.DoYouWantToDeleteModel.Title"),
+          Localize.Value<string>("RecognizerModelManager.FailedToDeleteModel.Title"),
           MessageBoxButton.OK,
           MessageBoxImage.Error
         );

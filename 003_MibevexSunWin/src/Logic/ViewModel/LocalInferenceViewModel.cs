@@ -324,7 +324,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
             return;
          }
          if (!await ui.ConfirmAsync("Remove " + node.Title + "?",
-               $"Deletes the folder {node.Installation.InstallFolder} ({node.SizeText}). This cannot be undone.", "Remove", destructive: true)) {
+               $"Deletes the folder {node.Installation.InstallFolder} ({node.SizeText}). This cannot be undone.", "Remove", isDestructive: true)) {
             return;
          }
          logger.LogInformation("User action: uninstall {Installation}", node.Installation);
@@ -424,7 +424,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
             return;
          }
          if (!await ui.ConfirmAsync("Kill " + worker.Name + "?",
-               "The process is terminated at once, without shutting down. Use Stop to let it shut down.", "Kill", destructive: true)) {
+               "The process is terminated at once, without shutting down. Use Stop to let it shut down.", "Kill", isDestructive: true)) {
             return;
          }
          logger.LogInformation("User action: kill worker '{Name}'", worker.Name);
