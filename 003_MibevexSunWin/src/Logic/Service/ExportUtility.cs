@@ -17,7 +17,7 @@ public static class ExportUtility
     /// <summary>
     /// fileName is the suggested file (its folder is where the dialog opens); fileType is the
     /// extension without a dot, typeDescription names it in the dialog's filter. Nothing is written
-    /// when the user cancels.
+    /// when the user cancels; a failed export is shown to the user.
     /// </summary>
     public static void ExportRecognitions(
         string fileName,
@@ -28,17 +28,6 @@ public static class ExportUtility
         Action<StringBuilder>? exportHeaderWrite = null,
         Action<StringBuilder>? exportFooterWrite = null)
     {
-        var items = recognitions.ToList();
-        var content = new VttExport().ExportRecognitions(
-            items.Select(x => x.Item2),
-            (output, info) =>
-            {
-                info.FormattedText = items[info.Index].Item1;
-                recognitionWrite(output, info);
-            },
-            exportHeaderWrite ?? (_ => { }),
-            exportFooterWrite ?? (_ => { }));
-
         var saveFileDialog = new SaveFileDialog
         {
             FileName = Path.GetFileName(fileName),
@@ -57,6 +46,16 @@ public static class ExportUtility
 
         try
         {
+            var items = recognitions.ToList();
+            var content = new VttExport().ExportRecognitions(
+                items.Select(x => x.Item2),
+                (output, info) =>
+                {
+                    info.FormattedText = items[info.Index].Item1;
+                    recognitionWrite(output, info);
+                },
+                exportHeaderWrite ?? (_ => { }),
+                exportFooterWrite ?? (_ => { }));
             File.WriteAllText(saveFileDialog.FileName, content, Encoding.UTF8);
         }
         catch (Exception ex)
