@@ -40,4 +40,27 @@ public sealed class LocalClientTests : IDisposable
         Assert.Equal("Configured", new AvailableRecognizerModel(models[2]).Name);
         Assert.Null(client.CheckAvailableRecognizer(Path.Combine(root, "models", "D")));
     }
+
+    [Fact]
+    public async Task ModelWithSettingsOnlyTheDecoderReadsIsListed()
+    {
+        var id = Guid.NewGuid();
+        string folder = TestModel.Write(Path.Combine(root, "models", "A"), id, "Typed");
+        // Keys the Kaldi decoder factory reads from the same file, unknown to WorkerConfig.
+        File.AppendAllText(Path.Combine(folder, "worker_config.yaml"),
+            "  endpoint:\n" +
+            "    rule2:\n" +
+            "      min-trailing-silence: 0.3\n" +
+            $"recognizer-type-id: {Guid.NewGuid()}\n");
+        var applicationInformation = new ApplicationInformation
+        {
+            RecognizerModelsFolder = Path.Combine(root, "models"),
+            PersonalRecognizerModelsFolder = Path.Combine(root, "personal"),
+        };
+        var client = new LocalClient(applicationInformation, new LocalRecognizerSettings(), NullLogger<LocalClient>.Instance);
+
+        var models = (await client.UpdateAvailableRecognizers()).ToList();
+
+        Assert.Equal(id, Assert.Single(models).WorkerConfig.Id);
+    }
 }

@@ -176,7 +176,7 @@ public static class RecognizerModelFilesReader
         deserializerLock.Wait();
         try
         {
-            var deserializer = new DeserializerBuilder().Build();
+            var deserializer = new DeserializerBuilder().IgnoreUnmatchedProperties().Build();
             var workConfigModel = deserializer.Deserialize<WorkerConfig>(content);
 
             return workConfigModel;
