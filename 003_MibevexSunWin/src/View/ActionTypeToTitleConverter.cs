@@ -26,8 +26,7 @@ public class ActionTypeToTitleConverter : IMultiValueConverter
     }
 
     /// <summary>
-    /// Each key names the title resource of the matching action view. Execute uses the Run view's
-    /// key.
+    /// Each key names the title resource of the matching action view.
     /// </summary>
     private static string? GetResourceKey(object value)
     {
