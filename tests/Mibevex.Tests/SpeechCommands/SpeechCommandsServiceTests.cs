@@ -1,7 +1,9 @@
+using Mibevex.Master.ApiClient;
 using Mibevex.Sun.Shared.SpeechCommands;
 using Mibevex.SunWin.Logic.Service.SpeechCommands;
 using Mibevex.SunWin.Model;
 using Microsoft.Extensions.Logging.Abstractions;
+using Newtonsoft.Json;
 using WindowsInput.Native;
 
 namespace Mibevex.Tests.SpeechCommands;
@@ -34,5 +36,33 @@ public class SpeechCommandsServiceTests : IDisposable
         var command = Assert.Single(personal.SpeechCommands);
         Assert.Equal(["nyt afsnit"], command.Triggers);
         Assert.Equal("\n\n", Assert.IsType<ActionText>(Assert.Single(command.Actions)).Text);
+    }
+
+    [Fact]
+    public void ServerSetsAreLoadedInPriorityOrderAndASetThatDoesNotParseIsLeftOut()
+    {
+        var model = Guid.NewGuid();
+        static string Set(string trigger) => JsonConvert.SerializeObject(new SpeechCommandFileContainer([new SpeechCommand { Triggers = [trigger], Actions = [new ActionText { Text = trigger }] }]));
+        var applicationInformation = new ApplicationInformation();
+        var activeSpeechCommands = new ActiveSpeechCommands();
+        activeSpeechCommands.InitializeBuiltInCommands(new Dictionary<string, System.Windows.Input.ICommand>(), [], []);
+        var service = new SpeechCommandsService(activeSpeechCommands,
+            new SpeechCommandsLoader(applicationInformation, null!, NullLogger<SpeechCommandsLoader>.Instance),
+            new UserInformation(), null!, applicationInformation, NullLogger<SpeechCommandsService>.Instance);
+
+        service.SetUserSpeechCommands(new UserSpeechCommandsDto
+        {
+            UserGlobalSpeechCommands = [new UserGlobalSpeechCommands { SpeechCommands = Set("personal"), HasWriteAccess = true }],
+            UserRecognizerTypeSpecificSpeechCommands = [new UserRecognizerTypeSpecificSpeechCommands { SpeechCommands = Set("personal model"), RecognizerTypeId = model }],
+            GroupSpeechCommands =
+            [
+                new GroupSpeechCommands { SpeechCommands = "{ not json", GroupName = "broken" },
+                new GroupSpeechCommands { SpeechCommands = Set("group"), GroupName = "all models" },
+            ],
+            RecognizerTypeSpeechCommands = [new RecognizerTypeSpeechCommands { SpeechCommands = Set("model"), RecognizerTypeId = model }],
+        });
+
+        var triggers = activeSpeechCommands.GetSpeechCommands(model).Select(c => string.Join(",", c.SpeechCommands.SelectMany(s => s.Triggers))).ToList();
+        Assert.Equal(["personal", "personal model", "group", "model", ""], triggers);
     }
 }
