@@ -19,11 +19,11 @@ namespace Mibevex.SunWin.Logic.Command
     {
         private readonly IMasterClient masterClient;
         private readonly UserInformation userInformation;
-        private readonly ILogger<OpenMicrophoneCheckCommand> logger;
+        private readonly ILogger<OpenPrivacyPolicyCommand> logger;
         private readonly ILogger<PrivacyPolicyViewModel> viewModelLogger;
         private PrivacyPolicyWindow currentWindow;
 
-        public OpenPrivacyPolicyCommand(IMasterClient masterClient, UserInformation userInformation, ILogger<OpenMicrophoneCheckCommand> logger, ILogger<PrivacyPolicyViewModel> viewModelLogger)
+        public OpenPrivacyPolicyCommand(IMasterClient masterClient, UserInformation userInformation, ILogger<OpenPrivacyPolicyCommand> logger, ILogger<PrivacyPolicyViewModel> viewModelLogger)
         {
             this.masterClient = masterClient;
             this.userInformation = userInformation;

@@ -1,5 +1,6 @@
 using Mibevex.Master.ApiClient;
 using Mibevex.SunWin.Logic.Interface;
+using System.IO;
 
 
 namespace Mibevex.SunWin.Logic.OnlineService;

@@ -3,6 +3,7 @@ using Mibevex.SunWin.Logic.Interface;
 using Mibevex.SunWin.Model;
 using Microsoft.Extensions.Logging;
 using System.Diagnostics;
+using System.IO;
 
 namespace Mibevex.SunWin.Logic.OnlineService;
 

@@ -158,14 +158,14 @@ internal sealed class SpeechRecognizerSocketCounters
         SpeechRecognizerHeartbeatStatus heartbeatStatus =
             stop is null
                 ? connection is null
-                   ? SpeechRecognizerHeartbeatStatus.Disabled
+                   ? SpeechRecognizerHeartbeatStatus.NotConnected
                    : lastReceived is null
-                      ? SpeechRecognizerHeartbeatStatus.Waiting
-                      : SpeechRecognizerHeartbeatStatus.Active
+                      ? SpeechRecognizerHeartbeatStatus.AwaitingTraffic
+                      : SpeechRecognizerHeartbeatStatus.Healthy
                 : stop.Error is SpeechRecognizerHeartbeatTimeoutException
                   ? SpeechRecognizerHeartbeatStatus.TimedOut
                   : stop.Error is not null && !stop.Cancelled
-                    ? SpeechRecognizerHeartbeatStatus.Faulted
+                    ? SpeechRecognizerHeartbeatStatus.Failed
                     : SpeechRecognizerHeartbeatStatus.Stopped;
         return new SpeechRecognizerSocketStatistics
                {
@@ -200,7 +200,7 @@ internal sealed class SpeechRecognizerSocketCounters
                    LastReceivedAt = lastReceived,
                    InboundSilenceDuration = silence,
                    HeartbeatTimeoutRemaining =
-                       state < SpeechRecognizerSocketState.Stopping
+                       state < SpeechRecognizerSocketState.Closing
                        && silence is TimeSpan current
                            ? TimeSpan.FromTicks(
                                 Math.Max(0, (heartbeatTimeout - current).Ticks))

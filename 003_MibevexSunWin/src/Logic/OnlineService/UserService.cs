@@ -32,7 +32,7 @@ namespace Mibevex.SunWin.Logic.OnlineService
         /// Returns (false, null) only for ApiException; any other failure from the token-specific
         /// client propagates to the caller.
         /// </summary>
-        public async Task<(bool, string)> GetUserName(SunAuthenticationToken token)
+        public async Task<(bool Succeeded, string UserName)> GetUserName(SunAuthenticationToken token)
         {
             var authenticatedClient = _masterClientFactory.CreateForToken(token);
 
@@ -51,7 +51,7 @@ namespace Mibevex.SunWin.Logic.OnlineService
         /// Performs an OAuth refresh_token grant as a form-encoded POST to the token URL built from
         /// the connection settings.
         /// </summary>
-        public async Task<(bool Successful, SunAuthenticationToken Authentication)> RefreshAuthenticationToken(
+        public async Task<(bool Success, SunAuthenticationToken Token)> RefreshAuthenticationToken(
             string refreshToken)
         {
             var values = new List<KeyValuePair<string, string>>
@@ -95,7 +95,7 @@ namespace Mibevex.SunWin.Logic.OnlineService
         /// Maps the generated client's recognizer records onto the shared model, retrying on any
         /// exception.
         /// </summary>
-        public async Task<(bool, List<Sun.Shared.Model.RecognizerModel>)> GetRecognizers()
+        public async Task<(bool Success, List<Sun.Shared.Model.RecognizerModel> Recognizers)> GetRecognizers()
         {
             int tryCount = 0;
 
@@ -115,9 +115,9 @@ namespace Mibevex.SunWin.Logic.OnlineService
                             Id = item.Id,
                             Language = item.Language,
                             Name = item.Name,
-                            NumberOfAvailableWorkers = item.Num_workers_available,
-                            RecognizerTypeId = item.Recognizer_type_id,
-                            RecognizerTypeName = item.Recognizer_type_name,
+                            NumberOfAvailableWorkers = item.NumberOfAvailableWorkers,
+                            RecognizerTypeId = item.RecognizerTypeId,
+                            RecognizerTypeName = item.RecognizerTypeName,
                             Tag = item.Tag
                         });
                     }

@@ -1,6 +1,7 @@
 using Mibevex.Sun.Shared.SpeechCommands;
 using Mibevex.SunWin.Model;
 using NAudio.Wave;
+using System.IO;
 
 namespace Mibevex.SunWin.Logic.ViewModel;
 

@@ -449,7 +449,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
             }
             try
             {
-                var sessionCount = await masterClient.CountUserSessionsAsync();
+                var sessionCount = await masterClient.CountUserSessionsAsync(null, null);
 
                 // The withdrawal warning is shown only when the user has something to lose: an
                 // earlier personal consent of true, or at least one recorded session. A null or
