@@ -11,6 +11,9 @@ public class StandInOptions
     public string ClientId { get; set; } = "<client-id>";
     public string ClientSecret { get; set; } = "<client-secret>";
 
+    /// <summary>Users who may sign in, with their passwords; null lets any user name sign in with any password.</summary>
+    public Dictionary<string, string>? Users { get; set; }
+
     public TimeSpan AccessTokenLifetime { get; set; } = TimeSpan.FromMinutes(5);
     public TimeSpan RefreshTokenLifetime { get; set; } = TimeSpan.FromDays(30);
 

@@ -98,8 +98,8 @@ public static class StandInServer
             switch (form["grant_type"].ToString())
             {
                 case "password":
-                    // Any user name signs in; the stand-in has no user directory.
-                    if (!string.IsNullOrWhiteSpace(form["username"]))
+                    // Without a user table any user name signs in.
+                    if (!string.IsNullOrWhiteSpace(form["username"]) && state.CheckPassword(form["username"].ToString(), form["password"].ToString()))
                     {
                         session = state.IssueTokens(form["username"].ToString());
                     }
@@ -132,13 +132,7 @@ public static class StandInServer
         });
 
         // Code flow: a sign-in form; posting it sends the browser back with a code.
-        app.MapGet(Realm + "/auth", (HttpRequest request) =>
-        {
-            var query = request.Query;
-            var hidden = string.Concat(new[] { "client_id", "redirect_uri", "state", "response_type", "scope" }
-                .Select(x => $"<input type=\"hidden\" name=\"{x}\" value=\"{WebUtility.HtmlEncode(query[x])}\"/>"));
-            return Results.Content($"<html><body><form method=\"post\">{hidden}<input name=\"username\"/><input name=\"password\" type=\"password\"/><button type=\"submit\">Log ind</button></form></body></html>", "text/html");
-        });
+        app.MapGet(Realm + "/auth", (HttpRequest request) => Results.Content(LoginForm(request.Query), "text/html"));
         app.MapPost(Realm + "/auth", async (HttpRequest request, StandInState state) =>
         {
             var form = await request.ReadFormAsync();
@@ -146,6 +140,11 @@ public static class StandInServer
             if (form["client_id"] != state.Options.ClientId || !Uri.TryCreate(redirectUri, UriKind.Absolute, out _) || string.IsNullOrWhiteSpace(form["username"]))
             {
                 return Results.BadRequest();
+            }
+            if (!state.CheckPassword(form["username"].ToString(), form["password"].ToString()))
+            {
+                // As a sign-in page does: the form again, no redirect.
+                return Results.Content(LoginForm(form), "text/html", statusCode: StatusCodes.Status401Unauthorized);
             }
             var code = state.IssueAuthorizationCode(form["username"].ToString(), redirectUri);
             var separator = redirectUri.Contains('?') ? '&' : '?';
@@ -162,6 +161,14 @@ public static class StandInServer
             state.Revoke(form["refresh_token"].ToString());
             return Results.NoContent();
         });
+    }
+
+    private static string LoginForm(IEnumerable<KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues>> values)
+    {
+        var fields = values.ToDictionary(x => x.Key, x => x.Value.ToString());
+        var hidden = string.Concat(new[] { "client_id", "redirect_uri", "state", "response_type", "scope" }
+            .Select(x => $"<input type=\"hidden\" name=\"{x}\" value=\"{WebUtility.HtmlEncode(fields.GetValueOrDefault(x))}\"/>"));
+        return $"<html><body><form method=\"post\">{hidden}<input name=\"username\"/><input name=\"password\" type=\"password\"/><button type=\"submit\">Log ind</button></form></body></html>";
     }
 
     // ---- Master ---------------------------------------------------------------------------

@@ -169,6 +169,10 @@ public class StandInState
     }
 
     /// <summary>The user of a valid access token, else null.</summary>
+    /// <summary>True when the password is the user's, or when no user table is configured.</summary>
+    public bool CheckPassword(string userName, string password) =>
+        options.Users is null || (options.Users.TryGetValue(userName, out var expected) && expected == password);
+
     public string? GetUserName(string accessToken)
     {
         lock (sync)

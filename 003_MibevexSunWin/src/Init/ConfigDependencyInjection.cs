@@ -104,7 +104,7 @@ static class ConfigDependencyInjection
 		// BaseAddress is read from DictionaryBackendConnection each time the typed client is
 		// created.
 		services.AddHttpClient<IDictionaryBackendClient, DictionaryBackendClient>(
-			(s, c) => { c.BaseAddress = new Uri(s.GetRequiredService<DictionaryBackendConnection>().Url); })
+			(s, c) => { c.BaseAddress = new Uri(s.GetRequiredService<DictionaryBackendConnection>().Url.TrimEnd('/') + "/"); })
 			.ConfigurePrimaryHttpMessageHandler(() => new HttpClientHandler
 			{
 				ClientCertificateOptions = ClientCertificateOption.Manual

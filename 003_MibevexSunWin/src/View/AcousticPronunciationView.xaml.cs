@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using Mibevex.SunWin.Logic.Service;
 using Mibevex.SunWin.Logic.ViewModel;
 using MaterialDesignThemes.Wpf;
 
@@ -37,17 +38,10 @@ namespace Mibevex.SunWin.View
         /// </summary>
         private async Task<bool> ConfirmDeleteAsync(AcousticPronunciationItemViewModel item)
         {
-            string titleKey = item.IsShortWord
-                ? "Dialog.DeleteConfirm.ShortWord.Title"
-                : "Dialog.DeleteConfirm.Title";
-            string messageKey = item.IsShortWord
-                ? "Dialog.DeleteConfirm.ShortWord.Message"
-                : "Dialog.DeleteConfirm.Message";
-
-            string title   = (string)Application.Current.FindResource(titleKey);
+            string title   = Localize.Value<string>("AcousticPronunciationView.DeleteConfirmation.Title");
             // The message resource is a format string whose first placeholder takes the word being
             // deleted.
-            string message = string.Format((string)Application.Current.FindResource(messageKey), item.CommandText);
+            string message = string.Format(Localize.Value<string>("AcousticPronunciationView.DeleteConfirmation.Message"), item.Text);
 
             // Owner ties the dialog to the window hosting this view.
             var confirm = new ConfirmDialog(title, message) { Owner = Window.GetWindow(this) };

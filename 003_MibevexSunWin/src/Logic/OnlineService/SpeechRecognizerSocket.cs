@@ -391,9 +391,13 @@ namespace Mibevex.SunWin.Logic.OnlineService{
             {
                 await action().ConfigureAwait(false);
             }
-            catch (Exception ex) when (!(ex is OperationCanceledException && expectedCancellation.IsCancellationRequested) && !IsExpectedInterruption())
+            catch (Exception ex)
             {
-                RequestStop(ex);
+                // An expected cancellation, or a failure caused by a stop already under way, ends
+                // the loop quietly; the loops are awaited together during cleanup, so none may
+                // end faulted or cancelled.
+                if (!(ex is OperationCanceledException && expectedCancellation.IsCancellationRequested) && !IsExpectedInterruption())
+                    RequestStop(ex);
             }
         }
 
