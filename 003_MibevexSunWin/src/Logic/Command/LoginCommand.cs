@@ -1,3 +1,4 @@
+using Mibevex.SunWin.Logic.Interface;
 using System.Threading.Tasks;
 using Mibevex.SunWin.Logic.OnlineService;
 using Microsoft.Extensions.Logging;
@@ -11,25 +12,22 @@ namespace Mibevex.SunWin.Logic.Command
         private readonly OnlineClient onlineClient;
         private readonly ILogger<LoginCommand> logger;
 
+        private readonly ILoginService loginService;
+
         /// <summary>
-        /// Always false; nothing in this class ever sets it.
+        /// True while the login service runs a login.
         /// </summary>
-        public bool IsLoggingIn
-        {
-            get
-            {
-                return false;
-            }
-        }
+        public bool IsLoggingIn => loginService.IsLoggingIn;
 
         #endregion // Fields
 
         #region Constructors
 
 
-        public LoginCommand(OnlineClient onlineClient, ILogger<LoginCommand> logger)
+        public LoginCommand(OnlineClient onlineClient, ILoginService loginService, ILogger<LoginCommand> logger)
         {
             this.onlineClient = onlineClient;
+            this.loginService = loginService;
             this.logger = logger;
 
             // Any property change on the client may change the login state or connection, so

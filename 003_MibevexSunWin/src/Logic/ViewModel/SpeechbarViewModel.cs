@@ -74,7 +74,8 @@ public class SpeechbarViewModel : ViewModelBase, ILockNotifier
         {
             Application.Current?.Dispatcher.Invoke(() =>
             {
-                OnPropertyChanged(e.PropertyName);
+                // The client's UserName is offered here as Username.
+                OnPropertyChanged(e.PropertyName == nameof(OnlineClient.UserName) ? nameof(Username) : e.PropertyName);
                 OnPropertyChanged(nameof(ContactAdministratorToGetAccessToModels));
             });
         };
@@ -113,6 +114,10 @@ public class SpeechbarViewModel : ViewModelBase, ILockNotifier
                 }
             }
 
+            if (e.PropertyName == nameof(RecognizerModelManager.IsUpdatingRecognizerModels))
+            {
+                OnPropertyChanged(nameof(IsUpdatingRecognizerModels));
+            }
             OnPropertyChanged(nameof(ContactAdministratorToGetAccessToModels));
             OnPropertyChanged(nameof(IsRecognizerModelSelected));
         };
