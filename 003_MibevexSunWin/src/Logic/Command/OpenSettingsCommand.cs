@@ -4,7 +4,6 @@ using Mibevex.SunWin.Logic.Interface;
 using Mibevex.SunWin.Logic.Service;
 using Mibevex.SunWin.Logic.ViewModel;
 using Microsoft.Extensions.Logging;
-using Mibevex.SunWin.View.UserControls;
 
 namespace Mibevex.SunWin.Logic.Command
 {
