@@ -12,6 +12,32 @@ namespace interop.SoltaRel
 
 		public event IOAButtonEvent_OnButtonNotifyEventHandler OnButtonNotify;
 
+		// Stand-in members for what AttachDevice reads of a device; the SDK's own names for them
+		// are not known here.
+
+		/// <summary>
+		/// The handle the device manager reports the device under.
+		/// </summary>
+		public uint Handle { get; }
+
+		/// <summary>
+		/// The model name, e.g. "RM-4010P" or "DR-2200".
+		/// </summary>
+		public string ModelName { get; } = "";
+
+		public oaDeviceType DeviceType { get; }
+
+		/// <summary>
+		/// True when the record button is a push button, false for a slide switch.
+		/// </summary>
+		public bool IsPushButton { get; }
+
+		public string SerialNumber { get; } = "";
+
+		public uint VendorID { get; }
+
+		public uint ProductID { get; }
+
 		public oaLEDControlMode LEDControlMode { get; set; }
 
 		public void set_ControlLED(oaRmLEDColor color, oaRmLEDMode mode)

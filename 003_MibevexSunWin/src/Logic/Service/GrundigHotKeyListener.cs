@@ -124,6 +124,76 @@ public partial class GrundigHotKeyListener : BaseNotifyPropertyChanged, IDisposa
         }
     });
 
+    /// <summary>
+    /// Makes sure an AdapterServer is registered, takes its adapter control, listens to its events
+    /// and opens the device. Runs under syncRoot.
+    /// </summary>
+    private void Activate()
+    {
+        try
+        {
+            var source = registration.EnsureRegistered();
+            IsGrundigAdapterServerInstalled = source != GrundigAdapterServerSource.None;
+
+            adapterControlManager = new AdapterControlManager();
+            adapterControl = adapterControlManager.GetAdapterControl();
+            adapterControl.MicStatEx += AdapterControl_MicStatEx;
+            adapterControl.MicStatHW += AdapterControl_MicStatHW;
+
+            // The bundled server was started by creating the objects above.
+            if (source == GrundigAdapterServerSource.Bundled)
+            {
+                TryAddBundledServerToJob();
+            }
+
+            GrundigInitializationException = null;
+            logger.LogInformation($"Activated the Grundig AdapterServer ({source})");
+            OpenDevice();
+        }
+        catch (COMException ex) when (ex.HResult == REGDB_E_CLASSNOTREG)
+        {
+            logger.LogWarning("The Grundig AdapterServer is not installed");
+            IsGrundigAdapterServerInstalled = false;
+            TryDeactivate();
+        }
+        catch (Exception ex)
+        {
+            logger.LogWarning(ex, "Could not initialize the Grundig AdapterServer");
+            GrundigInitializationException = ex;
+            TryDeactivate();
+        }
+    }
+
+    /// <summary>
+    /// Turns the LED off, lets go of the device and the AdapterServer and removes the registration
+    /// SunWin made. Runs under syncRoot.
+    /// </summary>
+    private void Deactivate()
+    {
+        StopOpenRetry();
+        SetRecordLed(false);
+        ReleaseHidMic();
+
+        var control = adapterControl;
+        if (control != null)
+        {
+            control.MicStatEx -= AdapterControl_MicStatEx;
+            control.MicStatHW -= AdapterControl_MicStatHW;
+            ReleaseComObject(control);
+        }
+        if (adapterControlManager != null)
+        {
+            ReleaseComObject(adapterControlManager);
+        }
+        adapterControl = null;
+        adapterControlManager = null;
+        isAppRegistered = false;
+
+        TryUnregister();
+        TryStopBundledServer();
+        logger.LogInformation("Deactivated the Grundig AdapterServer");
+    }
+
     private void OpenDevice()
     {
         var control = adapterControl;

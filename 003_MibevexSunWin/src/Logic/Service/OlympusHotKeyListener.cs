@@ -200,6 +200,97 @@ public partial class OlympusHotKeyListener : BaseNotifyPropertyChanged, IDisposa
         });
     }
 
+    /// <summary>
+    /// Acquires the device manager of the Olympus Audio SDK; the devices are attached as it
+    /// reports them connected. Runs under syncRoot.
+    /// </summary>
+    private void Activate()
+    {
+        try
+        {
+            deviceManager = new OADeviceManager();
+            deviceManager.OnDeviceNotify += DeviceManager_OnDeviceNotify;
+            OlympusInitializationException = null;
+            logger.LogInformation("Activated the Olympus Audio SDK");
+        }
+        catch (Exception ex)
+        {
+            logger.LogWarning(ex, "Could not initialize the Olympus Audio SDK");
+            OlympusInitializationException = ex;
+            deviceManager = null;
+        }
+    }
+
+    /// <summary>
+    /// Gives every attached device its LEDs and REC button function back, detaches it and
+    /// terminates the device manager. Runs under syncRoot.
+    /// </summary>
+    private void Deactivate()
+    {
+        var manager = deviceManager;
+        if (manager == null)
+            return;
+
+        manager.OnDeviceNotify -= DeviceManager_OnDeviceNotify;
+
+        foreach (var handle in attachedDevices.Keys.ToList())
+        {
+            var attached = attachedDevices[handle];
+            ReleaseLedControl(attached);
+            RestoreRecButtonFunction(attached);
+            // RestoreRecButtonFunction has released the settings, DetachDevice must not again.
+            attachedDevices[handle] = attached with { RecButtonSettings = null };
+            DetachDevice(handle);
+        }
+
+        ((IOADeviceManager)manager).Terminate();
+        ReleaseComObject(manager);
+        deviceManager = null;
+        logger.LogInformation("Deactivated the Olympus Audio SDK");
+    }
+
+    /// <summary>
+    /// Attaches a connected device: takes its REC LED, disables the microphone function of its REC
+    /// button and listens to its buttons. Runs under syncRoot.
+    /// </summary>
+    private void AttachDevice(OADevice device)
+    {
+        var handle = device.Handle;
+        var deviceName = device.ModelName;
+        var deviceType = device.DeviceType;
+
+        if ((deviceType & SupportedDeviceTypes) == 0)
+        {
+            logger.LogInformation("Olympus device {deviceName} of type {deviceType} is not supported, will ignore it", deviceName, deviceType);
+            ReleaseComObject(device);
+            return;
+        }
+
+        // The serial number tells devices of the same model apart across sessions.
+        var recButtonKey = $"{deviceName}/{device.SerialNumber}";
+
+        var ledDevice = TakeLedControl(device, deviceName, deviceType);
+
+        // The REC button of the DR series does not switch the microphone.
+        IOARmSettings2? recButtonSettings = null;
+        var hasHardwareMicrophoneSwitch = false;
+        if (deviceType.HasFlag(oaDeviceType.oaDeviceRMBaseDevice) && !IsDrSeries(deviceName))
+            recButtonSettings = DisableRecButtonFunction(device, deviceName, recButtonKey, out hasHardwareMicrophoneSwitch);
+
+        // The audio is only measured to verify a microphone that the REC button switches.
+        var audioMonitor = hasHardwareMicrophoneSwitch ? OlympusRecMicAudioMonitor.TryCreate(device.VendorID, device.ProductID, logger) : null;
+
+        var state = new DeviceState(deviceName, deviceType, device.IsPushButton, hasHardwareMicrophoneSwitch, audioMonitor);
+        IOAButtonEvent_OnButtonNotifyEventHandler handler = (buttonID, functionID, buttonEvent) => Device_OnButtonNotify(state, buttonID, functionID, buttonEvent);
+        ((IOAButtonEvent_Event)device).OnButtonNotify += handler;
+
+        var attached = new AttachedDevice(device, handler, state, ledDevice, recButtonSettings, recButtonKey);
+        attachedDevices[handle] = attached;
+        UpdateRecordLed(attached);
+
+        logger.LogInformation("Olympus device {deviceName} of type {deviceType} connected with handle {handle}", deviceName, deviceType, handle);
+    }
+
     private void TryDeactivate()
     {
         try

@@ -40,6 +40,32 @@ namespace Mibevex.SunWin.Logic.Service
             get { return _PhilipsSpeechMikeInitializationException; }
             set { SetField(ref _PhilipsSpeechMikeInitializationException, value); }
         }
+
+        public PhilipsSpeechMikeHotKeyListener(LiveRecognition liveRecognition, ILogger<PhilipsSpeechMikeHotKeyListener> logger, UserInformation userInformation)
+        {
+            this.liveRecognition = liveRecognition;
+            this.logger = logger;
+            this.userInformation = userInformation;
+            // The control is created on this thread, the record LED is set back on it.
+            this.controlContext = System.Threading.SynchronizationContext.Current;
+
+            try
+            {
+                _SpMikeCtrl = new SpeechMikeControl();
+                _SpMikeCtrl.Initialize();
+                _SpMikeCtrl.SPMEventButton += _SpMikeCtrl_SPMEventButton;
+                _SpMikeCtrl.SPMEventDeviceConnected += _SpMikeCtrl_SPMEventDeviceConnected;
+
+                this.userInformation.PropertyChanged += this.UserInformation_PropertyChanged;
+                this.liveRecognition.PropertyChanged += this.LiveRecognition_PropertyChanged;
+                ToggleSpeechMikeActivation();
+            }
+            catch (Exception ex)
+            {
+                this.logger.LogWarning(ex, "Could not initialize the Philips SpeechMike control");
+                PhilipsSpeechMikeInitializationException = ex;
+            }
+        }
         
 
 
