@@ -48,9 +48,9 @@ public class HandleWakeUpWordEvents
 
         if (wakeUpWordRecognizer.IsEnabled)
         {
-            // Only Ready and NotStarted mean the live recognizer is idle. The wake word recognizer
+            // Only Ready and Offline mean the live recognizer is idle. The wake word recognizer
             // starts only then, so it never competes with live recognition.
-            if (liveRecognition.State == RecognizerState.Ready || liveRecognition.State == RecognizerState.NotStarted)
+            if (liveRecognition.State == RecognizerState.Ready || liveRecognition.State == RecognizerState.Offline)
             {
                 logger.LogInformation("Wake Up Word Recognizer have been enabled, starts the wake up word recognizer");
                 UpdateWakeUpWordRecognizer();
@@ -114,7 +114,7 @@ public class HandleWakeUpWordEvents
         // Live recognition has gone idle and the wake word recognizer is not listening, so
         // listening resumes.
         if (!wakeUpWordRecognizer.IsRunning 
-            && (liveRecognition.State == RecognizerState.Ready || liveRecognition.State == RecognizerState.NotStarted))
+            && (liveRecognition.State == RecognizerState.Ready || liveRecognition.State == RecognizerState.Offline))
         {
             logger.LogInformation("Live recognizer stopped, starts the wake up word recognizer");
             UpdateWakeUpWordRecognizer();
@@ -150,7 +150,7 @@ public class HandleWakeUpWordEvents
         // A restart is skipped while live recognition is active, because the wake word recognizer
         // should be stopped then.
         if (liveRecognition.State != RecognizerState.Ready && liveRecognition.State 
-            != RecognizerState.NotStarted)
+            != RecognizerState.Offline)
             return;
 
         logger.LogInformation("Selected microphone have changed, will restart Wake up word recognizer");
@@ -188,7 +188,7 @@ public class HandleWakeUpWordEvents
                 }
 
                 if (liveRecognition.State == RecognizerState.Ready || liveRecognition.State 
-                    == RecognizerState.NotStarted)
+                    == RecognizerState.Offline)
                 {
                     wakeUpWordRecognizer.Start();
                     return;
