@@ -30,7 +30,7 @@ public partial class App
         MainWindow = speechbar;
         speechbar.Show();
 
-        Task.Run(() => Startup.Start(e.Args, speechbar, unhandledExceptionsHandler))
+        Task.Run(() => Mibevex.SunWin.Startup.Start(e.Args, speechbar, unhandledExceptionsHandler))
             .ContinueWith(task => unhandledExceptionsHandler.OnException(this, task.Exception!), TaskContinuationOptions.OnlyOnFaulted);
     }
 }
