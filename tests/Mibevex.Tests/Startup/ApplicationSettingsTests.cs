@@ -1,5 +1,8 @@
 using Mibevex.Sun.Shared.Model;
 using Mibevex.SunWin.Init;
+using Mibevex.SunWin.Logic.AutomaticBehavior;
+using Mibevex.SunWin.Logic.OnlineService;
+using Mibevex.SunWin.Logic.Service.TextTransfer;
 using Mibevex.SunWin.Logic.LocalInference;
 using Mibevex.SunWin.Logic.Service;
 using Mibevex.SunWin.Model;
@@ -82,7 +85,28 @@ public class ApplicationSettingsTests : IDisposable
         Assert.Equal(5100, provider.GetRequiredService<LocalInferenceSettings>().FirstPort);
         Assert.NotNull(provider.GetRequiredService<LocalRecognizerSettings>());
         Assert.True(provider.GetRequiredService<DefaultApplicationSettings>().EnableSpeechCommandPopupNotification);
+
+        // A change of a user setting is written back, in the migrated form and stamped with the version.
+        _ = new SettingsSaver(user, Unconstructed<HotKeysHandler>(), Unconstructed<TextTransferService>(), applicationInformation, stored,
+            Unconstructed<WakeUpWordRecognizer>(), Unconstructed<RecognizerModelManager>(), Unconstructed<DedicatedApplicationTransfer>(), Unconstructed<OnlineClient>());
+        user.IsWindowTopmost = true;
+
+        var written = JObject.Parse(File.ReadAllText(applicationInformation.UserSettingsFile));
+        Assert.True((bool)written["IsWindowTopmost"]!);
+        Assert.Equal(JTokenType.Null, written["AuthenticationToken"]!.Type);
+        Assert.Equal(JTokenType.Null, written["EnablePhilipsSpeechMikePushToTalk"]!.Type);
+        Assert.Equal("5.7.1.0", (string)written["SettingsApplicationVersion"]!);
+        var reread = new SettingsReader(applicationInformation.UserSettingsFile, NullLogger.Instance).Read(new DefaultApplicationSettings(), applicationInformation);
+        Assert.True(reread.IsWindowTopmost);
+        Assert.True(reread.EnableDictaphonePushToTalk);
+        Assert.Equal("access-1", JsonConvert.DeserializeObject<SunAuthenticationToken>(EncryptionService.Decrypt(reread.EncryptedAuthenticationToken!))!.AccessToken);
     }
+
+    /// <summary>
+    /// The services SettingsSaver listens to need the Windows desktop to be built (hotkeys, the
+    /// dispatcher, the text-box readers); their events are all the saver uses.
+    /// </summary>
+    private static T Unconstructed<T>() => (T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
 
     [Fact]
     public void Without_a_settings_file_the_defaults_are_used_and_an_unreadable_one_is_ignored()
