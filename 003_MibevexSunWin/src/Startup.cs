@@ -4,10 +4,8 @@ using Mibevex.Sun.CrashReport.Logic;
 using Mibevex.Sun.CrashReport.Model;
 using Mibevex.Sun.Shared.Model;
 using Mibevex.SunWin.Init;
-using Mibevex.SunWin.Logic.AudioRecorder;
 using Mibevex.SunWin.Logic.AutomaticBehavior;
 using Mibevex.SunWin.Logic.Command;
-using Mibevex.SunWin.Logic.Factories;
 using Mibevex.SunWin.Logic.Interface;
 using Mibevex.SunWin.Logic.LocalInference;
 using Mibevex.SunWin.Logic.OnlineService;
@@ -354,6 +352,7 @@ namespace Mibevex.SunWin
             serviceProvider.GetRequiredService<MouseGridController>().Dispose();
             serviceProvider.GetRequiredService<IUpdateAvailableUserInterface>().Dispose();
             serviceProvider.GetRequiredService<Sun.TextBoxReader.UiAutomation.UIAutomationFocusChanged>().Dispose();
+            serviceProvider.GetRequiredService<LocalInferenceViewModel>().Dispose();
             serviceProvider.GetRequiredService<LocalInferenceManager>().Dispose();
 
             return true;
