@@ -598,7 +598,8 @@ public sealed class AcousticPronunciationViewModel : ViewModelBase
             update(updatedCommands);
             await speechCommandsService.SaveUserSpeechCommands(
                 collection.Information.PostProcessId,
-                updatedCommands);
+                updatedCommands,
+                CancellationToken.None);
 
             // The reload raises SpeechCommandsChanged, which rebuilds Items from the saved data.
             await speechCommandsService.ReloadSpeechCommands();
