@@ -5,7 +5,11 @@ using Mibevex.Sun.Shared.Logic;
 using Mibevex.Sun.Shared.Model;
 using Mibevex.SunWin.Logic.Interface;
 using Mibevex.SunWin.Logic.OnlineService;
+using Mibevex.Sun.Shared.SpeechCommands;
 using Microsoft.Extensions.Logging.Abstractions;
+using NAudio.Utils;
+using NAudio.Wave;
+using Newtonsoft.Json;
 
 namespace Mibevex.Tests.Online;
 
@@ -102,5 +106,47 @@ public class DictationTests
 
         Assert.True(build.Exists && build.RecognizerBuild is not null);
         Assert.NotEqual(Guid.Empty, reportId);
+    }
+
+    /// <summary>A spoken-word stand-in: 0.5 s of tone whose loudness rises and falls twice.</summary>
+    private static byte[] Word()
+    {
+        int length = SampleRate / 2;
+        return Enumerable.Range(0, length)
+            .Select(i => (short)(9000 * Math.Pow(Math.Sin(2 * Math.PI * i / length), 2) * Math.Sin(2 * Math.PI * 300 * i / SampleRate)))
+            .SelectMany(BitConverter.GetBytes).ToArray();
+    }
+
+    [Fact]
+    public async Task ASavedAcousticPronunciationIsRecognizedAsItsSpeechCommandsTrigger()
+    {
+        await using var host = await OnlineTestHost.StartAsync();
+        var token = await host.SignInAsync("anna");
+        var model = (await host.UserService.GetRecognizers()).Recognizers.First();
+        var word = Word();
+        using var wav = new MemoryStream();
+        using (var writer = new WaveFileWriter(new IgnoreDisposeStream(wav), new WaveFormat(SampleRate, 16, 1)))
+        {
+            writer.Write(word, 0, word.Length);
+        }
+        var audioId = Guid.NewGuid();
+        // As AcousticPronunciationViewModel saves a recorded pronunciation.
+        var command = new SpeechCommand
+        {
+            Name = "Mibevex",
+            IsEnabled = true,
+            IsFullWord = true,
+            IsTriggerIsolated = false,
+            Triggers = [AcousticPronunciationTrigger.Serialize(wav.ToArray(), audioId)],
+            Actions = [new ActionText { Text = "Mibevex" }]
+        };
+        await host.UserService.SaveClientApplicationSpeechCommands(Guid.Empty, JsonConvert.SerializeObject(new SpeechCommandFileContainer([command]), Formatting.None), CancellationToken.None);
+
+        var silence = new byte[SampleRate];
+        var results = await DictateAsync(host, token, model.Id, [.. silence, .. word, .. silence]);
+
+        var recognized = Assert.Single(Assert.Single(results, x => x.Result.Final).Result.Hypotheses[0].Words);
+        Assert.Equal(AcousticPronunciationTrigger.CreateTriggerName(command, audioId.ToString()), recognized.Orthography);
+        Assert.Equal(audioId.ToString(), recognized.AcousticPronunciation?.AcousticPronunciationId);
     }
 }
