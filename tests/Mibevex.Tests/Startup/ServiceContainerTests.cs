@@ -6,8 +6,6 @@ using Mibevex.SunWin.Logic.Service;
 using Mibevex.SunWin.Model;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
-using Newtonsoft.Json.Linq;
 
 namespace Mibevex.Tests.Startup;
 
