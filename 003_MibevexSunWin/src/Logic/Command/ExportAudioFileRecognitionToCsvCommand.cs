@@ -1,6 +1,8 @@
 using static System.Environment;
 using System.IO;
+using System.Text;
 using System.Windows;
+using Mibevex.Sun.Shared.Logic.RecognitionExporter;
 using Mibevex.SunWin.Logic.Service;
 
 namespace Mibevex.SunWin.Logic.Command;
@@ -45,22 +47,8 @@ public class ExportAudioFileRecognitionToCsvCommand : BaseCommand
             fileType: "csv",
             typeDescription: "Comma seperated file",
             recognitions: recognizeFromFile.Recognitions.ToList(),
-            recognitionWrite: (output, info) =>
-            {
-                output.Append($"\"{ToCsvTime(info.StartTime)}\"{csvDelimiter}");
-                output.Append($"\"{ToCsvTime(info.EndTime)}\"{csvDelimiter}");
-                output.Append($"\"{ToCsvTime(info.Duration)}\"{csvDelimiter}");
-                // Quotes inside the text are not escaped, so the text is only trimmed before it is
-                // wrapped in quotes.
-                output.Append($"\"{info.FormattedText?.Trim()}\"{NewLine}");
-            },
-            exportHeaderWrite: (output) =>
-            {
-                output.Append("\"Start time\";");
-                output.Append("\"End time\";");
-                output.Append("\"Duration\";");
-                output.Append($"\"Text\"{NewLine}");
-            },
+            recognitionWrite: WriteRecognition,
+            exportHeaderWrite: WriteHeader,
             exportFooterWrite: (output) => { }
         );
 
@@ -71,7 +59,25 @@ public class ExportAudioFileRecognitionToCsvCommand : BaseCommand
         });
     }
 
-    private string ToCsvTime(TimeSpan time)
+    internal static void WriteRecognition(StringBuilder output, VttExport.RecognitionExportInfo info)
+    {
+        output.Append($"\"{ToCsvTime(info.StartTime)}\"{csvDelimiter}");
+        output.Append($"\"{ToCsvTime(info.EndTime)}\"{csvDelimiter}");
+        output.Append($"\"{ToCsvTime(info.Duration)}\"{csvDelimiter}");
+        // Quotes inside the text are not escaped, so the text is only trimmed before it is
+        // wrapped in quotes.
+        output.Append($"\"{info.FormattedText?.Trim()}\"{NewLine}");
+    }
+
+    internal static void WriteHeader(StringBuilder output)
+    {
+        output.Append("\"Start time\";");
+        output.Append("\"End time\";");
+        output.Append("\"Duration\";");
+        output.Append($"\"Text\"{NewLine}");
+    }
+
+    private static string ToCsvTime(TimeSpan time)
     {
         // Hours are totals, so 26 h 5 min gives "26:05:...". The milliseconds follow a colon, as
         // in 01:02:03:045.

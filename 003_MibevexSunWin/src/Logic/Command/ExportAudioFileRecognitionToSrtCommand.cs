@@ -1,6 +1,8 @@
 using static System.Environment;
 using System.IO;
+using System.Text;
 using System.Windows;
+using Mibevex.Sun.Shared.Logic.RecognitionExporter;
 using Mibevex.SunWin.Logic.Service;
 
 namespace Mibevex.SunWin.Logic.Command;
@@ -35,19 +37,7 @@ public class ExportAudioFileRecognitionToSrtCommand : BaseCommand
             fileType: "srt",
             typeDescription: "SubRip Subtitle file",
             recognitions: recognizeFromFile.Recognitions.ToList(),
-            recognitionWrite: (output, info) =>
-            {
-                // SRT cue numbers start at 1, so the zero-based Index is shifted by one.
-                output.Append($"{info.Index + 1}{NewLine}");
-                output.Append($"{ToSrtTime(info.StartTime)} --> {ToSrtTime(info.EndTime)}{NewLine}");
-                // Each line of a cue gets a "- " prefix. A null FormattedText would throw here,
-                // because the CSV writer's null check is not repeated.
-                var formattedText = "- " + info.FormattedText.Replace(NewLine, NewLine + "- ");
-                output.Append($"{formattedText}");
-                output.Append($"{NewLine}");
-                // The second newline leaves the blank line that SRT needs between cues.
-                output.Append($"{NewLine}");
-            });
+            recognitionWrite: WriteRecognition);
 
         Task.Run(async () =>
         {
@@ -56,7 +46,21 @@ public class ExportAudioFileRecognitionToSrtCommand : BaseCommand
         });
     }
 
-    private string ToSrtTime(TimeSpan time)
+    internal static void WriteRecognition(StringBuilder output, VttExport.RecognitionExportInfo info)
+    {
+        // SRT cue numbers start at 1, so the zero-based Index is shifted by one.
+        output.Append($"{info.Index + 1}{NewLine}");
+        output.Append($"{ToSrtTime(info.StartTime)} --> {ToSrtTime(info.EndTime)}{NewLine}");
+        // Each line of a cue gets a "- " prefix. A null FormattedText would throw here,
+        // because the CSV writer's null check is not repeated.
+        var formattedText = "- " + info.FormattedText.Replace(NewLine, NewLine + "- ");
+        output.Append($"{formattedText}");
+        output.Append($"{NewLine}");
+        // The second newline leaves the blank line that SRT needs between cues.
+        output.Append($"{NewLine}");
+    }
+
+    private static string ToSrtTime(TimeSpan time)
     {
         // The format is HH:MM:SS,mmm with a comma before the milliseconds, as SRT requires. For
         // example, 1.5 s gives 00:00:01,500.

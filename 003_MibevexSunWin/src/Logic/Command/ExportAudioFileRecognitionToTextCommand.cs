@@ -1,6 +1,8 @@
 using static System.Environment;
 using System.IO;
+using System.Text;
 using System.Windows;
+using Mibevex.Sun.Shared.Logic.RecognitionExporter;
 using Mibevex.SunWin.Logic.Service;
 
 namespace Mibevex.SunWin.Logic.Command;
@@ -35,17 +37,19 @@ public class ExportAudioFileRecognitionToTextCommand : BaseCommand
             fileType: "txt",
             typeDescription: "Text file",
             recognitions: recognizeFromFile.Recognitions.ToList(),
-            recognitionWrite: (output, info) =>
-            {
-                // Recognitions are concatenated with no separator, so any line breaks have to come
-                // from FormattedText.
-                output.Append(info.FormattedText);
-            });
+            recognitionWrite: WriteRecognition);
 
         Task.Run(async () =>
         {
             await Task.Delay(1000);
             recognizeFromFile.IsExporting = false;
         });
+    }
+
+    internal static void WriteRecognition(StringBuilder output, VttExport.RecognitionExportInfo info)
+    {
+        // Recognitions are concatenated with no separator, so any line breaks have to come
+        // from FormattedText.
+        output.Append(info.FormattedText);
     }
 }

@@ -44,35 +44,8 @@ namespace Mibevex.SunWin.Logic.Command
             ExportUtility.ExportRecognitions(Path.Combine(dir, Path.GetFileNameWithoutExtension(recognizeFromFile.File) + ".vtt"), "vtt",
                 "WebVTT file",
                 recognizeFromFile.Recognitions.ToList(),
-                (StringBuilder output, VttExport.RecognitionExportInfo info) =>
-                {
-                    output.Append(
-                        $"{ToVttTime(info.StartTime)} --> {ToVttTime(info.EndTime)}");
-
-                    output.Append($"{System.Environment.NewLine}");
-                    string text = info.FormattedText;
-                    // A recognition spanning several lines gets "- " before every line, so
-                    // "Hi\r\nYes" becomes "- Hi\r\n- Yes".
-                    if (text.Contains(System.Environment.NewLine))
-                    {
-                        text = "- " + text.Replace(System.Environment.NewLine, System.Environment.NewLine + "- ");
-                    }
-
-                    output.Append($"{text}");
-
-                    // The second newline leaves a blank line, which ends the cue.
-                    output.Append($"{System.Environment.NewLine}");
-
-                    output.Append($"{System.Environment.NewLine}");
-                },
-                output =>
-                {
-                    // The file must start with the WEBVTT header followed by a blank line, before
-                    // any cue.
-                    output.Append("WEBVTT");
-                    output.Append($"{System.Environment.NewLine}");
-                    output.Append($"{System.Environment.NewLine}");
-                },
+                WriteRecognition,
+                WriteHeader,
                 output => { }
             );
             // Fake loading a little extra, so the save indicator do not blink to fast
@@ -83,11 +56,42 @@ namespace Mibevex.SunWin.Logic.Command
             });
         }
 
+        internal static void WriteRecognition(StringBuilder output, VttExport.RecognitionExportInfo info)
+        {
+            output.Append(
+                $"{ToVttTime(info.StartTime)} --> {ToVttTime(info.EndTime)}");
+
+            output.Append($"{System.Environment.NewLine}");
+            string text = info.FormattedText;
+            // A recognition spanning several lines gets "- " before every line, so
+            // "Hi\r\nYes" becomes "- Hi\r\n- Yes".
+            if (text.Contains(System.Environment.NewLine))
+            {
+                text = "- " + text.Replace(System.Environment.NewLine, System.Environment.NewLine + "- ");
+            }
+
+            output.Append($"{text}");
+
+            // The second newline leaves a blank line, which ends the cue.
+            output.Append($"{System.Environment.NewLine}");
+
+            output.Append($"{System.Environment.NewLine}");
+        }
+
+        internal static void WriteHeader(StringBuilder output)
+        {
+            // The file must start with the WEBVTT header followed by a blank line, before
+            // any cue.
+            output.Append("WEBVTT");
+            output.Append($"{System.Environment.NewLine}");
+            output.Append($"{System.Environment.NewLine}");
+        }
+
         /// <summary>
         /// Hours come from TotalHours so that spans over a day keep counting, e.g. 25h 3m 4.5s
         /// becomes "25:03:04.500".
         /// </summary>
-        private string ToVttTime(TimeSpan time)
+        private static string ToVttTime(TimeSpan time)
         {
             return
                 $"{((int)time.TotalHours).ToString("00")}:{time.Minutes.ToString("00")}:{time.Seconds.ToString("00")}.{time.Milliseconds.ToString("000")}";

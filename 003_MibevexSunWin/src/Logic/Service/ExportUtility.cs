@@ -46,16 +46,7 @@ public static class ExportUtility
 
         try
         {
-            var items = recognitions.ToList();
-            var content = new VttExport().ExportRecognitions(
-                items.Select(x => x.Item2),
-                (output, info) =>
-                {
-                    info.FormattedText = items[info.Index].Item1;
-                    recognitionWrite(output, info);
-                },
-                exportHeaderWrite ?? (_ => { }),
-                exportFooterWrite ?? (_ => { }));
+            var content = FormatRecognitions(recognitions, recognitionWrite, exportHeaderWrite, exportFooterWrite);
             File.WriteAllText(saveFileDialog.FileName, content, Encoding.UTF8);
         }
         catch (Exception ex)
@@ -66,5 +57,27 @@ public static class ExportUtility
                 MessageBoxButton.OK,
                 MessageBoxImage.Warning);
         }
+    }
+
+    /// <summary>
+    /// The file's content, written by 008's VttExport.ExportRecognitions with the caller's
+    /// writers; each recognition's text is handed to recognitionWrite as FormattedText.
+    /// </summary>
+    internal static string FormatRecognitions(
+        IEnumerable<(string, RecognitionResult)> recognitions,
+        Action<StringBuilder, VttExport.RecognitionExportInfo> recognitionWrite,
+        Action<StringBuilder>? exportHeaderWrite = null,
+        Action<StringBuilder>? exportFooterWrite = null)
+    {
+        var items = recognitions.ToList();
+        return new VttExport().ExportRecognitions(
+            items.Select(x => x.Item2),
+            (output, info) =>
+            {
+                info.FormattedText = items[info.Index].Item1;
+                recognitionWrite(output, info);
+            },
+            exportHeaderWrite ?? (_ => { }),
+            exportFooterWrite ?? (_ => { }));
     }
 }
