@@ -1,3 +1,10 @@
+using Mibevex.Sun.Shared.Logic;
+using Mibevex.SunWin.Logic.LocalService;
+using Mibevex.SunWin.Logic.OnlineService;
+using Mibevex.SunWin.Logic.Service;
+using Mibevex.SunWin.Model;
+using Microsoft.Extensions.Logging.Abstractions;
+
 namespace Mibevex.Tests.Recognition;
 
 /// <summary>
@@ -45,6 +52,18 @@ internal static class TestModel
             "  mfcc-config: mfcc_hires.conf\n" +
             "  ivector-extraction-config: ivector_extractor.conf\n");
         return folder;
+    }
+
+    /// <summary>
+    /// The model manager of an offline user (the online client is not logged in, so it lists no
+    /// models): local models only, decoder.json read from the application's ExeDirectory.
+    /// </summary>
+    public static RecognizerModelManager CreateModelManager(ApplicationInformation applicationInformation, StoredUserSettings storedUserSettings)
+    {
+        var settings = new LocalRecognizerSettings();
+        var onlineClient = new OnlineClient(null!, null!, null!, null!, null!, new StoredUserSettings(), new ManualAuthenticationTokenService(), null!, null!, null!, NullLogger<OnlineClient>.Instance);
+        return new RecognizerModelManager(new LocalClient(applicationInformation, settings, NullLogger<LocalClient>.Instance), onlineClient,
+            storedUserSettings, applicationInformation, null!, settings, NullLogger<RecognizerModelManager>.Instance);
     }
 
     /// <summary>
