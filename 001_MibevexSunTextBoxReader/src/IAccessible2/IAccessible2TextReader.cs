@@ -85,7 +85,7 @@ namespace Mibevex.Sun.TextBoxReader.IAccessible2
 
             try
             {
-                var (focusWindow, processId) = GetFocusWindow();
+                var (focusWindow, processId) = FocusedWindow.Get();
                 var iid = IID_IAccessible;
                 if (AccessibleObjectFromWindow(focusWindow, OBJID_CLIENT, ref iid, out var obj) != 0 || obj is not IAccessible accessible)
                 {
@@ -180,45 +180,6 @@ namespace Mibevex.Sun.TextBoxReader.IAccessible2
             }
             return accessible2 as IAccessibleText;
         }
-
-        private static (nint hwnd, int processId) GetFocusWindow()
-        {
-            var foreground = GetForegroundWindow();
-            var threadId = GetWindowThreadProcessId(foreground, out var processId);
-            var info = new GUITHREADINFO { cbSize = Marshal.SizeOf<GUITHREADINFO>() };
-            var hwnd = GetGUIThreadInfo(threadId, ref info) && info.hwndFocus != 0 ? info.hwndFocus : foreground;
-            return (hwnd, processId);
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct RECT
-        {
-            public int Left, Top, Right, Bottom;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct GUITHREADINFO
-        {
-            public int cbSize;
-            public int flags;
-            public nint hwndActive;
-            public nint hwndFocus;
-            public nint hwndCapture;
-            public nint hwndMenuOwner;
-            public nint hwndMoveSize;
-            public nint hwndCaret;
-            public RECT rcCaret;
-        }
-
-        [DllImport("user32.dll")]
-        private static extern nint GetForegroundWindow();
-
-        [DllImport("user32.dll")]
-        private static extern uint GetWindowThreadProcessId(nint hWnd, out int processId);
-
-        [DllImport("user32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool GetGUIThreadInfo(uint idThread, ref GUITHREADINFO lpgui);
 
         [DllImport("oleacc.dll")]
         private static extern int AccessibleObjectFromWindow(nint hwnd, uint dwObjectID, ref Guid riid,

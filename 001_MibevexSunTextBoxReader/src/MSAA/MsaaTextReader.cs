@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Accessibility;
+using Mibevex.Sun.TextBoxReader.Core;
 
 namespace Mibevex.Sun.TextBoxReader.MSAA;
 
@@ -21,36 +22,6 @@ public class MsaaTextReader : ITextBoxReader
     private const int CHILDID_SELF = 0;
     private static readonly Guid IID_IAccessible = new("618736E0-3C3D-11CF-810C-00AA00389B71");
 
-    [StructLayout(LayoutKind.Sequential)]
-    private struct RECT
-    {
-        public int Left, Top, Right, Bottom;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    private struct GUITHREADINFO
-    {
-        public int cbSize;
-        public int flags;
-        public IntPtr hwndActive;
-        public IntPtr hwndFocus;
-        public IntPtr hwndCapture;
-        public IntPtr hwndMenuOwner;
-        public IntPtr hwndMoveSize;
-        public IntPtr hwndCaret;
-        public RECT rcCaret;
-    }
-
-    [DllImport("user32.dll")]
-    private static extern IntPtr GetForegroundWindow();
-
-    [DllImport("user32.dll")]
-    private static extern uint GetWindowThreadProcessId(IntPtr hWnd, out int processId);
-
-    [DllImport("user32.dll")]
-    [return: MarshalAs(UnmanagedType.Bool)]
-    private static extern bool GetGUIThreadInfo(uint idThread, ref GUITHREADINFO lpgui);
-
     [DllImport("oleacc.dll")]
     private static extern int AccessibleObjectFromWindow(IntPtr hwnd, uint dwObjectID, ref Guid riid,
         [MarshalAs(UnmanagedType.IUnknown)] out object ppvObject);
@@ -61,10 +32,7 @@ public class MsaaTextReader : ITextBoxReader
     {
         try
         {
-            var foreground = GetForegroundWindow();
-            var threadId = GetWindowThreadProcessId(foreground, out var processId);
-            var info = new GUITHREADINFO { cbSize = Marshal.SizeOf<GUITHREADINFO>() };
-            var focusWindow = GetGUIThreadInfo(threadId, ref info) && info.hwndFocus != IntPtr.Zero ? info.hwndFocus : foreground;
+            var (focusWindow, processId) = FocusedWindow.Get();
 
             var iid = IID_IAccessible;
             if (AccessibleObjectFromWindow(focusWindow, OBJID_CLIENT, ref iid, out var obj) != 0 || obj is not IAccessible accessible)

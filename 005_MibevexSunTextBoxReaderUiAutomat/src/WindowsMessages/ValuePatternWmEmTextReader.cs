@@ -1,3 +1,4 @@
+using Mibevex.Sun.TextBoxReader.Core;
 using System;
 using System.Windows.Automation;
 using Mibevex.Sun.TextBoxReader.UiAutomation;

@@ -3,12 +3,12 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace Mibevex.Sun.TextBoxReader.WindowsMessages;
+namespace Mibevex.Sun.TextBoxReader.Core;
 
 /// <summary>
 /// The window that has the keyboard focus in the foreground application, with its process.
 /// </summary>
-internal static class FocusedWindow
+public static class FocusedWindow
 {
     [StructLayout(LayoutKind.Sequential)]
     private struct RECT
