@@ -408,24 +408,6 @@ namespace Mibevex.Wav2vecWorker.ApiClient
             return content_;
         }
 
-        private void AppendQuery(System.Text.StringBuilder urlBuilder_, string name, object? value)
-        {
-            if (value == null)
-            {
-                return;
-            }
-            if (!(value is string) && value is System.Collections.IEnumerable items)
-            {
-                foreach (var item in items)
-                {
-                    AppendQuery(urlBuilder_, name, item);
-                }
-                return;
-            }
-            urlBuilder_.Append(urlBuilder_.ToString().Contains('?') ? '&' : '?');
-            urlBuilder_.Append(System.Uri.EscapeDataString(name)).Append('=').Append(System.Uri.EscapeDataString(ConvertToString(value, System.Globalization.CultureInfo.InvariantCulture)));
-        }
-
         private void AppendForm(System.Net.Http.MultipartFormDataContent content_, string name, object? value)
         {
             if (value == null)
@@ -449,58 +431,6 @@ namespace Mibevex.Wav2vecWorker.ApiClient
                 return;
             }
             content_.Add(new System.Net.Http.StringContent(ConvertToString(value, System.Globalization.CultureInfo.InvariantCulture)), name);
-        }
-
-        private string ConvertToString(object? value, System.Globalization.CultureInfo cultureInfo)
-        {
-            if (value == null)
-            {
-                return "";
-            }
-
-            if (value is System.Enum)
-            {
-                var name = System.Enum.GetName(value.GetType(), value);
-                if (name != null)
-                {
-                    var field = System.Reflection.IntrospectionExtensions.GetTypeInfo(value.GetType()).GetDeclaredField(name);
-                    if (field != null)
-                    {
-                        var attribute = System.Reflection.CustomAttributeExtensions.GetCustomAttribute(field, typeof(System.Runtime.Serialization.EnumMemberAttribute))
-                            as System.Runtime.Serialization.EnumMemberAttribute;
-                        if (attribute != null)
-                        {
-                            return attribute.Value != null ? attribute.Value : name;
-                        }
-                    }
-
-                    var converted = System.Convert.ToString(System.Convert.ChangeType(value, System.Enum.GetUnderlyingType(value.GetType()), cultureInfo));
-                    return converted == null ? string.Empty : converted;
-                }
-            }
-            else if (value is bool)
-            {
-                return System.Convert.ToString((bool)value, cultureInfo).ToLowerInvariant();
-            }
-            else if (value is byte[])
-            {
-                return System.Convert.ToBase64String((byte[]) value);
-            }
-            else if (value is System.DateTimeOffset)
-            {
-                return ((System.DateTimeOffset)value).ToString("o", cultureInfo);
-            }
-            else if (value is System.DateTime)
-            {
-                return ((System.DateTime)value).ToString("o", cultureInfo);
-            }
-            else if (value is System.TimeSpan)
-            {
-                return ((System.TimeSpan)value).ToString("c", cultureInfo);
-            }
-
-            var result = System.Convert.ToString(value, cultureInfo);
-            return result == null ? "" : result;
         }
     }
 }
