@@ -47,8 +47,9 @@ public sealed class TsfAgentHost : IDisposable
     }
 
     /// <summary>
-    /// Inserts the text at the caret of the focused document. False when no agent has the focus or
-    /// the agent did not confirm the insertion in time.
+    /// Inserts the text at the caret of the focused document. False when no agent has the focus, the
+    /// text could not be sent to it or the agent refused it; an agent that received the text but
+    /// answers late counts as done.
     /// </summary>
     public bool TryInsert(string text)
     {
@@ -103,6 +104,12 @@ public sealed class TsfAgentHost : IDisposable
         {
             return agent.Ask(request, AnswerTimeout);
         }
+        catch (TimeoutException ex) when (request.Type == "insert")
+        {
+            // The agent has the text: inserting it again by another route would type it twice.
+            logger.LogInformation(ex, "The Text Services Framework agent received the text but answered late");
+            return new TsfAgentMessage { Id = request.Id, Ok = true };
+        }
         catch (Exception ex)
         {
             logger.LogInformation(ex, "The Text Services Framework agent did not answer '{Type}'", request.Type);
@@ -127,7 +134,9 @@ public sealed class TsfAgentHost : IDisposable
                     PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                 await pipe.WaitForConnectionAsync(stop.Token);
                 var agent = new AgentConnection(pipe);
-                _ = Task.Run(() => ReadAgent(agent));
+                // Each agent is read on its own thread, so an answer that Ask waits for doesn't wait
+                // for the thread pool.
+                new Thread(() => ReadAgent(agent)) { IsBackground = true, Name = "TSF agent" }.Start();
             }
             catch (OperationCanceledException)
             {
@@ -150,13 +159,14 @@ public sealed class TsfAgentHost : IDisposable
         }
     }
 
-    private async Task ReadAgent(AgentConnection agent)
+    private void ReadAgent(AgentConnection agent)
     {
+        using var stopping = stop.Token.Register(agent.Dispose);
         try
         {
             while (!stop.IsCancellationRequested)
             {
-                var line = await agent.Reader.ReadLineAsync(stop.Token);
+                var line = agent.Reader.ReadLine();
                 if (line == null)
                 {
                     break;
@@ -193,12 +203,9 @@ public sealed class TsfAgentHost : IDisposable
                 }
             }
         }
-        catch (Exception ex) when (ex is not OperationCanceledException)
+        catch (Exception ex)
         {
             logger.LogInformation(ex, "A Text Services Framework agent disconnected");
-        }
-        catch (OperationCanceledException)
-        {
         }
         finally
         {

@@ -69,24 +69,34 @@ internal sealed class FakeTsfAgent : IDisposable
         var reader = new StreamReader(pipe, new UTF8Encoding(false));
         Send(new TsfAgentMessage { Type = "hello", ProcessId = 4242, ProcessName = "target" });
         Send(new TsfAgentMessage { Type = "focus", Focused = true });
-        Task.Run(() =>
+        // Another process: its reading doesn't wait for this process's thread pool.
+        new Thread(() =>
         {
-            string? line;
-            while ((line = reader.ReadLine()) != null)
-            {
-                var request = JsonSerializer.Deserialize<TsfAgentMessage>(line, json)!;
-                if (request.Type == "insert")
-                {
-                    lock (Inserted) Inserted.Add(request.Text!);
-                    Send(new TsfAgentMessage { Type = "inserted", Id = request.Id, Ok = true });
-                }
-                else if (request.Type == "read")
-                {
-                    Send(new TsfAgentMessage { Type = "text", Id = request.Id, Ok = true, Text = "", Caret = 0 });
-                }
-            }
-        });
+            try { Answer(reader); }
+            catch (Exception ex) when (ex is IOException or ObjectDisposedException) { }
+        }) { IsBackground = true }.Start();
     }
+
+    private void Answer(StreamReader reader)
+    {
+        string? line;
+        while ((line = reader.ReadLine()) != null)
+        {
+            var request = JsonSerializer.Deserialize<TsfAgentMessage>(line, json)!;
+            if (request.Type == "insert")
+            {
+                Thread.Sleep(AnswerDelay);
+                lock (Inserted) Inserted.Add(request.Text!);
+                Send(new TsfAgentMessage { Type = "inserted", Id = request.Id, Ok = true });
+            }
+            else if (request.Type == "read")
+            {
+                Send(new TsfAgentMessage { Type = "text", Id = request.Id, Ok = true, Text = "", Caret = 0 });
+            }
+        }
+    }
+
+    public TimeSpan AnswerDelay { get; set; }
 
     private void Send(TsfAgentMessage message)
     {

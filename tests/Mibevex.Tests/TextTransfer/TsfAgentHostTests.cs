@@ -31,4 +31,26 @@ public class TsfAgentHostTests
             folder.Delete(true);
         }
     }
+
+    [Fact]
+    public void Text_the_agent_received_counts_as_inserted_when_its_answer_is_late()
+    {
+        var folder = Directory.CreateTempSubdirectory("mibevex-tsf-");
+        try
+        {
+            var files = new TsfAgentFiles(NullLogger<TsfAgentFiles>.Instance, folder.FullName, folder.FullName, "mibevex-test-" + Guid.NewGuid().ToString("N"));
+            using var host = new TsfAgentHost(files, NullLogger<TsfAgentHost>.Instance, () => 4242);
+            using var agent = new FakeTsfAgent(files.PipeName);
+            agent.WaitUntilFocused(host);
+            host.AnswerTimeout = TimeSpan.FromMilliseconds(20);
+            agent.AnswerDelay = TimeSpan.FromMilliseconds(200);
+
+            // True, so the caller doesn't insert it a second time by the clipboard.
+            Assert.True(host.TryInsert("hello"));
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
 }
