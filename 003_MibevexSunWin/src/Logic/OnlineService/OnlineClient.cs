@@ -352,7 +352,11 @@ namespace Mibevex.SunWin.Logic.OnlineService
 
         private async Task<(bool Success, string UserName, SunAuthenticationToken Token)> NewLogin()
         {
-            var loginResult = await loginService.Login(false);
+            var login = loginService.Login(false);
+            // IsLoggingIn is the login service's; the speechbar re-raises it under this name.
+            OnPropertyChanged(nameof(ILoginService.IsLoggingIn));
+            var loginResult = await login;
+            OnPropertyChanged(nameof(ILoginService.IsLoggingIn));
 
             if (loginResult.IsLoggedIn && loginResult.Token != null)
             {
