@@ -119,6 +119,8 @@ namespace Mibevex.SunWin
             // The logger is built before the first container so settings setup can already log;
             // dispose: true hands its lifetime to the logging provider.
             Serilog.Core.Logger serillogger = ConfigLogger.SetupLogger(configuration, logFile);
+            // Log.CloseAndFlush in UnhandledExceptionsHandler releases the log file through this.
+            Log.Logger = serillogger;
             serviceCollection.AddLogging(builder => { builder.AddSerilog(serillogger, dispose: true);});
 
             // This first provider exists only to obtain a logger for settings setup; the real
