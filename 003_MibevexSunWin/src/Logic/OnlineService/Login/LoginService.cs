@@ -75,6 +75,9 @@ public class LoginService : ILoginService
                 var contextTask = listener.GetContextAsync();
                 if (await Task.WhenAny(contextTask, timeout) != contextTask)
                 {
+                    // The wait faults once the listener is disposed; observed here, it doesn't
+                    // reach TaskScheduler.UnobservedTaskException.
+                    _ = contextTask.ContinueWith(task => task.Exception, TaskContinuationOptions.OnlyOnFaulted);
                     return new LoginResult { ErrorMessage = "The login in the browser was not completed in time" };
                 }
 
