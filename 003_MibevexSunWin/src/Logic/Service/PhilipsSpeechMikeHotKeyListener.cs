@@ -46,19 +46,23 @@ namespace Mibevex.SunWin.Logic.Service
             this.liveRecognition = liveRecognition;
             this.logger = logger;
             this.userInformation = userInformation;
-            // The control is created on this thread, the record LED is set back on it.
-            this.controlContext = System.Threading.SynchronizationContext.Current;
+            // The container builds this on Startup's background thread, so the control is created
+            // on the UI thread's dispatcher, and the record LED is set back on it.
+            this.controlContext = new System.Windows.Threading.DispatcherSynchronizationContext(System.Windows.Application.Current.Dispatcher);
 
             try
             {
-                _SpMikeCtrl = new SpeechMikeControl();
-                _SpMikeCtrl.Initialize();
-                _SpMikeCtrl.SPMEventButton += _SpMikeCtrl_SPMEventButton;
-                _SpMikeCtrl.SPMEventDeviceConnected += _SpMikeCtrl_SPMEventDeviceConnected;
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                {
+                    _SpMikeCtrl = new SpeechMikeControl();
+                    _SpMikeCtrl.Initialize();
+                    _SpMikeCtrl.SPMEventButton += _SpMikeCtrl_SPMEventButton;
+                    _SpMikeCtrl.SPMEventDeviceConnected += _SpMikeCtrl_SPMEventDeviceConnected;
 
-                this.userInformation.PropertyChanged += this.UserInformation_PropertyChanged;
-                this.liveRecognition.PropertyChanged += this.LiveRecognition_PropertyChanged;
-                ToggleSpeechMikeActivation();
+                    this.userInformation.PropertyChanged += this.UserInformation_PropertyChanged;
+                    this.liveRecognition.PropertyChanged += this.LiveRecognition_PropertyChanged;
+                    ToggleSpeechMikeActivation();
+                });
             }
             catch (Exception ex)
             {
