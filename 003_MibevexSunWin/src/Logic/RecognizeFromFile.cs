@@ -319,7 +319,7 @@ namespace Mibevex.SunWin.Logic.Service
         {
             int taskStartCounter = this.startCounter;
             // Recognitions still queued while in Eos are drained; once the recognizer is cleared
-            // or leaves these states, anything left stays in the queue.
+            // or leaves these states, the newest loop handles what is left below.
             while (taskStartCounter == this.startCounter && this.currentRecognizer != null && (this.currentRecognizer?.State == RecognizerState.Dictating || this.currentRecognizer?.State == RecognizerState.Eos))
             {
                 if (this.recognitionQueue.TryDequeue(out var recognitionResult))
@@ -330,6 +330,10 @@ namespace Mibevex.SunWin.Logic.Service
                 {
                     await Task.Delay(20);
                 }
+            }
+            while (taskStartCounter == this.startCounter && this.recognitionQueue.TryDequeue(out var recognitionResult))
+            {
+                this.HandleRecognition(recognitionResult);
             }
         }
 

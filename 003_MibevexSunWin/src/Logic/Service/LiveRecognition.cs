@@ -409,6 +409,12 @@ public class LiveRecognition : BaseNotifyPropertyChanged, IDisposable
 				await Task.Delay(20);
 			}
 		}
+		// The newest loop handles what is still queued, such as a final result that came just
+		// before the recognizer turned Ready, so it isn't typed into the next session.
+		while (taskStartCounter == startCounter && recognitionQueue.TryDequeue(out var result))
+		{
+			HandleRecognition(result);
+		}
 	}
 
 	private void HandleRecognition(RecognitionResult recognitionResult)
