@@ -105,9 +105,13 @@ namespace Mibevex.SunWin.View
                     return;
                 }
 
-                // The centre is read before the grid is numbered anew inside the cell.
-                selectedCenters.Push(mouseGridWindow!.GetCenterOfGridChoice(number));
-                mouseGridWindow.SelectGridChoice(number);
+                // The centre is read before the grid is numbered anew inside the cell, and kept
+                // only when the grid zooms into it, so undo stays in step with the window.
+                var center = mouseGridWindow!.GetCenterOfGridChoice(number);
+                if (mouseGridWindow.SelectGridChoice(number))
+                {
+                    selectedCenters.Push(center);
+                }
             });
         }
 

@@ -170,14 +170,17 @@ namespace Mibevex.SunWin.View {
             ResizeGrid(new GridSizeItem(GetElement(null), new GridLength(0, GridUnitType.Pixel), new GridLength(0, GridUnitType.Pixel), new GridLength(0, GridUnitType.Pixel), new GridLength(0, GridUnitType.Pixel)));
         }
 
-        public void SelectGridChoice(int number) {
+        /// <summary>
+        /// Returns whether the grid zoomed into the cell.
+        /// </summary>
+        public bool SelectGridChoice(int number) {
             var element = GetElement(number);
 
             var elementPoint = element.TransformToAncestor(OverlayGrid).Transform(new Point(0, 0));
 
             // Cells under 15 pixels in both directions are not zoomed further.
             if (element.ActualWidth < MinimumGridSize && element.ActualHeight < MinimumGridSize) {
-                return;
+                return false;
             }
 
             // The margins frame the chosen cell inside the overlay; on 1920x1080 a 192x180 cell at
@@ -188,6 +191,7 @@ namespace Mibevex.SunWin.View {
             GridLength right = new GridLength(Math.Max(0, OverlayGrid.ActualWidth - elementPoint.X - element.ActualWidth), GridUnitType.Pixel);
 
             ResizeGrid(new GridSizeItem(element, top, bottom, left, right));
+            return true;
         }
 
         private void ResizeGrid(GridSizeItem gridSize) {
