@@ -9,7 +9,8 @@ namespace Mibevex.SunWin.View
     {
         public PrivacyPolicyDeleteRecodringsDialog()
         {
-            // Only loads the markup, which holds a single empty grid.
+            // Only loads the markup: the message, the question and the two buttons that close the
+            // dialog with false or true.
             InitializeComponent();
         }
     }
