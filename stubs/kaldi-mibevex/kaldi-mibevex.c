@@ -299,6 +299,7 @@ static void process_frame(decoder *dec, const float *samples, int length)
             memset(current, 0, sizeof(stretch));
             current->start = frame_start;
             dec->in_stretch = 1;
+            dec->silent_frames = 0;
         }
         else {
             current = &dec->stretches[dec->number_of_stretches - 1];
