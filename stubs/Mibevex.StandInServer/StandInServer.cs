@@ -20,7 +20,7 @@ public static class StandInServer
     /// Builds the stand-in and starts it on 127.0.0.1 at the given port (0 takes a free one; see
     /// <see cref="GetBaseAddress"/>). Dispose or stop the returned application to end it.
     /// </summary>
-    public static async Task<WebApplication> StartAsync(int port = 0, StandInOptions? options = null, TimeProvider? clock = null)
+    public static async Task<WebApplication> StartAsync(int port = 0, StandInOptions? options = null)
     {
         options ??= new StandInOptions();
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(StandInServer).Assembly.GetName().Name });
@@ -34,7 +34,6 @@ public static class StandInServer
             kestrel.Limits.MaxRequestBodySize = 256 * 1024 * 1024;
         });
         builder.Services.AddSingleton(options);
-        builder.Services.AddSingleton(clock ?? TimeProvider.System);
         builder.Services.AddSingleton<StandInState>();
 
         var app = builder.Build();
@@ -289,11 +288,6 @@ public static class StandInServer
 
         app.MapGet("/api/WindowsClient/GetWindowsInstaller", (HttpRequest request, StandInState state) =>
             Guid.TryParse(request.Query["id"], out var id) && state.FindRelease(id) is { } release
-                ? Results.File(release.Installer, "application/octet-stream", $"Mibevex Sun v{release.Version}.msi")
-                : Results.NotFound());
-
-        app.MapGet("/api/WindowsClient/GetLatestWindowsInstaller", (StandInState state) =>
-            state.FindRelease(null) is { } release
                 ? Results.File(release.Installer, "application/octet-stream", $"Mibevex Sun v{release.Version}.msi")
                 : Results.NotFound());
     }

@@ -12,7 +12,6 @@ public enum SpeechCommandsKind
 {
     UserGlobal,
     UserRecognizerType,
-    Group,
     RecognizerType
 }
 
@@ -29,7 +28,7 @@ public class StoredSpeechCommands
 {
     public Guid Id { get; init; } = Guid.NewGuid();
     public SpeechCommandsKind Kind { get; init; }
-    /// <summary>User name for the user kinds, group name for Group, null for RecognizerType.</summary>
+    /// <summary>User name for the user kinds, null for RecognizerType.</summary>
     public string? Owner { get; init; }
     public Guid? RecognizerTypeId { get; init; }
     public string? RecognizerTypeName { get; init; }
@@ -77,32 +76,28 @@ public class WindowsClientRelease
 
 /// <summary>
 /// The stand-in's whole state, behind one lock. Tests and the program reach it through
-/// <see cref="StandInServer.GetStandInState"/> to set up what an administrator would (groups,
-/// group answers, shared speech commands, new policy versions, releases).
+/// <see cref="StandInServer.GetStandInState"/> to set up what an administrator would (new policy
+/// versions, releases).
 /// </summary>
 public class StandInState
 {
     private readonly object sync = new();
     private readonly StandInOptions options;
-    private readonly TimeProvider clock;
     private readonly Dictionary<string, TokenSession> byAccessToken = new();
     private readonly Dictionary<string, TokenSession> byRefreshToken = new();
     private readonly Dictionary<string, (string UserName, string RedirectUri, DateTimeOffset Expires)> authorizationCodes = new();
-    private readonly Dictionary<string, HashSet<string>> groups = new(StringComparer.OrdinalIgnoreCase);
     private readonly List<RecognizerModel> recognizers = [];
     private readonly List<StoredSpeechCommands> speechCommands = [];
     private readonly List<PrivacyPolicyVersion> privacyPolicies = [];
     private readonly Dictionary<(string UserName, PrivacyPolicyType Type), PrivacyPolicyAnswer> userAnswers = new();
-    private readonly Dictionary<(string GroupName, PrivacyPolicyType Type), bool> groupAnswers = new();
     private readonly Dictionary<Guid, SpeechSession> sessions = new();
     private readonly Dictionary<Guid, CrashReport> crashReports = new();
     private readonly Dictionary<Guid, (string UserName, Mibevex.DictionaryBackend.ApiClient.CreateReportDTO Report)> wordReports = new();
     private readonly List<WindowsClientRelease> releases = [];
 
-    public StandInState(StandInOptions options, TimeProvider clock)
+    public StandInState(StandInOptions options)
     {
         this.options = options;
-        this.clock = clock;
         AddRecognizer(new RecognizerModel(new Guid("6f1d2c3a-9b7e-4c51-8a0d-1e2f3a4b5c6d"), "Dansk diktat", "Stand-in recognizer for Danish dictation", "2026-01-15", 0)
         {
             Tag = "da-dictation",
@@ -125,7 +120,7 @@ public class StandInState
 
     public StandInOptions Options => options;
 
-    public DateTimeOffset Now => clock.GetUtcNow();
+    public DateTimeOffset Now => DateTimeOffset.UtcNow;
 
     // ---- Tokens ---------------------------------------------------------------------------
 
@@ -168,11 +163,11 @@ public class StandInState
         }
     }
 
-    /// <summary>The user of a valid access token, else null.</summary>
     /// <summary>True when the password is the user's, or when no user table is configured.</summary>
     public bool CheckPassword(string userName, string password) =>
         options.Users is null || (options.Users.TryGetValue(userName, out var expected) && expected == password);
 
+    /// <summary>The user of a valid access token, else null.</summary>
     public string? GetUserName(string accessToken)
     {
         lock (sync)
@@ -223,23 +218,6 @@ public class StandInState
 
     private static string Base64UrlEncode(byte[] bytes) => Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
-    // ---- Groups ---------------------------------------------------------------------------
-
-    public void AddUserToGroup(string groupName, string userName)
-    {
-        lock (sync)
-        {
-            if (!groups.TryGetValue(groupName, out var members))
-            {
-                groups[groupName] = members = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            }
-            members.Add(userName);
-        }
-    }
-
-    private IEnumerable<string> GroupsOf(string userName) =>
-        groups.Where(x => x.Value.Contains(userName)).Select(x => x.Key).OrderBy(x => x, StringComparer.OrdinalIgnoreCase);
-
     // ---- Recognizers ----------------------------------------------------------------------
 
     public void AddRecognizer(RecognizerModel recognizer)
@@ -277,62 +255,40 @@ public class StandInState
 
     // ---- Speech commands ------------------------------------------------------------------
 
-    /// <summary>Adds a collection an administrator made for a group or a recognizer type.</summary>
-    public StoredSpeechCommands AddSpeechCommands(SpeechCommandsKind kind, string? owner, Guid? recognizerTypeId, string speechCommandsJson)
-    {
-        lock (sync)
-        {
-            var collection = new StoredSpeechCommands
-            {
-                Kind = kind,
-                Owner = owner,
-                RecognizerTypeId = recognizerTypeId,
-                RecognizerTypeName = recognizers.FirstOrDefault(x => x.RecognizerTypeId == recognizerTypeId)?.RecognizerTypeName,
-                SpeechCommands = speechCommandsJson
-            };
-            speechCommands.Add(collection);
-            return collection;
-        }
-    }
-
     public UserSpeechCommandsDto GetSpeechCommands(string userName)
     {
         lock (sync)
         {
-            var userGroups = GroupsOf(userName).ToHashSet(StringComparer.OrdinalIgnoreCase);
-            var visible = VisibleSpeechCommands(userName, userGroups).ToList();
+            var visible = VisibleSpeechCommands(userName).ToList();
             return new UserSpeechCommandsDto
             {
                 UserGlobalSpeechCommands = visible.Where(x => x.Kind == SpeechCommandsKind.UserGlobal)
                     .Select(x => new UserGlobalSpeechCommands { PostProcessId = x.Id, HasWriteAccess = true, SpeechCommands = x.SpeechCommands }).ToList(),
                 UserRecognizerTypeSpecificSpeechCommands = visible.Where(x => x.Kind == SpeechCommandsKind.UserRecognizerType)
                     .Select(x => new UserRecognizerTypeSpecificSpeechCommands { PostProcessId = x.Id, HasWriteAccess = true, SpeechCommands = x.SpeechCommands, RecognizerTypeId = x.RecognizerTypeId ?? Guid.Empty, RecognizerTypeName = x.RecognizerTypeName }).ToList(),
-                GroupSpeechCommands = visible.Where(x => x.Kind == SpeechCommandsKind.Group)
-                    .Select(x => new GroupSpeechCommands { PostProcessId = x.Id, HasWriteAccess = false, SpeechCommands = x.SpeechCommands, RecognizerTypeId = x.RecognizerTypeId, RecognizerTypeName = x.RecognizerTypeName, GroupName = x.Owner }).ToList(),
+                GroupSpeechCommands = [],
                 RecognizerTypeSpeechCommands = visible.Where(x => x.Kind == SpeechCommandsKind.RecognizerType)
                     .Select(x => new RecognizerTypeSpeechCommands { PostProcessId = x.Id, HasWriteAccess = false, SpeechCommands = x.SpeechCommands, RecognizerTypeId = x.RecognizerTypeId ?? Guid.Empty, RecognizerTypeName = x.RecognizerTypeName }).ToList()
             };
         }
     }
 
-    /// <summary>The speech-command JSON that applies to a user on one recognizer type (own, group and type collections).</summary>
+    /// <summary>The speech-command JSON that applies to a user on one recognizer type (own and type collections).</summary>
     public List<string> GetSpeechCommandsFor(string userName, Guid? recognizerTypeId)
     {
         lock (sync)
         {
-            var userGroups = GroupsOf(userName).ToHashSet(StringComparer.OrdinalIgnoreCase);
-            return VisibleSpeechCommands(userName, userGroups)
+            return VisibleSpeechCommands(userName)
                 .Where(x => x.RecognizerTypeId == null || x.RecognizerTypeId == recognizerTypeId)
                 .Select(x => x.SpeechCommands)
                 .ToList();
         }
     }
 
-    private IEnumerable<StoredSpeechCommands> VisibleSpeechCommands(string userName, HashSet<string> userGroups) =>
+    private IEnumerable<StoredSpeechCommands> VisibleSpeechCommands(string userName) =>
         speechCommands.Where(x => x.Kind switch
         {
             SpeechCommandsKind.UserGlobal or SpeechCommandsKind.UserRecognizerType => string.Equals(x.Owner, userName, StringComparison.OrdinalIgnoreCase),
-            SpeechCommandsKind.Group => x.Owner != null && userGroups.Contains(x.Owner),
             _ => true
         });
 
@@ -429,27 +385,6 @@ public class StandInState
         }
     }
 
-    /// <summary>A group's answer decides the policy for its members; they cannot answer it themselves.</summary>
-    public void SetGroupPrivacyPolicyResponse(string groupName, PrivacyPolicyType type, bool response)
-    {
-        lock (sync)
-        {
-            groupAnswers[(groupName, type)] = response;
-        }
-    }
-
-    private PrivacyPolicyGroupResponse? GroupResponse(string userName, PrivacyPolicyType type)
-    {
-        foreach (var group in GroupsOf(userName))
-        {
-            if (groupAnswers.TryGetValue((group, type), out var response))
-            {
-                return new PrivacyPolicyGroupResponse { GroupName = group, PrivacyPolicyResponse = response };
-            }
-        }
-        return null;
-    }
-
     private PrivacyPolicyAnswer? UserAnswerToLatest(string userName, PrivacyPolicyType type) =>
         userAnswers.TryGetValue((userName.ToLowerInvariant(), type), out var answer) && answer.PolicyId == Latest(type).Id ? answer : null;
 
@@ -463,17 +398,18 @@ public class StandInState
             var consents = new[] { PrivacyPolicyType._1, PrivacyPolicyType._2, PrivacyPolicyType._3 };
             return new PrivacyPolicyUserResponses
             {
-                HasRespondedToLatestPrivacyPolicies = consents.All(type => GroupResponse(userName, type) != null || UserAnswerToLatest(userName, type) != null),
-                UseOfSpeechRecognitionGroupResponse = GroupResponse(userName, PrivacyPolicyType._1),
-                DataForPersonalUsageGroupResponse = GroupResponse(userName, PrivacyPolicyType._2),
-                DataToImproveTheSystemGroupResponse = GroupResponse(userName, PrivacyPolicyType._3),
+                HasRespondedToLatestPrivacyPolicies = consents.All(type => UserAnswerToLatest(userName, type) != null),
                 DataForPersonalUsageUserResponse = User(PrivacyPolicyType._2),
                 DataToImproveTheSystemUserResponse = User(PrivacyPolicyType._3)
             };
         }
     }
 
-    /// <summary>Stores a user's answer to the latest version of a policy, shown in one of its texts.</summary>
+    /// <summary>
+    /// Stores a user's answer to the latest version of a policy, shown in one of its texts. A no to
+    /// personal usage drops the user's recordings (sessions), which the client's delete-recordings
+    /// dialog warns of before it saves that answer.
+    /// </summary>
     public int AnswerPrivacyPolicy(string userName, Guid policyId, bool response, Guid textId)
     {
         lock (sync)
@@ -487,11 +423,14 @@ public class StandInState
             {
                 return StatusCodes.Status400BadRequest;
             }
-            if (GroupResponse(userName, policy.Type) != null)
-            {
-                return StatusCodes.Status409Conflict;
-            }
             userAnswers[(userName.ToLowerInvariant(), policy.Type)] = new PrivacyPolicyAnswer(policyId, response, textId, Now);
+            if (policy.Type == PrivacyPolicyType._2 && !response)
+            {
+                foreach (var session in sessions.Values.Where(x => string.Equals(x.UserName, userName, StringComparison.OrdinalIgnoreCase)).ToList())
+                {
+                    sessions.Remove(session.Id);
+                }
+            }
             return StatusCodes.Status200OK;
         }
     }
@@ -569,14 +508,6 @@ public class StandInState
         }
     }
 
-    public Mibevex.DictionaryBackend.ApiClient.CreateReportDTO? FindWordReport(Guid id)
-    {
-        lock (sync)
-        {
-            return wordReports.TryGetValue(id, out var entry) ? entry.Report : null;
-        }
-    }
-
     // ---- Windows client releases ----------------------------------------------------------
 
     public WindowsClientRelease AddRelease(Version version, bool isMandatory, string changeLog, byte[] installer)
@@ -598,11 +529,11 @@ public class StandInState
         }
     }
 
-    public WindowsClientRelease? FindRelease(Guid? id)
+    public WindowsClientRelease? FindRelease(Guid id)
     {
         lock (sync)
         {
-            return id is null ? releases.MaxBy(x => x.Version) : releases.FirstOrDefault(x => x.Id == id);
+            return releases.FirstOrDefault(x => x.Id == id);
         }
     }
 }
