@@ -7,6 +7,7 @@ using Mibevex.Sun.TextBoxReader;
 using Mibevex.Sun.TextBoxReader.Tsf;
 using Mibevex.SunWin.Logic.Interface;
 using Mibevex.SunWin.Model;
+using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Mibevex.Tests.TextTransfer;
 
@@ -117,4 +118,29 @@ internal sealed class FakeTsfAgent : IDisposable
     }
 
     public void Dispose() => pipe.Dispose();
+}
+
+/// <summary>
+/// A host on a pipe of its own, with a fake agent that holds the focus.
+/// </summary>
+internal sealed class FocusedTsfAgent : IDisposable
+{
+    private readonly DirectoryInfo folder = Directory.CreateTempSubdirectory("mibevex-tsf-");
+    public TsfAgentHost Host { get; }
+    public FakeTsfAgent Agent { get; }
+
+    public FocusedTsfAgent(Func<int> foregroundProcessId)
+    {
+        var files = new TsfAgentFiles(NullLogger<TsfAgentFiles>.Instance, folder.FullName, folder.FullName, "mibevex-test-" + Guid.NewGuid().ToString("N"));
+        Host = new TsfAgentHost(files, NullLogger<TsfAgentHost>.Instance, foregroundProcessId);
+        Agent = new FakeTsfAgent(files.PipeName);
+        Agent.WaitUntilFocused(Host);
+    }
+
+    public void Dispose()
+    {
+        Agent.Dispose();
+        Host.Dispose();
+        folder.Delete(true);
+    }
 }

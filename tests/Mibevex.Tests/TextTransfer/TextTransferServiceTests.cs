@@ -1,6 +1,5 @@
 using Mibevex.Sun.Shared.SpeechCommands;
 using Mibevex.Sun.TextBoxReader;
-using Mibevex.Sun.TextBoxReader.Tsf;
 using Mibevex.SunWin.Logic.Service;
 using Mibevex.SunWin.Logic.Service.TextTransfer;
 using Mibevex.SunWin.Model;
@@ -38,42 +37,31 @@ public class TextTransferServiceTests
     [InlineData(DictationBoxBehavior.AlwaysShow, Field.Nothing, null)]
     public void Each_behavior_sends_the_text_to_the_field_or_to_the_dictation_box(DictationBoxBehavior behavior, Field field, string? expectedInField)
     {
-        var folder = Directory.CreateTempSubdirectory("mibevex-tsf-");
-        try
+        // The target application is the foreground one.
+        using var tsf = new FocusedTsfAgent(() => 4242);
+
+        var settings = new StoredUserSettings { DictationBoxBehavior = behavior, TextTransferType = TextTransferType.Clipboard, EnableDedicatedWordTransfer = false };
+        var dictationBox = new FakeDictationBox();
+        var service = new TextTransferService(
+            new FakeTextBoxReader(Reading(field)),
+            new PrepareTextForInsertion(),
+            dictationBox,
+            new DedicatedApplicationTransfer(NullLogger<DedicatedApplicationTransfer>.Instance, settings, tsf.Host),
+            settings,
+            NullLoggerFactory.Instance);
+
+        Assert.True(service.TryTransfer(new List<BaseAction> { new ActionText { Text = "hello" } }));
+
+        if (expectedInField != null)
         {
-            var files = new TsfAgentFiles(NullLogger<TsfAgentFiles>.Instance, folder.FullName, folder.FullName, "mibevex-test-" + Guid.NewGuid().ToString("N"));
-            // The target application is the foreground one.
-            using var host = new TsfAgentHost(files, NullLogger<TsfAgentHost>.Instance, () => 4242);
-            using var agent = new FakeTsfAgent(files.PipeName);
-            agent.WaitUntilFocused(host);
-
-            var settings = new StoredUserSettings { DictationBoxBehavior = behavior, TextTransferType = TextTransferType.Clipboard, EnableDedicatedWordTransfer = false };
-            var dictationBox = new FakeDictationBox();
-            var service = new TextTransferService(
-                new FakeTextBoxReader(Reading(field)),
-                new PrepareTextForInsertion(),
-                dictationBox,
-                new DedicatedApplicationTransfer(NullLogger<DedicatedApplicationTransfer>.Instance, settings, host),
-                settings,
-                NullLoggerFactory.Instance);
-
-            Assert.True(service.TryTransfer(new List<BaseAction> { new ActionText { Text = "hello" } }));
-
-            if (expectedInField != null)
-            {
-                Assert.Equal(new[] { expectedInField }, agent.Inserted);
-                Assert.Equal("", dictationBox.Text);
-            }
-            else
-            {
-                Assert.Empty(agent.Inserted);
-                Assert.Equal("Hello", dictationBox.Text);
-                Assert.Equal(5, dictationBox.Caret);
-            }
+            Assert.Equal(new[] { expectedInField }, tsf.Agent.Inserted);
+            Assert.Equal("", dictationBox.Text);
         }
-        finally
+        else
         {
-            folder.Delete(true);
+            Assert.Empty(tsf.Agent.Inserted);
+            Assert.Equal("Hello", dictationBox.Text);
+            Assert.Equal(5, dictationBox.Caret);
         }
     }
 }
