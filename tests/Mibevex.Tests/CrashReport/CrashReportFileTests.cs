@@ -1,3 +1,5 @@
+using System.ComponentModel;
+using Mibevex.Sun.CrashReport;
 using Mibevex.Sun.CrashReport.Logic;
 using Mibevex.Sun.CrashReport.Model;
 using Mibevex.Sun.Shared.Model;
@@ -25,6 +27,33 @@ public sealed class CrashReportFileTests : IDisposable
             { "SystemInformation", "Machine Name: test" },
         },
     };
+
+    [Fact]
+    public async Task ACrashInTheClientIsWrittenWithItsLogAndReadBackByTheCrashReporter()
+    {
+        string logFile = Path.Combine(folder, "Log", "log.txt");
+        Directory.CreateDirectory(Path.GetDirectoryName(logFile)!);
+        File.WriteAllText(logFile, "line one\nline two");
+        var reporter = new ReportCrash(new CrashReportPaths { HistoryFolder = Path.Combine(folder, "History"), LogFile = logFile });
+
+        try
+        {
+            reporter.Report(new InvalidOperationException("boom"), "anna", new Version(1, 2, 3, 4));
+        }
+        catch (Win32Exception) when (!OperatingSystem.IsWindows())
+        {
+            // Last, it starts the crash-report program, a Windows executable that isn't here.
+        }
+        string reportFile = Path.Combine(Assert.Single(Directory.GetDirectories(Path.Combine(folder, "History"))), "CrashReport.json");
+        var read = await CrashReportFileReader.ReadCrashReportFile(reportFile, NullLogger.Instance);
+
+        Assert.NotNull(read);
+        Assert.Equal("anna", read.Username);
+        Assert.Equal(4, read.Version.Revision);
+        Assert.StartsWith("System.InvalidOperationException: boom", read.ErrorMessage);
+        // The crash reporter finds the log beside the report.
+        Assert.Equal("line one\nline two", File.ReadAllText(Path.Combine(Path.GetDirectoryName(reportFile)!, read.OptionalInformation["FILE:Log"])));
+    }
 
     [Fact]
     public async Task PreparedReportIsQueuedAndReadBackTheSame()

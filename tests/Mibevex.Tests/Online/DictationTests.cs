@@ -1,12 +1,12 @@
-using System.Net.Http.Headers;
-using System.Net.WebSockets;
+using Mibevex.AudioIn;
 using Mibevex.DictionaryBackend.ApiClient;
-using Mibevex.Sun.Shared.Logic;
 using Mibevex.Sun.Shared.Model;
-using Mibevex.SunWin.Logic.Interface;
 using Mibevex.SunWin.Logic.OnlineService;
+using Mibevex.SunWin.Logic.Service;
+using Mibevex.SunWin.Model;
 using Mibevex.Sun.Shared.SpeechCommands;
-using Microsoft.Extensions.Logging.Abstractions;
+using Mibevex.Tests.Startup;
+using Microsoft.Extensions.DependencyInjection;
 using NAudio.Utils;
 using NAudio.Wave;
 using Newtonsoft.Json;
@@ -14,13 +14,19 @@ using Newtonsoft.Json;
 namespace Mibevex.Tests.Online;
 
 /// <summary>
-/// OnlineRecognizer can't be built here yet: it takes OnlineClient, which stays out of the build
-/// until ValidateMicrophone and SpeechCommandsService build. These tests open the speech socket
-/// as OnlineRecognizer.CreateSocket does and feed it as its microphone handler does.
+/// Dictation as LiveRecognition and the word report run it: the client's container pointed at the
+/// stand-in server, the selected online model's recogniser from RecognizerModelManager, fed by
+/// WavFileAsMicrophone and stopped at the end of the file (the word report's RecognizeFromMemoryStream
+/// can't run here: it shows its failures in a WPF message box). The login's windows are taken just
+/// below: the user signed in on an earlier start (the stored token) and has answered the privacy
+/// policies; the microphone check doesn't open (ClientContainer.StandInForTheDesktop).
 /// </summary>
-public class DictationTests
+public sealed class DictationTests : IDisposable
 {
     private const int SampleRate = 16000;
+    private readonly string workfolder = Directory.CreateTempSubdirectory("dictation-").FullName;
+
+    public void Dispose() => Directory.Delete(workfolder, true);
 
     /// <summary>16 kHz 16-bit mono PCM: silence, then each tone for its length followed by 0.7 s of silence.</summary>
     private static byte[] Pcm(params double[] toneSeconds)
@@ -37,36 +43,62 @@ public class DictationTests
         return samples.SelectMany(BitConverter.GetBytes).ToArray();
     }
 
-    private static async Task<List<RecognitionResult>> DictateAsync(OnlineTestHost host, SunAuthenticationToken token, Guid modelId, byte[] pcm, Guid? sessionId = null, bool isWordReport = false)
+    private static MemoryStream Wav(byte[] pcm)
     {
-        var url = new UrlFactory(host.Connection).GetWebsocketSpeechUrl(SampleRate, 1, modelId.ToString(), "test microphone", sessionId, "SunWin version 1.0.0.0", isWordReport);
-        var factory = new SpeechRecognizerSocketFactory(new SpeechRecognizerSocketMonitor(NullLogger<SpeechRecognizerSocketMonitor>.Instance));
-        await using ISpeechRecognizerSocket socket = factory.Create(new Uri(url), new SpeechRecognizerSocketOptions { Authorization = new AuthenticationHeaderValue(token.TokenType, token.AccessToken) }, "model");
+        var wav = new MemoryStream();
+        using (var writer = new WaveFileWriter(new IgnoreDisposeStream(wav), new WaveFormat(SampleRate, 16, 1)))
+        {
+            writer.Write(pcm, 0, pcm.Length);
+        }
+        wav.Position = 0;
+        return wav;
+    }
 
-        await socket.ConnectAsync();
-        // One buffer per 100 ms, as a microphone delivers them.
-        foreach (var buffer in pcm.Chunk(SampleRate / 10 * 2))
+    private async Task<ServiceProvider> LogInAsync(OnlineTestHost host)
+    {
+        // The user answered the privacy policies in their window and signed in on an earlier start.
+        var token = await host.SignInAsync("anna");
+        var master = host.MasterClientFactory.CreateAuthenticated();
+        var policies = await master.GetLatestPrivacyPoliciesAsync();
+        foreach (var policy in new[] { policies.UseOfSpeechRecognition!, policies.DataForPersonalUsage!, policies.DataToImproveTheSystem! })
         {
-            socket.SendBytes(buffer);
+            await master.UpdatePrivacyPolicyUserResponseAsync(policy.Id, true, policy.Texts.First().Id);
         }
-        socket.SendEndOfStream();
+        var services = ClientContainer.BuildAsStartupDoes(ClientContainer.PrepareWorkfolder(workfolder),
+            $"--Connection:Server={host.Connection.Server}", $"--DictionaryBackendUrl={host.Connection.GetHttpUrl("/DictionaryApi/")}");
+        ClientContainer.StandInForTheDesktop(services);
+        var provider = services.BuildServiceProvider().InitializeBuiltInSpeechCommands();
+        provider.GetRequiredService<StoredUserSettings>().EncryptedAuthenticationToken = EncryptionService.Encrypt(JsonConvert.SerializeObject(token));
+        // As CheckServerConnectionCommand connects, then the login.
+        var onlineClient = provider.GetRequiredService<OnlineClient>();
+        Assert.True(await onlineClient.UpdateIsConnectedToServer());
+        Assert.True(await onlineClient.UpdateIsLoggedIn());
+        await provider.GetRequiredService<RecognizerModelManager>().UpdateAvailableModels();
+        return provider;
+    }
+
+    private static async Task<List<RecognitionResult>> DictateAsync(ServiceProvider client, byte[] pcm, Guid? sessionId = null, bool isWordReport = false)
+    {
+        var manager = client.GetRequiredService<RecognizerModelManager>();
+        using var recognizer = await manager.CreateRecognitionService(manager.SelectedLiveRecognizerModel!, sessionId, isWordReport);
+        using var microphone = new WavFileAsMicrophone(Constants.DefaultMicrophoneSettings, new WaveFileReader(Wav(pcm)));
+        microphone.OnEndOfFile += (_, _) => recognizer.Stop();
         var results = new List<RecognitionResult>();
-        await foreach (var result in socket.Results.ReadAllAsync())
-        {
-            results.Add(result);
-        }
-        Assert.Equal(WebSocketCloseStatus.NormalClosure, (await socket.Completion).Status);
+        recognizer.OnRecognition += (_, result) => { lock (results) { results.Add(result); } };
+
+        await recognizer.RunAsync(microphone, "test microphone", CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.Equal(RecognizerState.Ready, recognizer.State);
         return results;
     }
 
     [Fact]
-    public async Task DictatedPcmComesBackAsOneFinalResultPerUtterance()
+    public async Task DictatedAudioComesBackAsOneFinalResultPerUtterance()
     {
         await using var host = await OnlineTestHost.StartAsync();
-        var token = await host.SignInAsync("anna");
-        var model = (await host.UserService.GetRecognizers()).Recognizers.First();
+        await using var client = await LogInAsync(host);
 
-        var results = await DictateAsync(host, token, model.Id, Pcm(0.6, 0.4));
+        var results = await DictateAsync(client, Pcm(0.6, 0.4));
 
         var finals = results.Where(x => x.Result.Final).ToList();
         Assert.Equal(2, finals.Count);
@@ -80,15 +112,15 @@ public class DictationTests
     public async Task AWordReportIsCreatedForTheRecordedWordReportSession()
     {
         await using var host = await OnlineTestHost.StartAsync();
-        var token = await host.SignInAsync("anna");
-        var model = (await host.UserService.GetRecognizers()).Recognizers.First();
-        using var httpClient = new HttpClient { BaseAddress = new Uri(host.Connection.GetHttpUrl("/DictionaryApi/")) };
-        var dictionary = new DictionaryBackendClient(host.TokenService, httpClient);
+        await using var client = await LogInAsync(host);
+        var model = client.GetRequiredService<RecognizerModelManager>().SelectedLiveRecognizerModel!;
+        var dictionary = client.GetRequiredService<IDictionaryBackendClient>();
         var pcm = Pcm(0.5);
         var masterSessionId = Guid.NewGuid();
 
         var build = await dictionary.DoesBuildExistAsync(model.Id, CancellationToken.None);
-        await DictateAsync(host, token, model.Id, pcm, masterSessionId, isWordReport: true);
+        Assert.Single(await DictateAsync(client, pcm, masterSessionId, isWordReport: true), x => x.Result.Final);
+        // As ReportWordViewModel sends the report after the recognition; the server takes it only for a word-report session.
         var reportId = await dictionary.CreateAsync(new CreateReportDTO
         {
             RecognizerId = model.Id,
@@ -121,14 +153,8 @@ public class DictationTests
     public async Task ASavedAcousticPronunciationIsRecognizedAsItsSpeechCommandsTrigger()
     {
         await using var host = await OnlineTestHost.StartAsync();
-        var token = await host.SignInAsync("anna");
-        var model = (await host.UserService.GetRecognizers()).Recognizers.First();
+        await using var client = await LogInAsync(host);
         var word = Word();
-        using var wav = new MemoryStream();
-        using (var writer = new WaveFileWriter(new IgnoreDisposeStream(wav), new WaveFormat(SampleRate, 16, 1)))
-        {
-            writer.Write(word, 0, word.Length);
-        }
         var audioId = Guid.NewGuid();
         // As AcousticPronunciationViewModel saves a recorded pronunciation.
         var command = new SpeechCommand
@@ -137,13 +163,13 @@ public class DictationTests
             IsEnabled = true,
             IsFullWord = true,
             IsTriggerIsolated = false,
-            Triggers = [AcousticPronunciationTrigger.Serialize(wav.ToArray(), audioId)],
+            Triggers = [AcousticPronunciationTrigger.Serialize(Wav(word).ToArray(), audioId)],
             Actions = [new ActionText { Text = "Mibevex" }]
         };
         await host.UserService.SaveClientApplicationSpeechCommands(Guid.Empty, JsonConvert.SerializeObject(new SpeechCommandFileContainer([command]), Formatting.None), CancellationToken.None);
 
         var silence = new byte[SampleRate];
-        var results = await DictateAsync(host, token, model.Id, [.. silence, .. word, .. silence]);
+        var results = await DictateAsync(client, [.. silence, .. word, .. silence]);
 
         var recognized = Assert.Single(Assert.Single(results, x => x.Result.Final).Result.Hypotheses[0].Words);
         Assert.Equal(AcousticPronunciationTrigger.CreateTriggerName(command, audioId.ToString()), recognized.Orthography);

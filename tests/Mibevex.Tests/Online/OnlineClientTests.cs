@@ -15,7 +15,8 @@ namespace Mibevex.Tests.Online;
 /// The connect step of CheckServerConnectionCommand, through OnlineClient. The command itself
 /// raises CanExecuteChanged through WPF's Application, and a login through OnlineClient reaches the
 /// microphone check window (ValidateMicrophone) and, when it fails, a WinForms MessageBox, so those
-/// stay untested here; their paths below are in LoginTests.
+/// stay untested here; their paths below are in LoginTests, and DictationTests logs in through
+/// OnlineClient with a stored token and the microphone check window left out.
 /// </summary>
 public class OnlineClientTests
 {

@@ -10,7 +10,8 @@ namespace Mibevex.Tests.Recognition;
 /// <summary>
 /// Writes a local model folder with the files RecognizerModelFilesReader requires and a
 /// worker_config.yaml the Kaldi decoder factory reads. With the native stand-in (see
-/// tests/Mibevex.Tests/Kaldi) a voiced stretch at 100 Hz is "hej", 200 Hz "med", 300 Hz "dig", and
+/// tests/Mibevex.Tests/Kaldi) a voiced stretch at 100 Hz is the first of the model's words ("hej"
+/// unless others are given), 200 Hz the second ("med"), 300 Hz the third ("dig") and so on, and
 /// 0.5 s of silence ends an utterance.
 /// </summary>
 internal static class TestModel
@@ -30,14 +31,18 @@ internal static class TestModel
         "ivector_extractor/splice.conf",
     ];
 
-    public static string Write(string folder, Guid id, string friendlyName)
+    public static string Write(string folder, Guid id, string friendlyName, params string[] words)
     {
+        if (words.Length == 0)
+        {
+            words = ["hej", "med", "dig"];
+        }
         Directory.CreateDirectory(Path.Combine(folder, "ivector_extractor"));
         foreach (var file in Files)
         {
             File.WriteAllBytes(Path.Combine(folder, file), new byte[16]);
         }
-        File.WriteAllText(Path.Combine(folder, "words.txt"), "<eps> 0\n!SIL 1\nhej 2\nmed 3\ndig 4\n#0 5\n");
+        File.WriteAllLines(Path.Combine(folder, "words.txt"), ["<eps> 0", "!SIL 1", .. words.Select((word, i) => $"{word} {i + 2}"), $"#0 {words.Length + 2}"]);
         File.WriteAllText(Path.Combine(folder, "mfcc_hires.conf"), "--use-energy=false\n");
         File.WriteAllText(Path.Combine(folder, "ivector_extractor", "splice.conf"), "--left-context=3\n");
         File.WriteAllText(Path.Combine(folder, "ivector_extractor.conf"), "--splice-config=ivector_extractor/splice.conf\n");

@@ -1,10 +1,5 @@
 using Mibevex.Sun.CrashReport.Logic;
-using Mibevex.Sun.CrashReport.Model;
-using Mibevex.SunWin.Init;
-using Mibevex.SunWin.Logic.AutomaticBehavior;
 using Mibevex.SunWin.Logic.Service;
-using Mibevex.SunWin.Model;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Mibevex.Tests.Startup;
@@ -37,48 +32,6 @@ public class ServiceContainerTests : IDisposable
             Directory.Delete(workfolder, true);
     }
 
-    /// <summary>
-    /// Startup.Start's container: its own registrations, the settings and ConfigDependencyInjection's;
-    /// the speechbar (a window) is left out.
-    /// </summary>
-    private ServiceCollection BuildAsStartupDoes(ApplicationInformation applicationInformation)
-    {
-        IConfigurationRoot configuration = ConfigConfigurations.SetupConfiguration([]);
-        var crashReportPaths = new CrashReportPaths
-        {
-            HistoryFolder = Path.Combine(workfolder, "CrashReports", "History"),
-            SendQueueFolder = Path.Combine(workfolder, "CrashReports", "Queue"),
-            LogFolder = Path.Combine(workfolder, "Log"),
-            LogFile = Path.Combine(workfolder, "Log", "log.txt"),
-        };
-        var services = new ServiceCollection();
-        services.AddSingleton<IConfiguration>(configuration);
-        services.AddSingleton(new UnhandledExceptionsHandler());
-        services.AddSingleton(applicationInformation);
-        services.AddSingleton(crashReportPaths);
-        services.AddSingleton(new FolderCleanupConfiguration { Enable = true, Folders = [crashReportPaths.LogFolder], MaxAge = TimeSpan.FromDays(31), SearchPattern = "*" });
-        services.AddSingleton<PeriodicallyUpdateAvailableModels>();
-        services.AddSingleton<UpdateAvailableModelsWhenRecognizerStops>();
-        services.AddSingleton<PhilipsSpeechMikeHotKeyListener>();
-        services.AddSingleton<OlympusHotKeyListener>();
-        services.AddSingleton<GrundigHotKeyListener>();
-        services.AddLogging();
-
-        ConfigApplicationSettings.SetupSettings(configuration, applicationInformation, services, Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance);
-        return ConfigDependencyInjection.SetupServiceProvider(services, applicationInformation);
-    }
-
-    private ApplicationInformation PrepareWorkfolder()
-    {
-        var applicationInformation = ApplicationSettingsTests.ApplicationInformationIn(workfolder);
-        // The exe folder holds the IAccessible2 proxies, which the container setup copies to the work folder.
-        applicationInformation.ExeDirectory = Path.Combine(workfolder, "exe");
-        Directory.CreateDirectory(applicationInformation.ExeDirectory);
-        File.WriteAllBytes(Path.Combine(applicationInformation.ExeDirectory, "IAccessible2Proxy32.dll"), []);
-        File.WriteAllBytes(Path.Combine(applicationInformation.ExeDirectory, "IAccessible2Proxy64.dll"), []);
-        return applicationInformation;
-    }
-
     private static bool TouchesDesktop(Exception? exception)
     {
         for (; exception != null; exception = exception.InnerException)
@@ -99,8 +52,7 @@ public class ServiceContainerTests : IDisposable
     [Fact]
     public void Every_registered_service_that_needs_no_desktop_window_resolves()
     {
-        var applicationInformation = PrepareWorkfolder();
-        var services = BuildAsStartupDoes(applicationInformation);
+        var services = ClientContainer.BuildAsStartupDoes(ClientContainer.PrepareWorkfolder(workfolder));
         provider = services.BuildServiceProvider();
 
         var resolved = new List<Type>();
