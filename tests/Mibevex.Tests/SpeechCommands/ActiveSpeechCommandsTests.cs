@@ -12,9 +12,6 @@ public class ActiveSpeechCommandsTests
         return new SpeechCommand { Name = text, Triggers = [.. triggers], Actions = [new ActionText { Text = text }] };
     }
 
-    // GetSpeechCommands names its collections through Localize, whose LocExtension.GetLocalizedValue
-    // (WPFLocalizeExtension stand-in) takes a WPF IValueConverter: without WPF (Linux) the call
-    // can't be compiled and throws FileNotFoundException for PresentationFramework.
     [Fact]
     public void SetsMergeInPriorityOrderAndATriggerStaysWithTheFirstSetThatHasIt()
     {
