@@ -42,7 +42,7 @@ namespace Mibevex.Wav2vecWorker.ApiClient
             return settings;
         }
 
-        protected Newtonsoft.Json.JsonSerializerSettings JsonSerializerSettings { get { return _instanceSettings ?? _settings.Value; } }
+        protected override Newtonsoft.Json.JsonSerializerSettings JsonSerializerSettings { get { return _instanceSettings ?? _settings.Value; } }
 
         static partial void UpdateJsonSerializerSettings(Newtonsoft.Json.JsonSerializerSettings settings);
 
@@ -293,144 +293,23 @@ namespace Mibevex.Wav2vecWorker.ApiClient
             await SendAsync(new System.Net.Http.HttpMethod("GET"), urlBuilder_, null, null, cancellationToken).ConfigureAwait(false);
         }
 
-        /// <summary>
-        /// Sends one request. A status outside 2xx throws <see cref="ApiException"/> with the
-        /// response text; a 2xx answer is read as <typeparamref name="T"/> (a file answer keeps the
-        /// response open in <see cref="FileResponse"/>).
-        /// </summary>
-        private async System.Threading.Tasks.Task<T> SendAsync<T>(System.Net.Http.HttpMethod method, System.Text.StringBuilder urlBuilder_, System.Net.Http.HttpContent? content_, System.Collections.Generic.IDictionary<string, object?>? requestHeaders_, System.Threading.CancellationToken cancellationToken)
+        protected override System.Net.Http.HttpClient HttpClient => _httpClient;
+
+        protected override System.Type FileResponseType => typeof(FileResponse);
+
+        protected override object CreateFileResponse(int status, System.Collections.Generic.IReadOnlyDictionary<string, System.Collections.Generic.IEnumerable<string>> headers, System.IO.Stream stream, System.Net.Http.HttpResponseMessage response)
         {
-            return await SendCoreAsync<T>(method, urlBuilder_, content_, requestHeaders_, true, cancellationToken).ConfigureAwait(false);
+            return new FileResponse(status, headers, stream, null, response);
         }
 
-        private async System.Threading.Tasks.Task SendAsync(System.Net.Http.HttpMethod method, System.Text.StringBuilder urlBuilder_, System.Net.Http.HttpContent? content_, System.Collections.Generic.IDictionary<string, object?>? requestHeaders_, System.Threading.CancellationToken cancellationToken)
+        protected override System.Exception CreateApiException(string message, int status, string? response, System.Collections.Generic.IReadOnlyDictionary<string, System.Collections.Generic.IEnumerable<string>> headers, System.Exception? innerException)
         {
-            await SendCoreAsync<object>(method, urlBuilder_, content_, requestHeaders_, false, cancellationToken).ConfigureAwait(false);
+            return new ApiException(message, status, response, headers, innerException);
         }
 
-        private async System.Threading.Tasks.Task<T> SendCoreAsync<T>(System.Net.Http.HttpMethod method, System.Text.StringBuilder urlBuilder_, System.Net.Http.HttpContent? content_, System.Collections.Generic.IDictionary<string, object?>? requestHeaders_, bool readResponse, System.Threading.CancellationToken cancellationToken)
+        protected override (System.IO.Stream Data, string? FileName, string? ContentType)? AsFile(object value)
         {
-            var client_ = _httpClient;
-            var disposeResponse_ = true;
-            using (var request_ = new System.Net.Http.HttpRequestMessage())
-            {
-                request_.Method = method;
-                request_.Content = content_;
-                if (requestHeaders_ != null)
-                {
-                    foreach (var header_ in requestHeaders_)
-                    {
-                        if (header_.Value != null)
-                        {
-                            request_.Headers.TryAddWithoutValidation(header_.Key, ConvertToString(header_.Value, System.Globalization.CultureInfo.InvariantCulture));
-                        }
-                    }
-                }
-                request_.Headers.Accept.Add(System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse(typeof(T) == typeof(FileResponse) ? "application/octet-stream" : "application/json"));
-
-                await PrepareRequestAsync(client_, request_, urlBuilder_, cancellationToken).ConfigureAwait(false);
-                var url_ = urlBuilder_.ToString();
-                request_.RequestUri = new System.Uri(url_, System.UriKind.RelativeOrAbsolute);
-                await PrepareRequestAsync(client_, request_, url_, cancellationToken).ConfigureAwait(false);
-
-                var response_ = await client_.SendAsync(request_, System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
-                try
-                {
-                    var headers_ = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.IEnumerable<string>>();
-                    foreach (var item_ in response_.Headers)
-                        headers_[item_.Key] = item_.Value;
-                    if (response_.Content != null && response_.Content.Headers != null)
-                    {
-                        foreach (var item_ in response_.Content.Headers)
-                            headers_[item_.Key] = item_.Value;
-                    }
-
-                    await ProcessResponseAsync(client_, response_, cancellationToken).ConfigureAwait(false);
-
-                    var status_ = (int)response_.StatusCode;
-                    if (status_ >= 200 && status_ < 300)
-                    {
-                        if (!readResponse)
-                        {
-                            return default!;
-                        }
-                        if (typeof(T) == typeof(FileResponse))
-                        {
-                            var responseStream_ = response_.Content == null ? System.IO.Stream.Null : await response_.Content.ReadAsStreamAsync().ConfigureAwait(false);
-                            var fileResponse_ = new FileResponse(status_, headers_, responseStream_, null, response_);
-                            disposeResponse_ = false; // response and stream are disposed by FileResponse object
-                            return (T)(object)fileResponse_;
-                        }
-                        return await ReadObjectResponseAsync<T>(response_, status_, headers_, cancellationToken).ConfigureAwait(false);
-                    }
-                    else
-                    {
-                        var responseData_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
-                        throw new ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseData_, headers_, null);
-                    }
-                }
-                finally
-                {
-                    if (disposeResponse_)
-                        response_.Dispose();
-                }
-            }
-        }
-
-        /// <summary>
-        /// Reads a JSON body; a string result sent as plain text is taken as it is.
-        /// </summary>
-        protected virtual async System.Threading.Tasks.Task<T> ReadObjectResponseAsync<T>(System.Net.Http.HttpResponseMessage response, int status, System.Collections.Generic.IReadOnlyDictionary<string, System.Collections.Generic.IEnumerable<string>> headers, System.Threading.CancellationToken cancellationToken)
-        {
-            var responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-            var mediaType = response.Content.Headers.ContentType?.MediaType;
-            if (typeof(T) == typeof(string) && (mediaType == null || !mediaType.Contains("json")))
-            {
-                return (T)(object)responseText;
-            }
-            try
-            {
-                var typedBody = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(responseText, JsonSerializerSettings);
-                return typedBody!;
-            }
-            catch (Newtonsoft.Json.JsonException exception)
-            {
-                var message = "Could not deserialize the response body string as " + typeof(T).FullName + ".";
-                throw new ApiException(message, status, responseText, headers, exception);
-            }
-        }
-
-        private System.Net.Http.HttpContent CreateJsonContent(object? body)
-        {
-            var json_ = Newtonsoft.Json.JsonConvert.SerializeObject(body, JsonSerializerSettings);
-            var content_ = new System.Net.Http.StringContent(json_);
-            content_.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/json");
-            return content_;
-        }
-
-        private void AppendForm(System.Net.Http.MultipartFormDataContent content_, string name, object? value)
-        {
-            if (value == null)
-            {
-                return;
-            }
-            if (value is FileParameter file)
-            {
-                var content_file_ = new System.Net.Http.StreamContent(file.Data);
-                if (!string.IsNullOrEmpty(file.ContentType))
-                    content_file_.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse(file.ContentType);
-                content_.Add(content_file_, name, file.FileName ?? name);
-                return;
-            }
-            if (!(value is string) && value is System.Collections.IEnumerable items)
-            {
-                foreach (var item in items)
-                {
-                    AppendForm(content_, name, item);
-                }
-                return;
-            }
-            content_.Add(new System.Net.Http.StringContent(ConvertToString(value, System.Globalization.CultureInfo.InvariantCulture)), name);
+            return value is FileParameter file ? (file.Data, file.FileName, file.ContentType) : null;
         }
     }
 }
