@@ -175,16 +175,16 @@ namespace Mibevex.Sun.TextBoxReader.IAccessible2
         }
 
         /// <summary>
-        /// Deletes the same keys that Register writes. DeleteSubKeyTree throws when a key is
-        /// absent, so unregistering twice, or after a partial registration, fails at the first
-        /// missing key.
+        /// Deletes the same keys that Register writes. Absent keys are skipped, so unregistering
+        /// twice, or after a partial registration, removes whatever remains without failing at
+        /// a missing key.
         /// </summary>
         private void Unregister(Microsoft.Win32.RegistryKey registryBase)
         {
             var classesKey = registryBase.OpenSubKey("Software\\Classes\\CLSID", true);
             if (classesKey is not null)
             {
-                classesKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessible2ProxyFileId.ToString() + "}");
+                classesKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessible2ProxyFileId.ToString() + "}", false);
             }
 
             var clsidKey = registryBase.OpenSubKey("Software\\Classes\\Interface", true);
@@ -192,20 +192,20 @@ namespace Mibevex.Sun.TextBoxReader.IAccessible2
             if (clsidKey is not null)
             {
                 // This list must stay in step with the interfaces registered in Register.
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessible2.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleRelation.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleAction.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleComponent.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleValue.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleText.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleEditableText.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleHyperlink.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleHypertext.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleTable.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleTable2.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleTableCell.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleImage.ToString() + "}");
-                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleApplication.ToString() + "}");
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessible2.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleRelation.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleAction.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleComponent.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleValue.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleText.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleEditableText.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleHyperlink.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleHypertext.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleTable.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleTable2.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleTableCell.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleImage.ToString() + "}", false);
+                clsidKey.DeleteSubKeyTree("{" + IAccessible2_IIDs.IID_IAccessibleApplication.ToString() + "}", false);
             }
         }
     }
