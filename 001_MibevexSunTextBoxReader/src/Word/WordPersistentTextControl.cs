@@ -78,10 +78,10 @@ public sealed class WordPersistentTextControl : IPersistentTextControl
             if (!result.FoundResult || result.Caret == null || string.IsNullOrEmpty(result.Text))   
                 return;
             int caret = result.Caret.Value;
-            // A caret at the very end of the text (caret == Text.Length) adds no space, because
-            // there is no following character to check.
-            if (caret >= 0 && caret < result.Text.Length) {
-                if (result.Text[caret] != ' ') {
+            // A caret at the very end of the text (caret == Text.Length) adds a space, because
+            // there is no following character that could already be a space.
+            if (caret >= 0 && caret <= result.Text.Length) {
+                if (caret == result.Text.Length || result.Text[caret] != ' ') {
                     _selection.TypeText(" ");
                 }
             }
