@@ -16,6 +16,7 @@ namespace Mibevex.AudioIn
         public event EventHandler<Exception>? OnAudioPlaybackStopped;
         private IWavePlayer? outputDevice;
         private bool isInitialized;
+        private WaveFormatConversionStream? conversionStream;
 
         public AudioPlayer(int samplesPerSecond, int channels, int bitsPerSample)
         {
@@ -96,6 +97,7 @@ namespace Mibevex.AudioIn
             // Converts the source format to the player's format; this throws if ACM cannot make
             // the conversion.
             var waveFormatStream = new WaveFormatConversionStream(waveFormat, rawSourceStream);
+            conversionStream = waveFormatStream;
             // Wave16ToFloatProvider expects 16-bit PCM, so the player's bitsPerSample must be 16.
             var waveToFloatProvider = new Wave16ToFloatProvider(waveFormatStream);
 
@@ -129,10 +131,13 @@ namespace Mibevex.AudioIn
         public void Stop()
         {
             mixer.RemoveAllMixerInputs();
+            conversionStream?.Dispose();
+            conversionStream = null;
         }
 
         public void Dispose()
         {
+            Stop();
             if (outputDevice != null)
             {
                 outputDevice.PlaybackStopped -= WaveOut_PlaybackStopped;
