@@ -38,7 +38,7 @@ namespace Mibevex.AudioIn.Filters
 
                 for (int i = 0; i < beepTicks; i++)
                 {
-                    floats[bb + i] = (float)Math.Cos((float)((bb + i) / (float)sampleRate * (freq)));
+                    floats[bb + i] = (float)Math.Cos(2 * Math.PI * (bb + i) / (double)sampleRate * (freq));
                 }
             }
             byte[] returnBytes = new byte[floats.Length * 2];
@@ -69,7 +69,7 @@ namespace Mibevex.AudioIn.Filters
             
             for (int i = 0; i < size; i++)
             {
-                floats[i] = (float)Math.Cos((float)((float)i / (float)sampleRate * (frequence)));
+                floats[i] = (float)Math.Cos(2 * Math.PI * i / (double)sampleRate * (frequence));
             }
 
             byte[] returnBytes = new byte[floats.Length * 2];
