@@ -17,18 +17,28 @@ namespace Mibevex.AudioIn
     }
 
     /// <summary>
-    /// The reader consumes inputStream while copying, and the stream is not rewound afterwards. The
-    /// frame loop then starts wherever that left the stream.
+    /// The reader consumes inputStream while copying, and the stream is rewound afterwards. The
+    /// frame loop then starts where the stream was when this method was called.
     /// </summary>
     public double CalculateLength(Stream inputStream)
     {
-      using (Mp3FileReader reader = new Mp3FileReader(inputStream))
+      long startPosition = inputStream.Position;
+      string tempWav = Path.GetTempFileName();
+      try
       {
-        using (WaveFileWriter writer = new WaveFileWriter("C:\\Users\\user\\Desktop\\Samples\\Created\\test.wav", reader.WaveFormat))
+        using (Mp3FileReader reader = new Mp3FileReader(inputStream))
         {
-          reader.CopyTo(writer);
+          using (WaveFileWriter writer = new WaveFileWriter(tempWav, reader.WaveFormat))
+          {
+            reader.CopyTo(writer);
+          }
         }
       }
+      finally
+      {
+        File.Delete(tempWav);
+      }
+      inputStream.Position = startPosition;
 
       double totalTimeInMilliseconds = 0;
       Mp3Frame frame;
