@@ -116,9 +116,12 @@ namespace Mibevex.AudioIn
           int amountToCopy = Math.Min(decompressLeftovers, numOfBytes);
           byte[] sample = new byte[amountToCopy];
           Array.Copy(decompressBuffer, decompressBufferOffset, sample, 0, amountToCopy);
-          WaveStream rawStream = new RawSourceWaveStream(new MemoryStream(sample), decompressor.OutputFormat);
-          var convertStream = new WaveFormatConversionStream(outFormat, rawStream);
-          convertStream.CopyTo(inputStream);
+          using (MemoryStream ms = new MemoryStream(sample))
+          using (WaveStream rawStream = new RawSourceWaveStream(ms, decompressor.OutputFormat))
+          using (var convertStream = new WaveFormatConversionStream(outFormat, rawStream))
+          {
+            convertStream.CopyTo(inputStream);
+          }
           decompressLeftovers -= amountToCopy;
           if (decompressLeftovers == 0)
             decompressBufferOffset = 0;
