@@ -35,7 +35,7 @@ namespace Mibevex.AudioIn
     public PartiallyMp3FileInput(string file, MicrophoneSettings settings)
     {
       outFormat = new WaveFormat(16000, wantedBitsPerSample, 1);
-      inputStream = File.Open(file, FileMode.Open);
+      inputStream = File.Open(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
       mp3ToWav = new MibevexMp3ToWav(inputStream, outFormat);
       this.file = file;
       this.settings = settings;
