@@ -458,6 +458,8 @@ namespace Mibevex.AudioIn.Silence_Detection
                 output = ((BitConverter.ToInt16(Buffer, x * 2)) / Coefficients.gain) + (Coefficients.b1 * prevOut2) + (Coefficients.b0 * prevOut1);
         	    squareOut = prevOut1 + (-2 * prevOut2) + output;
                 squareOut = squareOut * squareOut;
+                prevOut1 = prevOut2;
+                prevOut2 = output;
 
                 sumSquare += squareOut;
             }
