@@ -89,22 +89,24 @@ namespace Mibevex.AudioIn
             }
             else
             {
+                buffer = new byte[0];
                 if (OnEndOfFile != null)
                 {
                     OnEndOfFile(this, null);
                 }
             }
+            byte[] result = buffer;
             StreamBufferMutex.ReleaseMutex();
             
             if (readerStream.WaveFormat.BitsPerSample == 32)
             {
-                buffer = AudioUtil.BitsPerSample32To16(buffer);
+                result = AudioUtil.BitsPerSample32To16(result);
             }
             if (readerStream.WaveFormat.Channels == 2)
             {
-                buffer = AudioUtil.StereoToMono(buffer);
+                result = AudioUtil.StereoToMono(result);
             }
-            return buffer;
+            return result;
         }
 
         /// <summary>
@@ -113,6 +115,7 @@ namespace Mibevex.AudioIn
         /// </summary>
         public void PlaySound(float startTime, float endTime)
         {
+            long savedPosition = readerStream.Position;
             readerStream.Position = CalculateNumberOfBytes(startTime);
 
             int numberOfBytes = CalculateNumberOfBytes(endTime - startTime);
@@ -126,6 +129,7 @@ namespace Mibevex.AudioIn
                 snippetStream.Write(buffer, 0, bytesRead);
             }
             snippetStream.Position = 0;
+            readerStream.Position = savedPosition;
 
             IWavePlayer player = new WaveOut();
             player.Init(new RawSourceWaveStream(snippetStream, readerStream.WaveFormat));
