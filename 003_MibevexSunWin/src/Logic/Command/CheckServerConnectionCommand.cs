@@ -51,15 +51,25 @@ public class CheckServerConnectionCommand : BaseCommand
 
         Task.Run(async () =>
         {
-            // The login state is refreshed only when the server is reachable.
-            if (await onlineClient.UpdateIsConnectedToServer())
+            try
             {
-                await onlineClient.UpdateIsLoggedIn();
+                // The login state is refreshed only when the server is reachable.
+                if (await onlineClient.UpdateIsConnectedToServer())
+                {
+                    await onlineClient.UpdateIsLoggedIn();
+                }
             }
-            // Nothing catches an exception from the client calls. If one throws, this reset is
-            // skipped and the command stays disabled.
-            IsCheckingConnection = false;
-            InvokeCanExecuteChangedEvent();
+            catch (Exception ex)
+            {
+                logger.LogError(ex, "CheckServerConnectionCommand failed");
+            }
+            finally
+            {
+                // An exception from the client calls is logged above; this reset always runs
+                // so the command is enabled again.
+                IsCheckingConnection = false;
+                InvokeCanExecuteChangedEvent();
+            }
         });
     }
 }
