@@ -72,6 +72,10 @@ public class InstallOfflineRecognizerModelCommand : BaseCommand
             {
                 installedModels = InstallModel();
             }
+            catch (Exception e)
+            {
+                logger.LogError(e, "Failed to install the recognizer model");
+            }
             finally
             {
                 // IsRunning is reset before the model list is refreshed, so the command is
@@ -181,6 +185,10 @@ public class InstallOfflineRecognizerModelCommand : BaseCommand
     {
         ArgumentNullException.ThrowIfNull(recognizer.WorkerConfig, "recognizer.WorkerConfig");
         ArgumentNullException.ThrowIfNull(recognizer.WorkerConfig.FriendlyName, "recognizer.WorkerConfig.FriendlyName");
+        if (ToValidFileName(recognizer.WorkerConfig.FriendlyName).Trim('.', ' ').Length == 0)
+        {
+            throw new ArgumentException($"The friendly name '{recognizer.WorkerConfig.FriendlyName}' cannot be used as a folder name", "recognizer.WorkerConfig.FriendlyName");
+        }
 
         if (installationType.IsPerUserInstallation())
         {
