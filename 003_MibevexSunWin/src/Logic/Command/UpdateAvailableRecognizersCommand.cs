@@ -42,11 +42,18 @@ public class UpdateAvailableRecognizersCommand : BaseCommand
         var stopwatch = new Stopwatch();
         stopwatch.Start();
 
-        // Runs off the calling thread. If UpdateAvailableModels throws, isExecuting is never reset
-        // and the command stays disabled.
+        // Runs off the calling thread. If UpdateAvailableModels throws, the error is logged and
+        // the command is enabled again.
         Task.Run(async () =>
         {
-            await recognizerModelManager.UpdateAvailableModels();
+            try
+            {
+                await recognizerModelManager.UpdateAvailableModels();
+            }
+            catch (Exception ex)
+            {
+                logger.LogError(ex, "Updating available recognizer models failed");
+            }
 
             stopwatch.Stop();
             // Keeps the disabled state visible for at least 250 ms, e.g. a refresh taking 90 ms
