@@ -22,6 +22,8 @@ namespace Mibevex.SunWin.Logic.LocalInference
         private readonly IReadOnlyList<ILocalWorkerDefinition> definitions;
         private readonly ILogger logger;
         private readonly object lockObject = new object();
+        // Names of the extract folders of the installs that are running
+        private readonly HashSet<string> activeExtractFolders = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         private IReadOnlyList<LocalWorkerInstallation> installations = Array.Empty<LocalWorkerInstallation>();
         /// <summary>folder where the local workers are installed</summary>
@@ -62,7 +64,10 @@ namespace Mibevex.SunWin.Logic.LocalInference
                     if (name.StartsWith(InProgressPrefix, StringComparison.Ordinal)
                         || name.StartsWith(RemovingPrefix, StringComparison.Ordinal))
                     {
-                        TryDeleteFolder(folder);
+                        bool active;
+                        lock (lockObject) { active = activeExtractFolders.Contains(name); }
+                        if (!active)
+                            TryDeleteFolder(folder);
                         continue;
                     }
                     if (name.StartsWith('.'))
@@ -113,6 +118,7 @@ namespace Mibevex.SunWin.Logic.LocalInference
             Directory.CreateDirectory(WorkersFolder);
             // Expanded in a sibling folder, then moved in place
             var extractFolder = Path.Combine(WorkersFolder, InProgressPrefix + Guid.NewGuid().ToString("N"));
+            lock (lockObject) { activeExtractFolders.Add(Path.GetFileName(extractFolder)); }
             string targetFolder;
             try
             {
@@ -151,6 +157,7 @@ namespace Mibevex.SunWin.Logic.LocalInference
                 // Runs on success too: after the move it deletes what remains of the extract
                 // folder, or the whole folder when the executable was one level down.
                 TryDeleteFolder(extractFolder);
+                lock (lockObject) { activeExtractFolders.Remove(Path.GetFileName(extractFolder)); }
             }
             // Rescanning rebuilds the list from disk and raises InstallationsChanged; the folder
             // comparison ignores case, as Windows paths do.
