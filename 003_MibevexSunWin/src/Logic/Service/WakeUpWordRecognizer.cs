@@ -173,6 +173,7 @@ public class WakeUpWordRecognizer : BaseNotifyPropertyChanged, IDisposable
         catch (Exception e)
         {
             logger.LogWarning(e, $"Failed to create a wake up word recognizer");
+            microphone?.Dispose();
             return;
         }
 
