@@ -369,6 +369,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
         /// </summary>
         public override void Dispose()
         {
+            IsRunning = false;
             javaTextBoxReader.Dispose();
 
             if (iaccessible2TextReader.IsRunning)
