@@ -472,17 +472,22 @@ namespace Mibevex.SunWin.Logic.ViewModel
                             // Any result other than a boolean true counts as cancel, including a
                             // dialog closed without a choice. In that case nothing is saved and
                             // PrivacyPolicyCompleted stays false.
-                            object dialogResult = await DialogHost.Show(new PrivacyPolicyDeleteRecodringsDialog(), "PrivacyPolicy");
-
-                            if (dialogResult is bool choice)
+                            try
                             {
-                                if (choice)
+                                object dialogResult = await DialogHost.Show(new PrivacyPolicyDeleteRecodringsDialog(), "PrivacyPolicy");
+
+                                if (dialogResult is bool choice)
                                 {
-                                    wantToContinue = true;
+                                    if (choice)
+                                    {
+                                        wantToContinue = true;
+                                    }
                                 }
                             }
-
-                            receivedAnswer = true;
+                            finally
+                            {
+                                receivedAnswer = true;
+                            }
                         });
 
                         //Wait for the dialog to be closed
