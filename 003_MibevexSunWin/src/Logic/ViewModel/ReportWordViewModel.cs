@@ -140,6 +140,7 @@ public class ReportWordViewModel : ViewModelBase
     public bool CanSendWordReport =>
         CanReportWordForSelectedRecognizer &&
         !_IsSendingReport &&
+        RecordingState == ReportWordRecordingState.NotStarted &&
         !string.IsNullOrWhiteSpace(WordToReport) &&
         !string.IsNullOrWhiteSpace(ExampleSentence) &&
         recordedAudio.Length > 0L;
@@ -178,6 +179,7 @@ public class ReportWordViewModel : ViewModelBase
     private readonly ValidateMicrophone validateMicrophone;
     private readonly RecognizeFromMemoryStream recognizeFromMemoryStream;
     private LatestPrivacyPolicies? latestPrivacyPolicies;
+    private bool companyInformationAppended;
     private readonly ILogger<ReportWordViewModel> logger;
 
     private MemoryStream recordedAudio = new();
@@ -258,7 +260,11 @@ public class ReportWordViewModel : ViewModelBase
         var defaultPrivacyPolicy = PrivacyPolicyHelper.TryGetDefaultPrivacyPolicy(latestPrivacyPolicies.ReportWord.Texts);
         if (defaultPrivacyPolicy is not null)
         {
-            AppendText(latestPrivacyPolicies.ReportWord, latestPrivacyPolicies.CompanyInformation);
+            if (!companyInformationAppended)
+            {
+                AppendText(latestPrivacyPolicies.ReportWord, latestPrivacyPolicies.CompanyInformation);
+                companyInformationAppended = true;
+            }
             ShownPrivacyPolicyLanguage = defaultPrivacyPolicy;
         }
     }
@@ -519,6 +525,7 @@ public class ReportWordViewModel : ViewModelBase
         logger.LogInformation("Executing command: Start recording report audio");
 
         recordedAudio = new();
+        ReportWordCommand.InvokeCanExecuteChanged();
 
         try
         {
@@ -568,9 +575,10 @@ public class ReportWordViewModel : ViewModelBase
             }
 
             RecordingState = ReportWordRecordingState.NotStarted;
-            // The state setter does not refresh commands, so playback availability must be
+            // The state setter does not refresh commands, so playback and send availability must be
             // refreshed explicitly once recording has ended.
             PlaybackRecordingCommand.InvokeCanExecuteChanged();
+            ReportWordCommand.InvokeCanExecuteChanged();
         }
     }
 
