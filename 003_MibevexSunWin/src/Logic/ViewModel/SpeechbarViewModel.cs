@@ -219,19 +219,27 @@ public class SpeechbarViewModel : ViewModelBase, ILockNotifier
     public List<SpeechActionCommandResult> ExecutedSpeechCommands
     {
         get => _ExecutedSpeechCommands;
-        set => SetField(ref _ExecutedSpeechCommands, value);
+        set
+        {
+            SetField(ref _ExecutedSpeechCommands, value);
+            OnPropertyChanged(nameof(HasSpeechCommandNotification));
+        }
     }
 
 
     public string? LockNotification
     {
         get => _LockNotification;
-        private set => SetField(ref _LockNotification, value);
+        private set
+        {
+            SetField(ref _LockNotification, value);
+            OnPropertyChanged(nameof(HasSpeechCommandNotification));
+        }
     }
 
     /// <summary>
-    /// Each of the two setters raises only its own name. Bindings to this property are not notified
-    /// by them.
+    /// Each of the two setters raises its own name and also this property's name, so bindings to
+    /// this property are notified by them.
     /// </summary>
     public bool HasSpeechCommandNotification
     {
