@@ -38,6 +38,11 @@ namespace Mibevex.SunWin.View
             // Only a checked button with a parameter writes its member back.
             bool toBoolean = (bool)value;
 
+            if (!toBoolean)
+            {
+                return Binding.DoNothing;
+            }
+
             if ((parameterString == null) || !toBoolean)
             {
                 try
