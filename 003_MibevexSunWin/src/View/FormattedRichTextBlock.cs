@@ -331,7 +331,7 @@ namespace Mibevex.SunWin.View {
 
             // A token ending in "/>" is complete on its own. A self-closing tag with attributes
             // loses its "/>" when the attributes are cut, so it is not recognised here.
-            if (token.EndsWith("/>")) {
+            if (token.EndsWith("/>") || token.Equals("<br>", StringComparison.OrdinalIgnoreCase)) {
                 endIndex = startIndex + token.Length;
                 return true;
             }
