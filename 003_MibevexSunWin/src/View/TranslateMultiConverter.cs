@@ -18,7 +18,7 @@ namespace Mibevex.SunWin.View
             if (values.Length > 1)
             {
                 // Get localized string
-                var key = values[0].ToString();
+                var key = values[0]?.ToString();
                 
                 // Leaves the target unset when the key object's ToString yields null.
                 if (key is null)
