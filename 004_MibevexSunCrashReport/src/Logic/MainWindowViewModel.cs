@@ -172,20 +172,30 @@ public class MainWindowViewModel : BaseNotifyPropertyChanged
             // Brief pause, presumably to let the sending state render before work starts.
             await Task.Delay(100);
 
-            await PrepareCrashReport.ForSending(crashReport, crashReportDirectory, SendLogFile, SendSystemInformations);
-            // The report is queued before the upload, so a failed or interrupted send leaves it on
-            // disk for SendQueue to retry.
-            crashReportQueueController.Enqueue(crashReport);
+            try
+            {
+                await PrepareCrashReport.ForSending(crashReport, crashReportDirectory, SendLogFile, SendSystemInformations);
+                // The report is queued before the upload, so a failed or interrupted send leaves it on
+                // disk for SendQueue to retry.
+                crashReportQueueController.Enqueue(crashReport);
 
-            bool isSuccessfullySent = await sender.TrySend(crashReport);
-            IsSuccessfullySent = isSuccessfullySent;
+                bool isSuccessfullySent = await sender.TrySend(crashReport);
+                IsSuccessfullySent = isSuccessfullySent;
 
-            // Only a successful upload removes the queued copy.
-            if (IsSuccessfullySent)
-                crashReportQueueController.RemoveFromQueue(crashReport);
-
-            IsSending = false;
-            IsSendingDone = true;
+                // Only a successful upload removes the queued copy.
+                if (IsSuccessfullySent)
+                    crashReportQueueController.RemoveFromQueue(crashReport);
+            }
+            catch (Exception exception)
+            {
+                logger.LogError(exception, "Failed to send crash report");
+                IsSuccessfullySent = false;
+            }
+            finally
+            {
+                IsSending = false;
+                IsSendingDone = true;
+            }
         });
     }
 
