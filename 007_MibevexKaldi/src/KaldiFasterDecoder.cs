@@ -396,7 +396,7 @@ namespace Mibevex.Kaldi {
             // Each pair of bytes becomes one float holding the raw sample value, not scaled to
             // -1..1. An odd trailing byte is ignored.
             var floatArray = new float[length / 2];
-            for (var i = 0; i < length; i += 2) {
+            for (var i = 0; i + 1 < length; i += 2) {
                 floatArray[i / 2] = GetShortFromLittleEndianBytes(bytes, i);
             }
 
