@@ -223,7 +223,7 @@ namespace Mibevex.Kaldi
 
             // Kaldi uses 16 bit audio
             var floats = new float[length / bytesPerSample];
-            for (int i = 0; i < length; i += bytesPerSample)
+            for (int i = 0; i + bytesPerSample <= length; i += bytesPerSample)
             {
                 floats[i / bytesPerSample] = GetShortFromLittleEndianBytes(bytes, i);
             }
