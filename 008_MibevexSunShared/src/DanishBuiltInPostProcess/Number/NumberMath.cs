@@ -48,7 +48,7 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.Number
             // Only a time already in digits is shortened to "kl."; the next step adds the minutes.
             text = Regex.Replace(text, @"klokken (\d+)", "kl. $1");
 
-            return Regex.Replace(text, @"(klokken er|kl.) (\b\d{1,2}\b)( (\b\d{1,2}\b|\bti\b))?", delegate (Match match)
+            return Regex.Replace(text, @"(klokken er|\bkl\.) (\b\d{1,2}\b)( (\b\d{1,2}\b|\bti\b))?", delegate (Match match)
             {
                 string rest = match.Groups[4].Value;
 
@@ -133,7 +133,7 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.Number
         {
             var text = DoMathWithZero(inputText);
 
-            var regex = new Regex(@"(?!\.)\b\d+\b(?!\.)");
+            var regex = new Regex(@"(?<!\.)\b\d+\b(?!\.)");
 
             var noMoreMatchFound = false;
             while (!noMoreMatchFound)
