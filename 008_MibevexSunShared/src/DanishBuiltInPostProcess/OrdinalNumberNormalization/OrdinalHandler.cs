@@ -40,10 +40,10 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.OrdinalNumberNormalization
                 var firstNumber = match.Groups[1].Value;
                 var secondNumber = match.Groups[2].Value;
 
-                // Digit strings of the same length are kept as a list, as in "2 og 3". Different
-                // lengths are taken as parts of one number, so "100 og 5" becomes "100 5" for
-                // AddNumbers.
-                if (firstNumber.Length == secondNumber.Length)
+                // Digit strings of the same length are kept as a list, as in "2 og 3". A round
+                // hundred followed by at most two digits is taken as parts of one number, so
+                // "100 og 5" becomes "100 5" for AddNumbers.
+                if (firstNumber.Length == secondNumber.Length || !Regex.IsMatch(firstNumber, @"^\d00$") || secondNumber.Length > 2)
                 {
                     return match.Value;
                 }
