@@ -41,7 +41,7 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess
         {
             // The terminator is kept and re-appended, so "1.000." becomes "tusind." and the
             // sentence dot survives.
-            string value = Regex.Replace(text, $@"\b(1\.?000(\s|\.|$))(?!{measurementValue})", x =>
+            string value = Regex.Replace(text, $@"\b(1\.?000(\s|\.(?!\d)|$))(?!{measurementValue})", x =>
             {
                 return "tusind" + x.Groups[2].Value;
             });
