@@ -180,16 +180,25 @@ namespace Mibevex.Sun.Shared.Logic
             OnPropertyChanged(nameof(State));
         }
 
-        private void RunAsTask(Action action)
+        private void RunAsTask(Func<Task> action)
         {
-            _ = Task.Run(action);
+            _ = Task.Run(action).ContinueWith(
+                t => logger.LogError(t.Exception, "{logPrefix}Background task failed.", logPrefix),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
         
         /// <summary>
-        /// Starts the close without waiting for it. The socket itself is released by RunAsync.
+        /// Starts the close without waiting for it. An open socket is released by RunAsync; one
+        /// that is not open is released here.
         /// </summary>
         public void Dispose()
         {
+            if (State != WebSocketState.Open && State != WebSocketState.Connecting)
+            {
+                socket?.Dispose();
+                socket = null;
+                return;
+            }
             _ = Task.Run(async () => await CloseAsync(CancellationToken.None));
         }
     }
