@@ -127,7 +127,7 @@ namespace Mibevex.Sun.Shared.Logic.NumberNormalization
             bool calcSuccefully = false;
             // The lookarounds skip numbers next to a dot, so times like "8.30" and dotted numbers
             // are not merged.
-            var rx = new Regex(@"(?!\.)\b\d+\b(?!\.)");
+            var rx = new Regex(@"(?<!\.)\b\d+\b(?!\.)");
             // Repeats until a full scan merges nothing; each merge changes indices, so the scan
             // restarts after every change.
             while (!calcSuccefully)
