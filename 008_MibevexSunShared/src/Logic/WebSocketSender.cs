@@ -67,7 +67,7 @@ namespace Mibevex.Sun.Shared.Logic
             try
             {
                 // Ends on Stop, when the socket leaves Open, or once the completed queue is empty.
-                while (!stop && socket.State == WebSocketState.Open && await queue.OutputAvailableAsync(cancellationToken))
+                while ((!stop || queue.Count > 0) && socket.State == WebSocketState.Open && await queue.OutputAvailableAsync(cancellationToken))
                 {
                     var item = await queue.ReceiveAsync(cancellationToken);
                     await SendAsync(item.bytes, item.webSocketMessageType, cancellationToken);
