@@ -107,7 +107,12 @@ namespace Mibevex.Sun.Shared.Logic
         {
             logger.LogDebug("{logPrefix} Closing socket...", logPrefix);
 
-            await socket.CloseAsync(cancellationToken);
+            var currentSocket = socket;
+            if (currentSocket == null)
+            {
+                return;
+            }
+            await currentSocket.CloseAsync(cancellationToken);
         }
 
         private void Socket_OnTextMessage(object sender, string message)
