@@ -65,7 +65,7 @@ namespace Mibevex.Sun.Shared.Model
             }
 
             // In case the subgroups contains the same user, this removes duplicates.
-            users = users.GroupBy(x => x.Email).Select(g => g.First()).ToList();
+            users = users.GroupBy(x => string.IsNullOrEmpty(x.Email) ? (object)x : x.Email).Select(g => g.First()).ToList();
 
             return users;
         }
