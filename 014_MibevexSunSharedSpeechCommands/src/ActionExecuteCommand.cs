@@ -31,12 +31,12 @@ public class ActionExecuteCommand : BaseAction
     }
 
     /// <summary>
-    /// Uses the base reference hash, so two instances that are Equal can still hash differently in
+    /// Hashes the same fields that Equals compares, so instances that are Equal hash alike in
     /// hash-based collections.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(Type, Name);
     }
 
     public override string ToString()

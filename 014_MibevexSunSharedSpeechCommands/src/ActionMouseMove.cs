@@ -32,11 +32,11 @@ public class ActionMouseMove : BaseAction
     }
 
     /// <summary>
-    /// Reference-based hash; Equal instances can hash differently.
+    /// Hashes the same fields that Equals compares, so Equal instances hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(Type, X, Y, Move);
     }
 
     public override string ToString()

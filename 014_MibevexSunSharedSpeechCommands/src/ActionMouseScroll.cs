@@ -30,11 +30,11 @@ public class ActionMouseScroll : BaseAction
     }
 
     /// <summary>
-    /// Reference-based hash; Equal instances can hash differently.
+    /// Hashes the same fields that Equals compares, so Equal instances hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(Type, Clicks, Direction);
     }
 
     public override string ToString()

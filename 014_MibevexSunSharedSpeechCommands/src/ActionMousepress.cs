@@ -36,11 +36,11 @@ public class ActionMousepress : BaseAction
     }
 
     /// <summary>
-    /// Reference-based hash; Equal instances can hash differently.
+    /// Hashes the same fields that Equals compares, so Equal instances hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(Type, Mouse, XButton);
     }
 
     public override string ToString()

@@ -27,11 +27,11 @@ public class ActionRecognition : BaseAction
     }
 
     /// <summary>
-    /// Reference-based hash; Equal instances can hash differently.
+    /// Hashes the same fields that Equals compares, so Equal instances hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(Type, Recognition);
     }
 
     public override string ToString()

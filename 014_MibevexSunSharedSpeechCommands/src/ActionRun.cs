@@ -31,11 +31,11 @@ public class ActionRun : BaseAction
     }
 
     /// <summary>
-    /// Reference-based hash; Equal instances can hash differently.
+    /// Hashes the same fields that Equals compares, so Equal instances hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(Type, Run, Arguments);
     }
 
     public override string ToString()
