@@ -18,6 +18,15 @@ public class PostProcessingTests
         Assert.Equal("vi ses den 3. maj. Prisen er 225.000 kr. for 80 kg, ikke ½\n\nTak", text);
     }
 
+    [Theory]
+    [InlineData("jeg vil cykle 5 km", "jeg vil cykle 5 km")]
+    [InlineData("1.000.000 kroner", "1.000.000 kr.")]
+    [InlineData("mellem 25 og femte maj", "mellem 25 og 5. maj")]
+    public void NumbersAreNotTakenForATimeAThousandOrOneJoinedNumber(string spoken, string written)
+    {
+        Assert.Equal(written, Create().NormalizeText(spoken));
+    }
+
     [Fact]
     public void CapitalisedOrdinalAfterSentenceEndBecomesADate()
     {
