@@ -118,10 +118,10 @@ namespace Mibevex.SunWin
 
             // The logger is built before the first container so settings setup can already log;
             // dispose: true hands its lifetime to the logging provider.
-            Serilog.Core.Logger serillogger = ConfigLogger.SetupLogger(configuration, logFile);
+            Serilog.Core.Logger serilogLogger = ConfigLogger.SetupLogger(configuration, logFile);
             // Log.CloseAndFlush in UnhandledExceptionsHandler releases the log file through this.
-            Log.Logger = serillogger;
-            serviceCollection.AddLogging(builder => { builder.AddSerilog(serillogger, dispose: true);});
+            Log.Logger = serilogLogger;
+            serviceCollection.AddLogging(builder => { builder.AddSerilog(serilogLogger, dispose: true);});
 
             // This first provider exists only to obtain a logger for settings setup; the real
             // provider is built again below after more registrations are added.

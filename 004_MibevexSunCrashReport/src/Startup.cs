@@ -86,7 +86,7 @@ public class Startup
         var client = new HttpClient(new HttpClientHandler
         {
             ClientCertificateOptions = ClientCertificateOption.Manual,
-            ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
+            ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, chain, policyErrors) =>
             {
                 // A server certificate is accepted only when the platform reports no policy
                 // errors.

@@ -28,13 +28,13 @@ namespace Mibevex.Kaldi {
             lock (lockObject) {
                 // The models' native pointers are passed in, so both models must outlive this
                 // configuration.
-                configurationPtr = NativeFasterDecoder.Create_Configfiguration(acousticModel.AcousticModelPtr, languageModel.LanguageModelPtr, configsInNativeUtf8.Length, configsInNativeUtf8);
+                configurationPtr = NativeFasterDecoder.Create_Configuration(acousticModel.AcousticModelPtr, languageModel.LanguageModelPtr, configsInNativeUtf8.Length, configsInNativeUtf8);
             }
 
             // Every marshalled string is released after the native call, whether or not creation
             // succeeded.
-            foreach (var ditionary in configsInNativeUtf8) {
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(ditionary);
+            foreach (var nativeString in configsInNativeUtf8) {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(nativeString);
             }
 
             if (configurationPtr == IntPtr.Zero) {

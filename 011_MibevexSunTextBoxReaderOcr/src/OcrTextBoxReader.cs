@@ -147,28 +147,28 @@ public class OcrTextBoxReader : ITextBoxReader, IDisposable
             // instance are not serialized.
             using var ocrPage = this.engine.Process(bmp, PageSegMode.SingleLine);
 
-            var foo = OcrParser.CreateSymbolsList(ocrPage, bmp, caretRelativeToScreenshot, cleanerResult,  logBuilder, ocrConfiguration);
+            var parsedSymbols = OcrParser.CreateSymbolsList(ocrPage, bmp, caretRelativeToScreenshot, cleanerResult,  logBuilder, ocrConfiguration);
 
-            logBuilder.AppendLine($"[{stopWatch}] Ocr Symbols: {JsonConvert.SerializeObject(foo, Formatting.Indented)}");
+            logBuilder.AppendLine($"[{stopWatch}] Ocr Symbols: {JsonConvert.SerializeObject(parsedSymbols, Formatting.Indented)}");
 
             if (ocrConfiguration.RemoveOcrSymbolOverlaps)
             {
-                foo = RemoveOverlaps.Clean(foo, logBuilder);
-                logBuilder.AppendLine($"[{stopWatch}] Removed overlaps from symbols: {JsonConvert.SerializeObject(foo, Formatting.Indented)}");
+                parsedSymbols = RemoveOverlaps.Clean(parsedSymbols, logBuilder);
+                logBuilder.AppendLine($"[{stopWatch}] Removed overlaps from symbols: {JsonConvert.SerializeObject(parsedSymbols, Formatting.Indented)}");
             }
             else
             {
                 logBuilder.AppendLine($"[{stopWatch}] Did not removed overlaps from symbols - turned off");
             }
 
-            var caretResult = OcrCaretFinder.FindCaret(caretRelativeToScreenshot, foo.Symbols);
+            var caretResult = OcrCaretFinder.FindCaret(caretRelativeToScreenshot, parsedSymbols.Symbols);
             logBuilder.AppendLine($"[{stopWatch}] CaretResult: {JsonConvert.SerializeObject(caretResult)}");
 
             // This always paints onto bmp, and the configuration decides what is drawn. With every
             // flag false nothing is painted.
             BmpDebugPainter.DrawSymbolsAndCaret(
                 bmp,
-                foo,
+                parsedSymbols,
                 caretRect: caretRelativeToScreenshot,
                 ocrConfiguration: ocrConfiguration);
 

@@ -56,15 +56,15 @@ internal class ScreenSpaceCaretFinder
     public static CaretPixelPosition? GetCaretPosition(nint foregroundWindowHwnd, int processId, StringBuilder log)
     {
         // Only the returned thread id is used. The out process id is ignored.
-        var windowThreadProcessId = GetWindowThreadProcessId(foregroundWindowHwnd, out uint sss);
+        var windowThreadId = GetWindowThreadProcessId(foregroundWindowHwnd, out _);
 
-        log.AppendLine($"WindowThreadProcessId: {windowThreadProcessId}");
+        log.AppendLine($"WindowThreadProcessId: {windowThreadId}");
 
         GUITHREADINFO guiInfo = new GUITHREADINFO();
         guiInfo.cbSize = Marshal.SizeOf(typeof(GUITHREADINFO));
 
 
-        if (!GetGUIThreadInfo(windowThreadProcessId, ref guiInfo))
+        if (!GetGUIThreadInfo(windowThreadId, ref guiInfo))
         {
             log.AppendLine("GetGUIThreadInfo failed.");
 
@@ -104,7 +104,7 @@ internal class ScreenSpaceCaretFinder
                 Width = Math.Abs(guiInfo.rcCaret.Left - guiInfo.rcCaret.Right) * scaleX,
                 Height = Math.Abs(guiInfo.rcCaret.Bottom - guiInfo.rcCaret.Top) * scaleY
             },
-            ThreadId = windowThreadProcessId
+            ThreadId = windowThreadId
         };
 
         log.AppendLine($"Caret pixel position found: {JsonConvert.SerializeObject(caret)}");

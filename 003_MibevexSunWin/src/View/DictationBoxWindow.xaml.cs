@@ -39,14 +39,14 @@ public partial class DictationBoxWindow
         DataContextChanged += Window_DataContextChanged;
 
         Unloaded += Dictate_Unloaded;
-        Loaded += Dictatate_Loaded;
+        Loaded += Dictate_Loaded;
     }
 
-    private void Dictatate_Loaded(object sender, RoutedEventArgs e)
+    private void Dictate_Loaded(object sender, RoutedEventArgs e)
     {
-        var wih = new WindowInteropHelper(this);
+        var interopHelper = new WindowInteropHelper(this);
         // The handle is read on Loaded, when the window has its native handle.
-        WindowHandlerPtr = wih.Handle;
+        WindowHandlerPtr = interopHelper.Handle;
 
         textBox.Focus();
     }
@@ -74,7 +74,7 @@ public partial class DictationBoxWindow
         }
 
         Unloaded -= Dictate_Unloaded;
-        Loaded -= Dictatate_Loaded;
+        Loaded -= Dictate_Loaded;
 
         viewModel = null;
         DataContextChanged -= Window_DataContextChanged;

@@ -14,7 +14,7 @@ namespace Mibevex.Kaldi.Native
         /// is released with Free_Configuration.
         /// </summary>
         [DllImport(NativeKaldiLib.Name, EntryPoint = "nnet3_faster_configuration_initialize")]
-        public static extern IntPtr Create_Configfiguration(IntPtr acoustic_model, IntPtr language_model, int argc, IntPtr[] argv);
+        public static extern IntPtr Create_Configuration(IntPtr acoustic_model, IntPtr language_model, int argc, IntPtr[] argv);
 
         [DllImport(NativeKaldiLib.Name, EntryPoint = "nnet3_faster_configuration_free")]
         public static extern void Free_Configuration(IntPtr configuration);

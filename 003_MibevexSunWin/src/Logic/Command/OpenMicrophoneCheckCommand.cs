@@ -68,9 +68,9 @@ namespace Mibevex.SunWin.Logic.Command
                     currentWindow.Closing += CurrentWindow_Closing;
 
                     // A non-string parameter becomes null here and is passed on as null.
-                    string a = parameter as string;
+                    string warningMessage = parameter as string;
 
-                    var microphoneCheckViewModel = new MicrophoneCheckViewModel(userInformation, appInfo.Workfolder, a, StopRecognizerCommand, viewModelLogger);
+                    var microphoneCheckViewModel = new MicrophoneCheckViewModel(userInformation, appInfo.Workfolder, warningMessage, StopRecognizerCommand, viewModelLogger);
 
                     currentWindow.DataContext = microphoneCheckViewModel;
 

@@ -174,9 +174,9 @@ public class LiveRecognition : BaseNotifyPropertyChanged, IDisposable
 		}
 		if (e.PropertyName == "SelectedLiveRecognizerModel")
 		{
-			Guid? id = recognizerModelManager.SelectedLiveRecognizerModel?.Id;
-			Guid id2 = currentRecognizer.RecognizerModel.Id;
-			if (id != id2)
+			Guid? selectedModelId = recognizerModelManager.SelectedLiveRecognizerModel?.Id;
+			Guid runningModelId = currentRecognizer.RecognizerModel.Id;
+			if (selectedModelId != runningModelId)
 			{
 				ForceStop();
 			}

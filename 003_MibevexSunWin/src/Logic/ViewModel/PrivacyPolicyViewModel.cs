@@ -509,13 +509,13 @@ namespace Mibevex.SunWin.Logic.ViewModel
                 // to decline it, so this answer carries no user choice.
                 if (UseOfSpeechRecognitionGroupResponse == null)
                 {
-                    var r = true;
+                    var response = true;
                     logger.LogInformation(
                         $"Saves response for {nameof(PrivacyPolicies.UseOfSpeechRecognition)} - " +
                         $"Policy id: {PrivacyPolicies.UseOfSpeechRecognition.Id}, " +
                         $"Text id: {ShownUseOfSpeechRecognitionText.Id}, " +
-                        $"Response: {r}");
-                    await masterClient.UpdatePrivacyPolicyUserResponseAsync(PrivacyPolicies.UseOfSpeechRecognition.Id, r, ShownUseOfSpeechRecognitionText.Id);
+                        $"Response: {response}");
+                    await masterClient.UpdatePrivacyPolicyUserResponseAsync(PrivacyPolicies.UseOfSpeechRecognition.Id, response, ShownUseOfSpeechRecognitionText.Id);
                 }
                 else
                 {

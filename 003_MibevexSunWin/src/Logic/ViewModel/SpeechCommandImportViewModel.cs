@@ -136,16 +136,16 @@ public class SpeechCommandImportViewModel:ViewModelBase
 
     private void LoadSpeechCommandsFile(object? o)
     {
-        var tenmpDialog = new OpenFileDialog();
-        tenmpDialog.Filter = "Mibevex Commands (.mibevex) |*.mibevex|All files (*.*)|*";
-        bool? success = tenmpDialog.ShowDialog();
+        var openFileDialog = new OpenFileDialog();
+        openFileDialog.Filter = "Mibevex Commands (.mibevex) |*.mibevex|All files (*.*)|*";
+        bool? success = openFileDialog.ShowDialog();
         if (success != true)
         {
             logger.LogInformation("User closed dialog without choosing a file");  
             return;
         }
 
-        var importSpeechCommandsFile = tenmpDialog.FileName;
+        var importSpeechCommandsFile = openFileDialog.FileName;
 
         logger.LogInformation("User choose file: '{importSpeechCommandsFile}', starts loading it...", importSpeechCommandsFile);
         // Cancels any earlier read that is still running, so a slower earlier file cannot

@@ -134,16 +134,16 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.Number
             // "og" is kept only between numbers of the same digit count, e.g. "5 og 7" stays, but
             // "20 og 5" becomes "20 5" for later addition.
             return Regex.Replace(text, @"(\d+) og ((\d+).*)", delegate (Match match) {
-                var a = match.Groups[1].Value;
-                var b = match.Groups[2].Value;
-                var c = match.Groups[3].Value;
+                var leftNumber = match.Groups[1].Value;
+                var rest = match.Groups[2].Value;
+                var rightNumber = match.Groups[3].Value;
 
-                if (a.Length == c.Length)
+                if (leftNumber.Length == rightNumber.Length)
                 {
-                    return a + " og " + Remove(b);
+                    return leftNumber + " og " + Remove(rest);
                 }
 
-                return a + " " + Remove(b);
+                return leftNumber + " " + Remove(rest);
             });
         }
 

@@ -189,8 +189,8 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.Number
 
                 if(range == iS2)
                 {
-                    long fret = iS1 * iS2;
-                    return fret.ToString();
+                    long product = iS1 * iS2;
+                    return product.ToString();
                 }
 
                 long ret = iS1 * range + iS2;
