@@ -53,7 +53,7 @@ public sealed class WindowsMessagesPersistantTextControl : IPersistentTextContro
         // When the element has no native handle, the current foreground window is used instead.
         // This assumes the target is the foreground window at construction time.
         if (_hwnd == IntPtr.Zero)
-            _hwnd = new IntPtr((long)GetForegroundWindow());
+            _hwnd = GetForegroundWindow();
         
         TryRefreshCacheFromWin32();
     }

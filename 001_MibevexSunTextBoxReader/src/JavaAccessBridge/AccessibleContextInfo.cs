@@ -10,22 +10,22 @@ namespace Mibevex.Sun.TextBoxReader.JavaAccessBridge;
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 public struct AccessibleContextInfo
 {
-    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = JavaAccessBridgeApi.MaxStringSize)]
     public string Name;
 
-    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = JavaAccessBridgeApi.MaxStringSize)]
     public string Description;
 
-    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = JavaAccessBridgeApi.ShortStringSize)]
     public string Role;
 
-    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = JavaAccessBridgeApi.ShortStringSize)]
     public string RoleEnglish;
 
-    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = JavaAccessBridgeApi.ShortStringSize)]
     public string States;
 
-    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = JavaAccessBridgeApi.ShortStringSize)]
     public string StatesEnglish;
 
     public int IndexInParent;

@@ -22,8 +22,7 @@ namespace Mibevex.SunWin.View
             bool getValue = false;
             if (value is bool)
             {
-                bool val = (bool)value;
-                getValue = val;
+                getValue = (bool)value;
             }
 
             return getValue ? TrueAngle : FalseAngle;
@@ -35,8 +34,7 @@ namespace Mibevex.SunWin.View
             double val = 0;
             if (value is double)
             {
-                double val2 = (double)value;
-                val = val2;
+                val = (double)value;
             }
             // Exact comparison. With the defaults, 0 gives true, while -90 or 45 gives false.
             return val == TrueAngle;

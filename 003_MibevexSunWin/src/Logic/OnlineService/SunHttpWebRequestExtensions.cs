@@ -32,20 +32,19 @@ namespace Mibevex.SunWin.Logic.OnlineService
             {
                 var buffer = new byte[4096];
                 long totalRecievedBytes = 0;
-                int b;
+                int bytesRead;
                 // The token is not passed to ReadAsync, so cancellation is only observed between
                 // chunks, after each chunk has been buffered.
-                while ((b = await responseStream.ReadAsync(buffer, 0, buffer.Length)) != 0)
+                while ((bytesRead = await responseStream.ReadAsync(buffer, 0, buffer.Length)) != 0)
                 {
-                    ms.Write(buffer, 0, b);
-                    totalRecievedBytes += b;
+                    ms.Write(buffer, 0, bytesRead);
+                    totalRecievedBytes += bytesRead;
 
                     // Progress is a fraction from 0 to 1, e.g. 8192 of 16384 bytes reports 0.5; it
                     // can exceed 1 if the body is longer than the header claims.
                     if (contentLength > 0)
                     {
-                        float k = (float)totalRecievedBytes / (float)contentLength;
-                        progress?.Report(k);
+                        progress?.Report((float)totalRecievedBytes / contentLength);
                     }
 
                     cancellationToken.ThrowIfCancellationRequested();

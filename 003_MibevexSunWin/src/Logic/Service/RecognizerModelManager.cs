@@ -341,7 +341,7 @@ namespace Mibevex.SunWin.Logic.Service
               mouseGridModel = new AvailableRecognizerModel(availability);
               mouseGridDecoderFactory = KaldiFasterDecoderFactory.Create(
                 availability.Folder,
-                16000,
+                Constants.DefaultSampleRate,
                 decoderConfig
               );
             }
@@ -370,7 +370,7 @@ namespace Mibevex.SunWin.Logic.Service
               this.wakeUpWordModel = new AvailableRecognizerModel(availability);
               this.wakeUpWordDecoderFactory = KaldiFasterDecoderFactory.Create(
                 availability.Folder,
-                16000,
+                Constants.DefaultSampleRate,
                 decoderConfig
               );
             }
@@ -473,7 +473,7 @@ namespace Mibevex.SunWin.Logic.Service
 
               var factory = KaldiFasterDecoderFactory.Create(
                 model.LocalRecognizer.Folder,
-                16000,
+                Constants.DefaultSampleRate,
                 decoderConfig
               );
               logger.LogInformation("The local recognizer model was successfully loaded into memory: " + model.LocalRecognizer.Folder);

@@ -331,7 +331,7 @@ namespace Mibevex.SunWin.Logic.ViewModel
                 // The clip is read back as raw samples and always played as 16 kHz, 16-bit mono,
                 // whatever format the reader reports, so playback pitch and speed are only right
                 // when the recording was made in that format.
-                var waveFormat = new WaveFormat(16000, 16, 1);
+                var waveFormat = new WaveFormat(Constants.DefaultSampleRate, 16, 1);
                 audioStream = new RawSourceWaveStream(memStream, waveFormat);
                 audioOut.PlaySound(audioStream);
 

@@ -27,7 +27,7 @@ public class ReportWordViewModel : ViewModelBase
     /// sending all reinterpret the same buffer with it. One second of audio is 16000 × 2 bytes =
     /// 32000 bytes.
     /// </summary>
-    private readonly WaveFormat format = new(16000, 16, 1);
+    private readonly WaveFormat format = new(Constants.DefaultSampleRate, 16, 1);
 
     ReportWordRecordingState _RecordingState;
 
