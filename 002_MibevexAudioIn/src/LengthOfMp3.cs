@@ -46,7 +46,7 @@ namespace Mibevex.AudioIn
       //to get the total length of the sound file in Milliseconds
       for (frame = Mp3Frame.LoadFromStream(inputStream, false); frame != null; frame = Mp3Frame.LoadFromStream(inputStream, false))
       {
-        double frameLength = ((double)frame.SampleCount / (double)frame.SampleRate) * 1000;
+        double frameLength = ((double)frame.SampleCount / frame.SampleRate) * 1000;
         totalTimeInMilliseconds += frameLength;
       }
 

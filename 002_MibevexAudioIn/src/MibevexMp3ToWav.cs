@@ -224,7 +224,7 @@ namespace Mibevex.AudioIn
       //to get the total length of the sound file in Milliseconds
       for (frame = ReadNextFrame(false); frame != null; frame = ReadNextFrame(false))
       {
-        double frameLength = ((double)frame.SampleCount / (double)frame.SampleRate) * 1000;
+        double frameLength = ((double)frame.SampleCount / frame.SampleRate) * 1000;
         totalTimeInMilliseconds += frameLength;
       }
 

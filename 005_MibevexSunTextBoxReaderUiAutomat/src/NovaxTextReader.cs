@@ -17,8 +17,7 @@ public class NovaxTextReader : ITextBoxReader
     
     public TextBoxResult GetTextBox()
     {
-        var result = new TextBoxResult();
-        return result;
+        return new TextBoxResult();
     }
     
     /// <summary>

@@ -28,8 +28,7 @@ public class IconToImageSourceConverter : IValueConverter
         grp.Children.Add(path);
         // DrawingImage scales to whatever size the target image is given. A new image is built on
         // every conversion.
-        var drawingImage = new DrawingImage { Drawing = grp };
-        return drawingImage;
+        return new DrawingImage { Drawing = grp };
     }
     
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

@@ -126,9 +126,7 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess
 
                     // All spaces inside a number/letter unit are dropped, so "L 4-5" becomes
                     // "L4-5".
-                    var result = numbersAndLetterText.Replace(" ", "");
-
-                    return result;
+                    return numbersAndLetterText.Replace(" ", "");
                 });
 
                 // Applied again for connecting words that sit between separate units.

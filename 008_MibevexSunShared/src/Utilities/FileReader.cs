@@ -117,8 +117,7 @@ namespace Mibevex.Sun.Shared.Utilities
             try
             {
                 string fileContent = File.ReadAllText(jsonFile);
-                var res = JsonConvert.DeserializeObject<Dictionary<string, string>>(fileContent);
-                return res;
+                return JsonConvert.DeserializeObject<Dictionary<string, string>>(fileContent);
             }
             catch (Exception)
             {

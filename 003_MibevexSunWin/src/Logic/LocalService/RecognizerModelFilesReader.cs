@@ -177,9 +177,7 @@ public static class RecognizerModelFilesReader
         try
         {
             var deserializer = new DeserializerBuilder().IgnoreUnmatchedProperties().Build();
-            var workConfigModel = deserializer.Deserialize<WorkerConfig>(content);
-
-            return workConfigModel;
+            return deserializer.Deserialize<WorkerConfig>(content);
         }
         finally
         {

@@ -55,8 +55,7 @@ namespace Mibevex.SunWin.Logic.Service
             }
 
             // Languages are compared exactly, with case, so "en-us" does not match "en-US".
-            var privacyPolicy = texts.FirstOrDefault(x => x.Language == language);
-            return privacyPolicy;
+            return texts.FirstOrDefault(x => x.Language == language);
         }
     }
 }

@@ -373,8 +373,7 @@ namespace Mibevex.SunWin.Logic.Service
 
             // Only the text added by the actions is returned; the existing RecognitionText is the
             // prefix.
-            string result = textBox.Text.Substring(this.RecognitionText.Length);
-            return result;
+            return textBox.Text.Substring(this.RecognitionText.Length);
         }
 
         private static string GetText(BaseAction action)

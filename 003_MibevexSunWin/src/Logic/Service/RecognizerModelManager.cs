@@ -202,8 +202,7 @@ namespace Mibevex.SunWin.Logic.Service
         throw new Exception("Wake up word model is not available");
       }
       logger.LogInformation($"Creates new local recognizer for recognizer model: {wakeUpWordModel.Id} - {wakeUpWordModel.Name} - {wakeUpWordModel.Tag} - {wakeUpWordModel.Description}");
-      var service = new LocalRecognizer(wakeUpWordDecoderFactory, wakeUpWordModel, localRecognizerSettings.PostProcess);
-      return service;
+      return new LocalRecognizer(wakeUpWordDecoderFactory, wakeUpWordModel, localRecognizerSettings.PostProcess);
     }
 
     public IRecognizer CreateMouseGridRecognitionService()
@@ -215,8 +214,7 @@ namespace Mibevex.SunWin.Logic.Service
         throw new Exception("Mouse grid model is not available");
       }
       logger.LogInformation($"Creates new local recognizer for recognizer model: {mouseGridModel.Id} - {mouseGridModel.Name} - {mouseGridModel.Tag} - {mouseGridModel.Description}");
-      var service = new LocalRecognizer(mouseGridDecoderFactory, mouseGridModel, localRecognizerSettings.PostProcess);
-      return service;
+      return new LocalRecognizer(mouseGridDecoderFactory, mouseGridModel, localRecognizerSettings.PostProcess);
     }
 
     /// <summary>
@@ -260,8 +258,7 @@ namespace Mibevex.SunWin.Logic.Service
           );
         }
         logger.LogInformation($"Creates new local recognizer for recognizer model: {recognizerModel.Id} - {recognizerModel.Name} - {recognizerModel.Tag} - {recognizerModel.Description}");
-        var service = new LocalRecognizer(factory, recognizerModel, localRecognizerSettings.PostProcess);
-        return service;
+        return new LocalRecognizer(factory, recognizerModel, localRecognizerSettings.PostProcess);
       }
       else if (recognizerModel.IsOnline)
       {

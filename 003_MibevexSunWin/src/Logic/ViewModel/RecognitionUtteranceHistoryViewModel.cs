@@ -229,8 +229,7 @@ public class RecognitionUtteranceHistoryViewModel : ViewModelBase
             textBox = new SunTextBox(textBox.Text.Insert(textBox.Caret, text), textBox.Caret + text.Length);
         }
 
-        var newText = textBox.Text[previousText.Length..];
-        return newText;
+        return textBox.Text[previousText.Length..];
     }
 
     private static string GetText(BaseAction action)
