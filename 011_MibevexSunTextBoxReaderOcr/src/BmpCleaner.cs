@@ -16,7 +16,7 @@ public static class BmpCleaner
         
         // Background is searched over the whole bitmap, so it must cover at least 40% of all
         // pixels or cleaning stops here with both colours unset.
-        bmpCleanerResult.BackgroundColor = TryGetDominentColor(bmp);
+        bmpCleanerResult.BackgroundColor = TryGetDominantColor(bmp);
         if (bmpCleanerResult.BackgroundColor is null)
         {
             log.AppendLine("Failed to find a dominent background color");
@@ -29,7 +29,7 @@ public static class BmpCleaner
 
         // Caret colour is the most frequent colour inside caretRect, so the rect should hug the
         // caret; a wide rect lets the background win.
-        bmpCleanerResult.CaretColor = TryGetDominentColor(bmp, caretRect);
+        bmpCleanerResult.CaretColor = TryGetDominantColor(bmp, caretRect);
         if (bmpCleanerResult.CaretColor is null)
         {
             log.AppendLine("Failed to find a dominent caret color");
@@ -113,7 +113,7 @@ public static class BmpCleaner
     /// Returns the most common colour in rect (or the whole bitmap) only if it covers at least
     /// dominanceThreshold of it; e.g. 40 of 100 pixels passes at 0.4, 39 does not.
     /// </summary>
-    private static Color? TryGetDominentColor(
+    private static Color? TryGetDominantColor(
      Bitmap bmp,
      Rect? rect = null,
      double dominanceThreshold = 0.4)

@@ -86,7 +86,7 @@ public static class OcrParser
                 // Tesseract box.
                 if (ocrConfiguration.ClampSymbolRects)
                 {
-                    var clampedRect = SymbolsClamper.ClampSympolRect(symbolBoundRect, bmp,  bmpCleanerResult);
+                    var clampedRect = SymbolsClamper.ClampSymbolRect(symbolBoundRect, bmp,  bmpCleanerResult);
                     if (symbolBoundRect != clampedRect)
                     {
                         log.AppendLine($"Clamps symbol rect: [index: {index}, '{symbol}'] from: {symbolBoundRect} to: {clampedRect}");

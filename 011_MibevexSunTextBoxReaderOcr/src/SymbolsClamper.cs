@@ -9,7 +9,7 @@ namespace Mibevex.Sun.TextBoxReader.Ocr;
 /// </summary>
 public static class SymbolsClamper
 {
-    public static Rect ClampSympolRect(Rect symbolRect, Bitmap bmp, BmpCleaner.BmpCleanerResult bmpCleanerResult)
+    public static Rect ClampSymbolRect(Rect symbolRect, Bitmap bmp, BmpCleaner.BmpCleanerResult bmpCleanerResult)
     {
         // Edges are clamped into the bitmap so GetPixel never goes out of range; right and bottom
         // are inclusive, so a box at X 10 with Width 5 spans columns 10 to 14.

@@ -204,9 +204,9 @@ namespace Mibevex.SunWin.View
                 // diff is start minus current in window space, so this gives the press point in
                 // list coordinates. For example, a press at (100,50) with the pointer now at
                 // (104,50) gives diff (-4,0), and list point (60,30) becomes (56,30).
-                var itemsControllPosition = e.GetPosition(itemsControl) + diff;
+                var itemsControlPosition = e.GetPosition(itemsControl) + diff;
 
-                var idx = this.GetCurrentIndex(itemsControllPosition, itemsControl);
+                var idx = this.GetCurrentIndex(itemsControlPosition, itemsControl);
                 // A press that is not over an item starts no drag and stays armed.
                 if (idx == -1)
                 {
@@ -225,7 +225,7 @@ namespace Mibevex.SunWin.View
                 // The list and this presenter share the top-left of one grid cell, so list
                 // coordinates serve as the offset; -10/-15 places the copy up and left of the
                 // pointer.
-                this.DragDropPresenter.RenderTransform = new TranslateTransform(itemsControllPosition.X - 10, itemsControllPosition.Y - 15);
+                this.DragDropPresenter.RenderTransform = new TranslateTransform(itemsControlPosition.X - 10, itemsControlPosition.Y - 15);
 
                 // Disarmed so later moves go to Dragging until the next press.
                 this._onMouseDownStartDraging = false;

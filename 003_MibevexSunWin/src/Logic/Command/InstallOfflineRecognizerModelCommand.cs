@@ -155,7 +155,7 @@ public class InstallOfflineRecognizerModelCommand : BaseCommand
                 // the config.
                 if (recognizer.IsAvailable && recognizer.Folder != null && Directory.Exists(recognizer.Folder) && recognizer.WorkerConfig != null)
                 {
-                    InstallRecognzierModel(recognizer);
+                    InstallRecognizerModel(recognizer);
                     installedModels.Add(recognizer);
                     extractedRecognizerModels += 1;
                 }
@@ -230,7 +230,7 @@ public class InstallOfflineRecognizerModelCommand : BaseCommand
         return openFileDialog.FileName;
     }
 
-    private void InstallRecognzierModel(RecognizerFilesStatus recognizer)
+    private void InstallRecognizerModel(RecognizerFilesStatus recognizer)
     {
         ArgumentNullException.ThrowIfNull(recognizer.WorkerConfig, "recognizer.WorkerConfig");
         ArgumentNullException.ThrowIfNull(recognizer.Folder, "recognizer.Folder");

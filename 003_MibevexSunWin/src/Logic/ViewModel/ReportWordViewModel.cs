@@ -188,7 +188,7 @@ public class ReportWordViewModel : ViewModelBase
     private IMicrophone? microphone;
     private RawSourceWaveStream? audioStream;
     private AudioOut audioOut = new();
-    private CancellationTokenSource canSendWordReportCancancellationToken = new();
+    private CancellationTokenSource canSendWordReportCancellationToken = new();
     private object canSendWordReportLock = new();
 
     public ReportWordViewModel(IDictionaryBackendClient dictionaryBackendClient, IMasterClient masterClient, RecognizerModelManager recognizerModelManager, OnlineClient onlineClient, UserInformation userInformation, ValidateMicrophone validateMicrophone, RecognizeFromMemoryStream recognizeFromMemoryStream, ILogger<ReportWordViewModel> logger)
@@ -309,9 +309,9 @@ public class ReportWordViewModel : ViewModelBase
         CancellationToken cancellationToken;
         lock (canSendWordReportLock)
         {
-            canSendWordReportCancancellationToken.Cancel();
-            canSendWordReportCancancellationToken = new CancellationTokenSource();
-            cancellationToken = canSendWordReportCancancellationToken.Token;
+            canSendWordReportCancellationToken.Cancel();
+            canSendWordReportCancellationToken = new CancellationTokenSource();
+            cancellationToken = canSendWordReportCancellationToken.Token;
         }
 
         _ = Task.Run(async () =>

@@ -95,9 +95,9 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.OrdinalNumberNormalization
             {
                 var firstNumber = match.Groups[1].Value;
                 var secondNumber = match.Groups[2].Value;
-                var thridNumber = match.Groups[4].Value;
-                var combinedNumbers = firstNumber + secondNumber + thridNumber;
-                if (thridNumber == "")
+                var thirdNumber = match.Groups[4].Value;
+                var combinedNumbers = firstNumber + secondNumber + thirdNumber;
+                if (thirdNumber == "")
                 {
                     combinedNumbers = combinedNumbers.Remove(combinedNumbers.Length - 1);
                 }
