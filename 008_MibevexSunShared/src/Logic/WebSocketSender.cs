@@ -21,7 +21,6 @@ namespace Mibevex.Sun.Shared.Logic
         private readonly CancellationTokenSource tokenSource = new CancellationTokenSource();
 
         public event EventHandler OnMessageSent;
-        private bool stop;
         private bool isStarted;
         private bool isStopped;
 
@@ -66,8 +65,8 @@ namespace Mibevex.Sun.Shared.Logic
         {
             try
             {
-                // Ends on Stop, when the socket leaves Open, or once the completed queue is empty.
-                while ((!stop || queue.Count > 0) && socket.State == WebSocketState.Open && await queue.OutputAvailableAsync(cancellationToken))
+                // Ends when the socket leaves Open, or once the queue that Stop completes is empty.
+                while (socket.State == WebSocketState.Open && await queue.OutputAvailableAsync(cancellationToken))
                 {
                     var item = await queue.ReceiveAsync(cancellationToken);
                     await SendAsync(item.bytes, item.webSocketMessageType, cancellationToken);
@@ -151,7 +150,6 @@ namespace Mibevex.Sun.Shared.Logic
                 return;
             }
 
-            stop = true;
             queue.Complete();
             tokenSource.CancelAfter(TimeSpan.FromSeconds(2));
             while (!isStopped && isStarted)
