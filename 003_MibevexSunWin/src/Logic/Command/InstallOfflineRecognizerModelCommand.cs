@@ -185,7 +185,7 @@ public class InstallOfflineRecognizerModelCommand : BaseCommand
     {
         ArgumentNullException.ThrowIfNull(recognizer.WorkerConfig, "recognizer.WorkerConfig");
         ArgumentNullException.ThrowIfNull(recognizer.WorkerConfig.FriendlyName, "recognizer.WorkerConfig.FriendlyName");
-        if (ToValidFileName(recognizer.WorkerConfig.FriendlyName).Trim('.', ' ').Length == 0)
+        if (recognizer.WorkerConfig.FriendlyName.Trim('.', ' ').Length == 0)
         {
             throw new ArgumentException($"The friendly name '{recognizer.WorkerConfig.FriendlyName}' cannot be used as a folder name", "recognizer.WorkerConfig.FriendlyName");
         }
