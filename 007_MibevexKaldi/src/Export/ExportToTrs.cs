@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Security;
 using Mibevex.Kaldi.Native;
 
 namespace Mibevex.Kaldi.Export
@@ -48,8 +49,9 @@ namespace Mibevex.Kaldi.Export
             WriteTextToFile("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n");
             WriteTextToFile("<!DOCTYPE Trans SYSTEM \"trans-14.dtd\">\n");
 
-            // The audio file name is placed into the attribute exactly as given.
-            WriteTextToFile("<Trans version=\"1\" version_date=\"981211\" audio_filename=\"" + audioFileName + "\">\n");
+            // The audio file name is escaped, so a quote, ampersand or angle bracket stays inside the
+            // attribute.
+            WriteTextToFile("<Trans version=\"1\" version_date=\"981211\" audio_filename=\"" + SecurityElement.Escape(audioFileName) + "\">\n");
             WriteTextToFile("<Speakers>\n");
             WriteTextToFile("<Speaker id=\"sp1\" name=\"speaker\"/>\n");
             WriteTextToFile("</Speakers>\n");
@@ -137,9 +139,10 @@ namespace Mibevex.Kaldi.Export
                     
                     foreach (var word in r.NBestResults[0].Words)
                     {
-                        // A new line begins only at a word with a non-zero start. With a cap of 3,
-                        // a line of 3 words makes the next timed word start a new line.
-                        if (word.StartTime > System.TimeSpan.Zero
+                        // A new line begins at a word with a non-zero start, or at the first word
+                        // that is not silence. With a cap of 3, a line of 3 words makes the next
+                        // timed word start a new line.
+                        if ((word.StartTime > System.TimeSpan.Zero || (lines.Count == 0 && word.Orthography != SilenceSymbol))
                             && (!maximumWordsPerLine.HasValue || wordsOnLine >= maximumWordsPerLine))
                         {
                             lines.Add(new TrsResult
@@ -151,7 +154,7 @@ namespace Mibevex.Kaldi.Export
                         }
                         else if (word.Orthography != SilenceSymbol)
                         {
-                            // This relies on an earlier word having already opened a line.
+                            // An earlier word has always opened a line here.
                             var lastResult = lines.Last();
                             lastResult.Text = lastResult.Text + " " + word.Orthography;
                             wordsOnLine++;

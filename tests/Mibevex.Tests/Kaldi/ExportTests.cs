@@ -80,6 +80,23 @@ public class ExportTests
             writer.ToString());
     }
 
+    [Fact]
+    public void TrsEscapesTheAudioFileNameAndOpensTheFirstLineAtAWordAtZero()
+    {
+        var writer = new StringWriter();
+        using (IRecognitionExporter exporter = new ExportToTrs(writer, "Tom & \"Jerry\".wav"))
+        {
+            exporter.Write(Utterance(0, 1, ("hej", 0, 0.4), ("med", 0.5, 0.4)));
+        }
+
+        Assert.Contains("audio_filename=\"Tom &amp; &quot;Jerry&quot;.wav\">", writer.ToString());
+        Assert.EndsWith(
+            "<Turn speaker=\"sp1\" startTime=\"0\" endTime=\"1\">\n" +
+            "hej<Sync time=\"0.5\"/>\nmed" +
+            "</Turn>\n</Section>\n</Episode>\n</Trans>\n",
+            writer.ToString());
+    }
+
     private static UtteranceRecognition Utterance(double startSeconds, double lengthSeconds, params (string Text, double Start, double Length)[] words)
     {
         return new UtteranceRecognition
