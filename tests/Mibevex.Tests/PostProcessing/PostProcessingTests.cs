@@ -1,3 +1,4 @@
+using Mibevex.Sun.Shared.DanishBuiltInPostProcess.Number;
 using Mibevex.Sun.Shared.DanishBuiltInPostProcess.OrdinalNumberNormalization;
 
 namespace Mibevex.Tests.PostProcessing;
@@ -22,9 +23,16 @@ public class PostProcessingTests
     [InlineData("jeg vil cykle 5 km", "jeg vil cykle 5 km")]
     [InlineData("1.000.000 kroner", "1.000.000 kr.")]
     [InlineData("mellem 25 og femte maj", "mellem 25 og 5. maj")]
+    [InlineData("klokken 8.30", "kl. 8.30")]
     public void NumbersAreNotTakenForATimeAThousandOrOneJoinedNumber(string spoken, string written)
     {
         Assert.Equal(written, Create().NormalizeText(spoken));
+    }
+
+    [Fact]
+    public void OnlyTheThousandIsMultipliedAsAThousandsGroup()
+    {
+        Assert.Equal("12 2024", NumberMath.GetThousands("12 2024"));
     }
 
     [Fact]

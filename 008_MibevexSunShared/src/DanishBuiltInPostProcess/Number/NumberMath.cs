@@ -45,10 +45,11 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.Number
                 return match.Groups[1]?.ToString() + " " + zero + Constants.Ones.TryGetValue(match.Groups[5]);
             });
 
-            // Only a time already in digits is shortened to "kl."; the next step adds the minutes.
+            // Only a time already in digits is shortened to "kl."; the next step adds the minutes,
+            // unless they are already written, as in "kl. 8.30".
             text = Regex.Replace(text, @"klokken (\d+)", "kl. $1");
 
-            return Regex.Replace(text, @"(klokken er|\bkl\.) (\b\d{1,2}\b)( (\b\d{1,2}\b|\bti\b))?", delegate (Match match)
+            return Regex.Replace(text, @"(klokken er|\bkl\.) (\b\d{1,2}\b)(?!\.\d)( (\b\d{1,2}\b|\bti\b))?", delegate (Match match)
             {
                 string rest = match.Groups[4].Value;
 
@@ -68,7 +69,7 @@ namespace Mibevex.Sun.Shared.DanishBuiltInPostProcess.Number
 
         public static string GetThousands(string text)
         {
-            var regex = new Regex(@"(\b\d{3}\b )?(\d{1,2} )?(\b\d{4}\b)");
+            var regex = new Regex(@"(\b\d{3}\b )?(\d{1,2} )?(\b1000\b)");
 
             return regex.Replace(text, delegate (Match match) {
                 return CalcThousands(match);

@@ -5,7 +5,7 @@ namespace Mibevex.Sun.Shared.Logic.NumberNormalization
     public static class NumberMath
     {
         /// <summary>
-        /// Order matters: thousands are merged first so "1 2000" style groups become one number
+        /// Order matters: thousands are merged first so "5 1000" style groups become one number
         /// before clock times and pairwise addition see them.
         /// </summary>
         public static string Process(string text)
@@ -47,8 +47,8 @@ namespace Mibevex.Sun.Shared.Logic.NumberNormalization
             text = Regex.Replace(text, @"klokken (\d+)", "kl. $1");
 
             // Minutes are one or two digits or the word "ti"; with no minutes ".00" is appended,
-            // so "kl. 8" becomes "kl. 8.00".
-            return Regex.Replace(text, "(klokken er|kl.) (\\b\\d{1,2}\\b)( (\\b\\d{1,2}\\b|\\bti\\b))?",
+            // so "kl. 8" becomes "kl. 8.00". A time already written as "kl. 8.30" is left alone.
+            return Regex.Replace(text, "(klokken er|\\bkl\\.) (\\b\\d{1,2}\\b)(?!\\.\\d)( (\\b\\d{1,2}\\b|\\bti\\b))?",
                match =>
                {
                    var minut = match.Groups[4].Value;
@@ -68,9 +68,9 @@ namespace Mibevex.Sun.Shared.Logic.NumberNormalization
 
         public static string GetThousands(string text)
         {
-            // Groups: optional three-digit number, optional one- or two-digit number, then a
-            // four-digit number.
-            var rx = new Regex(@"(\b\d{3}\b )?(\d{1,2} )?(\b\d{4}\b)");
+            // Groups: optional three-digit number, optional one- or two-digit number, then the
+            // 1000 that "tusind" is written as.
+            var rx = new Regex(@"(\b\d{3}\b )?(\d{1,2} )?(\b1000\b)");
             return rx.Replace(text, match =>
             {
                 return CalcThousands(match);
@@ -94,8 +94,8 @@ namespace Mibevex.Sun.Shared.Logic.NumberNormalization
             string hundrede = match.Groups[2].Value;
             string aar = match.Groups[3].Value;
 
-            // With both leading groups, the four-digit part is dropped: "100 20 1000" gives (100 +
-            // 20) * 1000 = 120000.
+            // With both leading groups, their sum is multiplied by the 1000: "100 20 1000" gives
+            // (100 + 20) * 1000 = 120000.
             if (civile != "" && hundrede != "")
             {
                 long civileNum = long.Parse(civile);
@@ -117,7 +117,7 @@ namespace Mibevex.Sun.Shared.Logic.NumberNormalization
                 return total.ToString() ?? "";
             }
 
-            // With neither, the four-digit number is returned unchanged.
+            // With neither, the 1000 is returned unchanged.
             return aar;
         }
 
